@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using SOLRETOR.FeatureManager;
+using SOLRETOR.Business.StateLayers;
+
+namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
+{
+    /// <summary>
+    /// This class is a concrete class that main motivation is to check the given license feature rules 
+    /// on the input Layer manager to  detect if the the layer project exceeds the limit that is given to the
+    /// feature.
+    /// </summary>
+    internal class CheckLicenseFeatureRulesStep : BaseStateLayerProgressiveLoaderStep
+    {
+        /// <summary>
+        /// Returns the type of this loading step
+        /// </summary>
+        /// <returns></returns>
+        public override SOLRETOR.Data.Enums.ProgressiveLoaderStepType GetProgressiveLoaderStepType()
+        {
+            // Runs after data and rule clean-up, so the counts fed to the validator describe the
+            // loaded project.
+            return SOLRETOR.Data.Enums.ProgressiveLoaderStepType.CheckLicenseFeatures;
+        }
+        /// <summary>
+        /// Loads the specified state layer.
+        /// </summary>
+        /// <param name="stateLayer">The state layer.</param>
+        /// <returns></returns>
+        public override bool Load(StateLayer stateLayer)
+        {
+            // The validator must know the current counts before checking, or limits would be
+            // judged against stale values.
+            SynchronizeProjectStatusWithFeatureValidator(stateLayer);
+
+            return CheckAllowedFeatures(stateLayer);
+        }
+
+        private bool CheckAllowedFeatures(StateLayer stateLayer)
+        {
+            // Stops at the first feature that is not allowed; later features are not checked.
+            foreach (FeatureType featureType in stateLayer.FeatureValidator.GetFeatureTypesForActiveTier())
+            {
+                // CheckOnly is expected to check the limit without recording a use of the feature.
+                Response response = stateLayer.FeatureValidator.IsFeatureAvailable(featureType, null, FeatureRuleExecutionMode.CheckOnly);
+
+                if (!response.IsAllowed)
+                {
+                    ErrorDescription = string.Format("The project could not be opened because of the Contoso License limitations.{0}Details are : {1}", System.Environment.NewLine,  response.Message);
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+
+
+        /// <summary>
+        /// Feeds each counted project item to the validator; these counts are taken after rule
+        /// clean-up.
+        /// </summary>
+        private void SynchronizeProjectStatusWithFeatureValidator(StateLayer layer)
+        {
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadPositions, layer.GetPositions().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadCalculatedFields, layer.GetCalculatedFields().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadLookUpRules, layer.GetLookUpRuleRows().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadInputSource, layer.LayerConfiguration.InputSourceDataType);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadGlobalFilterExpressions, layer.GetGlobalFilterExpressions().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadCustomBucketsMappings, layer.GetGlobalCustomBucketsMappingCount());
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.ChangePostProcessing, layer.ControllerState.PostProcessingEnabled);
+            // Passes whether any position uses unique processing, not how many do.
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadUniqProcessingPositions, layer.ContainsPositionsWithUniqProcessing());
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using SOLRETOR.Business.ExcelTranslator;
+using SOLRETOR.Business.MainLayers;
+using SOLRETOR.Data;
+using SOLRETOR.Data.Enums;
+
+namespace SOLRETOR.Business
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class RSTranslatorControllerEvents
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace SOLRETOR.Business.Reporting.ConcreteGenerators
+{
+    public partial class DocxReportGenerator : BaseReportGenerator
+    {
+    }
+}

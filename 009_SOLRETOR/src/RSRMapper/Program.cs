@@ -1,0 +1,145 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using SOLRETOR.Presentation.SynoLin.Forms;
+using System.IO;
+using System.Configuration;
+using System.Diagnostics;
+using System.Threading;
+using System.Globalization;
+
+namespace RSRMapper
+{
+    // Now a Winforms application is expected to be launched as a console application
+    // N.B.: a console application cannot be launched as a winforms application, otherwise we just get a command window displayed
+    static class Program
+    {
+        private static string RUNMODE_FLAG_NAME = "-runmode";
+        private static string RUNMODE_CONSOLE_FLAG_VALUE = "console";
+        private static string RUNMODE_GUI_FLAG_VALUE = "gui";
+
+        private static string RSRGENERATOR_FILENAME_KEY = "RSRGeneratorFileName";
+        private static string RSRGENERATOR_FILENAME_DEFAULT_VALUE = "RSTranslator.exe";
+        private static string RSRGENERATOR_WAITFORUSERINPUT_FLAG = "-waitforuserinput";
+
+        private static RunModeType runModeType = RunModeType.Defaut;
+        private static string rsrGeneratorCommandLine = string.Empty;
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            // Japanese culture languages uses "," as decimal point but we do need to use "." as decimal point...
+            // quick and dirty fix: Forcing "." as decimal poin at application level.
+            CultureInfo customCulture = (CultureInfo)Thread.CurrentThread.CurrentCulture.Clone();
+            // Only the decimal separator is overridden; group separator, dates and other culture
+            // settings stay as the user's culture has them.
+            customCulture.NumberFormat.NumberDecimalSeparator = ".";
+            // Application.CurrentCulture sets the culture of the current thread, which is the
+            // thread that runs the GUI or starts the translator.
+            Application.CurrentCulture = customCulture;
+
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            // Must run before the mode check, because it is the only place runModeType and the
+            // translator command line get set.
+            ProcessCommandLine(args);
+
+            // Default and Gui both fall through to the editor; only an explicit "-runmode console"
+            // starts the translator.
+            if (runModeType == RunModeType.Console)
+            {
+                RunAsConsoleApplication();
+            }
+            else
+            {
+                RunAsGUIApplication(args);
+            }
+        }
+
+        private static void ProcessCommandLine(string[] args)
+        {
+            // With no arguments the mode stays Defaut and the command line stays empty.
+            if (args.Length < 1) return;
+
+            //file path strings must be preserved, contains spaces...
+            StringBuilder sbCommandLine = new StringBuilder();
+            // Every argument except the run mode pair is passed on to the translator in its
+            // original order.
+            for (int i = 0; i < args.Length; i++)
+            {
+                string argLoop = args[i];
+                if (string.IsNullOrEmpty(argLoop))
+                {
+                    // An empty argument aborts start-up with an exception instead of being
+                    // silently dropped.
+                    throw new InvalidDataException("argument can't be null or empty");
+                }
+                //"-runmode gui|console" --> default value: "gui"
+                if ((argLoop.ToLower().CompareTo(RUNMODE_FLAG_NAME) == 0) &&
+                    (i < (args.Length - 1)))
+                {
+                    // Skips the value so it is not copied to the translator's command line.
+                    i++;
+                    string nextArg = args[i];
+                    if (nextArg.ToLower().CompareTo(RUNMODE_CONSOLE_FLAG_VALUE) == 0)
+                    {
+                        runModeType = RunModeType.Console;
+                        continue;
+                    }
+                    else if (nextArg.ToLower().CompareTo(RUNMODE_GUI_FLAG_VALUE) == 0)
+                    {
+                        runModeType = RunModeType.Gui;
+                        continue;
+                    }
+                }
+                // A "-runmode" that is the last argument, or is followed by a value other than gui
+                // or console, is passed on as an ordinary argument together with that value.
+                // Arguments are joined with single spaces and are not quoted, so a path containing
+                // spaces splits into several arguments.
+                sbCommandLine.Append(string.Format("{0} ", argLoop));
+            }
+
+            // Example: "-runmode console a b" yields "-waitforuserinput a b " (with a trailing
+            // space).
+            rsrGeneratorCommandLine = string.Format("{0} {1}", RSRGENERATOR_WAITFORUSERINPUT_FLAG, sbCommandLine.ToString());
+        }
+
+        private static void RunAsGUIApplication(string[] args)
+        {
+            Application.Run(new SynoLinMainForm(args));
+        }
+
+        private static void RunAsConsoleApplication()
+        {
+            // The translator executable can be overridden in app settings; a missing or empty key
+            // falls back to the default name.
+            string processFileName = System.Configuration.ConfigurationManager.AppSettings[RSRGENERATOR_FILENAME_KEY];
+            if (string.IsNullOrEmpty(processFileName))
+            {
+                processFileName = RSRGENERATOR_FILENAME_DEFAULT_VALUE;
+            }
+
+            Process rsrGenConsoleProcess = new Process();
+            rsrGenConsoleProcess.StartInfo.FileName = processFileName; //calls RSTranslator.exe
+            rsrGenConsoleProcess.StartInfo.Arguments = rsrGeneratorCommandLine;
+            // Without the shell the file name is resolved as an executable, and no stream is
+            // redirected, so the translator uses its own console window.
+            rsrGenConsoleProcess.StartInfo.UseShellExecute = false;
+            rsrGenConsoleProcess.StartInfo.RedirectStandardInput = false;
+            rsrGenConsoleProcess.StartInfo.RedirectStandardOutput = false;
+            rsrGenConsoleProcess.StartInfo.RedirectStandardError = false;
+            rsrGenConsoleProcess.StartInfo.CreateNoWindow = false;
+            rsrGenConsoleProcess.EnableRaisingEvents = true;
+            
+            rsrGenConsoleProcess.Start();
+            // Blocks until the translator exits, so the editor process lives as long as the
+            // translator; the exit code is not read.
+            rsrGenConsoleProcess.WaitForExit();
+            return;
+        }
+    }
+}

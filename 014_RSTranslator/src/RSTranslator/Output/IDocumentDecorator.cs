@@ -1,0 +1,8 @@
+namespace RSTranslator.Output
+{
+    interface IDocumentDecorator
+    {
+        string GetRootNodeTitle();
+        string GetLinePrefix();
+    }
+}

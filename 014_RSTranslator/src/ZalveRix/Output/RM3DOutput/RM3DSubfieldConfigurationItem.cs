@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace ZalveRix.Output.RM3DOutput
+{
+    /// <summary>
+    /// One subfield entry, matched to an output node by XSLT path.
+    /// </summary>
+    public class RM3DSubfieldConfigurationItem
+    {
+        [XmlAttribute("XSLTPath")]
+        public string SubfieldXSLTPath { get; set; }
+
+        [XmlAttribute]
+        public string CustomSeparator { get; set; }
+    }
+}
