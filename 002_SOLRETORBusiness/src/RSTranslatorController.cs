@@ -34,9 +34,9 @@ namespace SOLRETOR.Business
             // B.
             RSTranslatorLayerManager layerManager = new RSTranslatorLayerManager();
           
-            layerManager.AddStateLayer(new HoldingsStateLayer(ControllerState, new FeatureValidator(FeatureSet.B)));
+            layerManager.AddStateLayer(new HoldingsStateLayer(ControllerState, new FeatureValidator(FeatureSet.RML4)));
 
-            layerManager.AddStateLayer(new SecuritiesStateLayer(ControllerState, new FeatureValidator(FeatureSet.B)));
+            layerManager.AddStateLayer(new SecuritiesStateLayer(ControllerState, new FeatureValidator(FeatureSet.RML4)));
 
             // The manager starts on the mapping layer.
             layerManager.ActiveLayerType = LayerType.MappingLayer;

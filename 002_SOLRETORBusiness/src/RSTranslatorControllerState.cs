@@ -2444,7 +2444,7 @@ namespace SOLRETOR.Business
 
                 // The report is generated only when the reporting feature is allowed. Without it,
                 // a successful mapping alone returns true.
-                if (layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureType.Reporting_Generate_Report).IsAllowed
+                if (layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureType.ReportDocumentation).IsAllowed
                     && !ReportGeneratorFactory.Instance.CreateReportGenerator(reportFileName).GenerateReport(this.ReportingProxy.ReportingModel, reportFileName))
                 {
                     return false;

@@ -115,6 +115,7 @@ namespace SOLRETOR.LicenseManager
     // Remarks:
     //     This attribute is used to represent a string value for a RiskModeler license
     //     tier value.
+    [AttributeUsage(AttributeTargets.Field)]
     internal class LicenseTierNameAttribute : Attribute
     {
         //

@@ -1,18 +1,5 @@
-using System;
-
 namespace SOLRETOR.LicenseManager
 {
-    [AttributeUsage(AttributeTargets.Field)]
-    public class LicenseTierName : Attribute
-    {
-        public string Name;
-
-        public LicenseTierName(string name)
-        {
-            this.Name = name;
-        }
-    }
-
     public enum LicenseTier
     {
         [LicenseTierName("Free")]

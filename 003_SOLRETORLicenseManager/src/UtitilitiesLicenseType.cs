@@ -12,6 +12,7 @@ namespace SOLRETOR.LicenseManager
         FTPConnect = 16,
         WebConnect = 32,
         ExcelUtility = 64,
-        All = 128
+        All = 128,
+        RSTranslator = 256
     }
 }

@@ -73,8 +73,8 @@ namespace PrinoVia
         {
             try
             {
-                var licenseCheckResult = new SOLRETOR.FeatureManager.FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.LicenseSet2)
-                    .IsFeatureAvailable(SOLRETOR.FeatureManager.UtilityType.MSCIFTPConnect, null);
+                var licenseCheckResult = new SOLRETOR.FeatureManager.FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.Utilities)
+                    .IsFeatureAvailable(SOLRETOR.FeatureManager.UtilityType.FTPConnect, null);
                 if (!licenseCheckResult)
                 {
                     throw new Exception($"The current license key does not support this utility. Please contact Northwind Software.");

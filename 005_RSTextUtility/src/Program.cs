@@ -32,8 +32,8 @@ namespace RSTextUtility
     /// </summary>
     private static void CheckTalsaVelLicense()
     {
-      var quickCheckUtil = new FeatureValidator(FeatureSet.NonRSAPortfolioManager);
-      if (!quickCheckUtil.IsFeatureAvailable(UtilityType.RSTextUtility))
+      var quickCheckUtil = new FeatureValidator(FeatureSet.Utilities);
+      if (!quickCheckUtil.IsFeatureAvailable(UtilityType.TextUtility))
       {
         throw new Exception("The current license key does not support this utility. Please contact TalsaVel."); ;
       }

@@ -247,7 +247,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
 
                     if (!Debugger.IsAttached && args[0] == "GetExcelReportDate")
                     {
-                        CheckTalsaVelLicense(UtilityType.RSExcelUtility);
+                        CheckTalsaVelLicense(UtilityType.ExcelUtility);
                     }
 
                     inputFile = args[1];
@@ -1046,12 +1046,12 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
         /// one, goes to the caller.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        private static void CheckTalsaVelLicense(UtilityType utilType = UtilityType.EldaNixUtility)
+        private static void CheckTalsaVelLicense(UtilityType utilType = UtilityType.EldaNix)
         {
             try
             {
-                // Each call creates its own validator for the SessionZero feature set.
-                FeatureValidator ftrMngr = new FeatureValidator(FeatureSet.SessionZero);
+                // Each call creates its own validator for the Utilities feature set.
+                FeatureValidator ftrMngr = new FeatureValidator(FeatureSet.Utilities);
                 if (!ftrMngr.IsFeatureAvailable(utilType, null))
                 {
                     throw new Exception("The current license key does not support this utility. Please contact TalsaVel.");

@@ -49,7 +49,7 @@ namespace RSRmlUtility
                 // A refused licence throws a plain Exception. That is not an
                 // AccessViolationException, so it passes this catch and reaches Main's outer
                 // handler, which prints it and returns -1.
-                if (!(new FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.Limited)).IsFeatureAvailable(UtilityType.Translator, null))
+                if (!(new FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.Utilities)).IsFeatureAvailable(UtilityType.RMLUtility, null))
                 {
                     throw new Exception("The current license key does not support this utility. Please contact TalsaVel.");
                 }

@@ -157,7 +157,7 @@ namespace BeldeVo
         {
             // When the feature is not allowed, only Enabled and Visible change; Checked stays as
             // it was.
-            if (!layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(SOLRETOR.FeatureManager.FeatureType.CONSTRAINED_HOLDINGS).IsAllowed)
+            if (!layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(SOLRETOR.FeatureManager.FeatureType.ConstrainedHoldings).IsAllowed)
             {
                 checkBoxUseConstrainedHoldings.Enabled = false;
                 checkBoxUseConstrainedHoldings.Visible = false;
@@ -166,7 +166,7 @@ namespace BeldeVo
 
         private void UpdateLauchCIBCheckBox()
         {
-            var response = layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(SOLRETOR.FeatureManager.FeatureType.LAUNCH_CIB);
+            var response = layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(SOLRETOR.FeatureManager.FeatureType.LaunchReportBatch);
 
             lauchCIBCheckBox.Enabled = response.IsAllowed;
 

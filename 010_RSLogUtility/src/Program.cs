@@ -251,8 +251,8 @@ namespace RSLogUtility
             {
                 // Check license
                 FeatureValidator featureValidator;
-                featureValidator = new FeatureValidator(FeatureSet.Standard);
-                if (featureValidator.IsFeatureAvailable(UtilityType.PositionLogUtility, null) == false)
+                featureValidator = new FeatureValidator(FeatureSet.Utilities);
+                if (featureValidator.IsFeatureAvailable(UtilityType.LogUtility, null) == false)
                 {
                     throw new Exception("The current license key does not support this utility. Please contact TalsaVel.");
                 }

@@ -64,5 +64,11 @@ namespace SOLRETOR.FeatureManager
 		LaunchReportBatch,
 
 		UniqueHoldings,
+
+		Real_Mapping_Generator,
+
+		EnableFilterCriteria,
+
+		FilterModes,
 	}
 }

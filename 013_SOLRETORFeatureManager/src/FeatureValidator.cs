@@ -50,7 +50,8 @@ namespace SOLRETOR.FeatureManager
 			{ LicenseManager.UtitilitiesLicenseType.TextUtility, UtilityType.TextUtility },
 			{ LicenseManager.UtitilitiesLicenseType.FTPConnect, UtilityType.FTPConnect },
 			{ LicenseManager.UtitilitiesLicenseType.WebConnect, UtilityType.WebConnect },
-			{ LicenseManager.UtitilitiesLicenseType.Excel, UtilityType.ExcelUtility },
+			{ LicenseManager.UtitilitiesLicenseType.ExcelUtility, UtilityType.ExcelUtility },
+			{ LicenseManager.UtitilitiesLicenseType.RSTranslator, UtilityType.RSTranslator },
 		};
 
 		#region Construction

@@ -12,6 +12,7 @@ namespace SOLRETOR.FeatureManager
         TextUtility = 8,
         FTPConnect = 16,
         WebConnect = 32,
-        ExcelUtility = 64
+        ExcelUtility = 64,
+        RSTranslator = 256
     }
 }

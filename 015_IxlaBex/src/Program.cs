@@ -1230,11 +1230,11 @@ namespace IxlaBex
 		{
 			try
 			{
-				SOLRETOR.FeatureManager.FeatureValidator validator = new SOLRETOR.FeatureManager.FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.CL);
+				SOLRETOR.FeatureManager.FeatureValidator validator = new SOLRETOR.FeatureManager.FeatureValidator(SOLRETOR.FeatureManager.FeatureSet.Utilities);
 
 				// An unsupported feature throws an ordinary Exception, which is not caught here
 				// and ends the run with -1 in Main.
-				if (!validator.IsFeatureAvailable(SOLRETOR.FeatureManager.UtilityType.ManagedQuery, null))
+				if (!validator.IsFeatureAvailable(SOLRETOR.FeatureManager.UtilityType.WebConnect, null))
 					throw new Exception("The current license key does not support this utility. Please contact TalsaVel.");
 			}
 			catch (AccessViolationException ex)

@@ -1,6 +1,5 @@
 using QlmLicenseLib;
 using SOLRETOR.LicenseManager.Helpers;
-using SOLRETOR.LicenseManager.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +109,7 @@ namespace SOLRETOR.LicenseManager.QLM
         private QLMLicenseManager()
         {
             license = new QlmLicense();
-            license.StoreKeysLocation = EStoreKeysTo.QSTORE_REGISTRY;
+            license.StoreKeysLocation = EStoreKeysTo.eRegistry;
 
             // set backward compatibility for older licenses
             license.BackwardCompatible = true;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
+using SOLRETOR.LicenseManager.Helpers;
 
 namespace SOLRETOR.Common.Helpers
 {

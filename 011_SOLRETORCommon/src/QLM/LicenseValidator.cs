@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using QlmLicenseLib;
 using SOLRETOR.Common.Helpers;
+using SOLRETOR.LicenseManager.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -813,7 +813,7 @@ using SOLRETOR.FeatureManager;
         {
             try
             {
-                var validator = new FeatureValidator(FeatureSet.AdvancedSecurityMaster);
+                var validator = new FeatureValidator(FeatureSet.Utilities);
                 var isAvailable = validator.IsFeatureAvailable(UtilityType.RSTranslator, null);
 
                 if (!isAvailable)

@@ -41,8 +41,8 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
             // Stops at the first feature that is not allowed; later features are not checked.
             foreach (FeatureType featureType in stateLayer.FeatureValidator.GetFeatureTypesForActiveTier())
             {
-                // CheckOnly is expected to check the limit without recording a use of the feature.
-                Response response = stateLayer.FeatureValidator.IsFeatureAvailable(featureType, null, FeatureRuleExecutionMode.CheckOnly);
+                // Loading mode checks the counts fed above without recording a use of the feature.
+                Response response = stateLayer.FeatureValidator.IsFeatureAvailable(featureType, null, FeatureRuleExecutionMode.Loading);
 
                 if (!response.IsAllowed)
                 {
@@ -62,15 +62,15 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
         /// </summary>
         private void SynchronizeProjectStatusWithFeatureValidator(StateLayer layer)
         {
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadPositions, layer.GetPositions().Count);
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadCalculatedFields, layer.GetCalculatedFields().Count);
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadLookUpRules, layer.GetLookUpRuleRows().Count);
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadInputSource, layer.LayerConfiguration.InputSourceDataType);
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadGlobalFilterExpressions, layer.GetGlobalFilterExpressions().Count);
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadCustomBucketsMappings, layer.GetGlobalCustomBucketsMappingCount());
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.ChangePostProcessing, layer.ControllerState.PostProcessingEnabled);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnPositionTypeAdded, layer.GetPositions().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnCalculatedFieldsAdded, layer.GetCalculatedFields().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnLookUpFieldsFieldsAdded, layer.GetLookUpRuleRows().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.ConnectionStringChanged, layer.LayerConfiguration.InputSourceDataType);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnGlobalFilterAdded, layer.GetGlobalFilterExpressions().Count);
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnGlobalCustomBucketAdded, layer.GetGlobalCustomBucketsMappingCount());
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.OnPostProcessingSwitched, layer.ControllerState.PostProcessingEnabled);
             // Passes whether any position uses unique processing, not how many do.
-            layer.FeatureValidator.HandleFeatureAction(FeatureAction.LoadUniqProcessingPositions, layer.ContainsPositionsWithUniqProcessing());
+            layer.FeatureValidator.HandleFeatureAction(FeatureAction.UniqHoldingsModeForLayerEnabled, layer.ContainsPositionsWithUniqProcessing());
         }
     }
 }

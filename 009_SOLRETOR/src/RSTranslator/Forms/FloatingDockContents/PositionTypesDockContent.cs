@@ -196,7 +196,7 @@ namespace RSTranslator.Forms.FloatingDockContents
                 return;
             }
 
-            layerManager.ActiveLayer.FeatureValidator.HandleFeatureAction(FeatureAction.NumberOfMappingRules, count);
+            layerManager.ActiveLayer.FeatureValidator.HandleFeatureAction(FeatureAction.OnPositionTypeAdded, count);
             childForm.EnableMappingControls(true);
 
             RMLSchemaConfiguration schemaConfiguration = GetActiveStateLayer().GetRMLSchemaConfiguration();
@@ -265,7 +265,7 @@ namespace RSTranslator.Forms.FloatingDockContents
 
             // The U column is shown only for a FundingSourceTemplateLayer, and only when the UPFT
             // feature is allowed.
-            if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UPFTFeatures).IsAllowed)
+            if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings).IsAllowed)
             {
                 UseUniqProcessingTypeColumn.Visible = false;
             }
@@ -730,16 +730,16 @@ namespace RSTranslator.Forms.FloatingDockContents
         private void AddPositionType()
         {
             List<WorkingPositionsRow> workingPositions = GetActiveStateLayer().GetPositions();
-            GetActiveStateLayer().FeatureValidator.HandleFeatureAction(FeatureAction.NumberOfMappingRules, workingPositions.Count + 1);
-            Response featureMessageNR = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.NumberOfMappingRules);
+            GetActiveStateLayer().FeatureValidator.HandleFeatureAction(FeatureAction.OnPositionTypeAdded, workingPositions.Count + 1);
+            Response featureMessageNR = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.MappingRulesLimitation);
             if (!featureMessageNR.IsAllowed)
             {
-                GetActiveStateLayer().FeatureValidator.HandleFeatureAction(FeatureAction.NumberOfMappingRules, workingPositions.Count);
+                GetActiveStateLayer().FeatureValidator.HandleFeatureAction(FeatureAction.OnPositionTypeAdded, workingPositions.Count);
                 MessageBox.Show(featureMessageNR.Message, @"Warning");
                 return;
             }
 
-            Response featureMessageUFT = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UPFTFeatures);
+            Response featureMessageUFT = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings);
             List<string> excludedModels = RSTranslatorConfiguration.Instance[this.GetActiveStateLayer().LayerType].ExcludedFromAddListModelNames;
             EditPositionTypeDialog editPositionTypeDialog = new EditPositionTypeDialog(GetActiveRMLSchemaConfiguration(), @"Add Mapping Rule", String.Empty, String.Empty, true, false, featureMessageUFT.IsAllowed, excludedModels);
 
@@ -772,7 +772,7 @@ namespace RSTranslator.Forms.FloatingDockContents
             bool uniqProcessing = (bool)positionTypeDataGrid.SelectedRows[0].Cells[this.UseUniqProcessingTypeColumn.Index].Value;
             var enabled = true;
 
-            if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UPFTFeatures).IsAllowed)
+            if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings).IsAllowed)
             {
                 enabled = false;
             }
@@ -1059,7 +1059,7 @@ namespace RSTranslator.Forms.FloatingDockContents
             if (e.ColumnIndex == PositionTypeCheckBoxColumn.Index)
             {
                 bool uniqProcessing = (bool)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[this.UseUniqProcessingTypeColumn.Index].Value;
-                if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UPFTFeatures).IsAllowed)
+                if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings).IsAllowed)
                 {
                     uniqProcessing = false;
                 }
@@ -1189,7 +1189,7 @@ namespace RSTranslator.Forms.FloatingDockContents
 
         private bool IsCopyPasteAllowedByFeatureValidator()
         {
-            Response featureValidatorResponse = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UIControl);
+            Response featureValidatorResponse = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.CopyPaste);
             if (!featureValidatorResponse.IsAllowed)
             {
                 MessageBox.Show(featureValidatorResponse.Message, @"Warning");

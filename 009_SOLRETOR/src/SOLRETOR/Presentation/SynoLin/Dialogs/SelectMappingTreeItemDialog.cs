@@ -105,8 +105,8 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
 
 
-            calculatedFieldsAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.CalculatedFieldsCreation);
-            lookUpAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.LookUpRuleCreation);
+            calculatedFieldsAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.CalculatedFields);
+            lookUpAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.LookUpFields);
 
             // A null stored value stays null here and becomes an empty string when shown.
             selectedTreeItemValue = selectedRow.IsTreeItemValueNull() ? null : selectedRow.TreeItemValue;
@@ -151,8 +151,8 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
             this.selectedCalculatedFieldID = calculatedFieldID;
             this.selectedLookUpRuleID = lookUpRuleID;
             this.selectedTreeItemMappingType = treeItemMappingType;
-            calculatedFieldsAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.CalculatedFieldsCreation);
-            lookUpAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.LookUpRuleCreation);
+            calculatedFieldsAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.CalculatedFields);
+            lookUpAllowedResponse = stateLayer.FeatureValidator.IsFeatureAvailable(FeatureType.LookUpFields);
 
             FillColumnValues();
             comboTreeMappingItemSource.Text = "";

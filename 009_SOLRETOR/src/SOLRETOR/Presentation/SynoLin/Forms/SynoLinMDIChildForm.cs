@@ -170,7 +170,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         // calculated-fields pane as a tab.
         this.sourceFieldsDockContent.Show(this.calcFieldsDockContent.Pane, this.calcFieldsDockContent);
       }
-      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.LookUpFeature).IsAllowed)
+      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.LookUpFields).IsAllowed)
       {
         // Lookups are tabbed into whichever pane holds the source fields at this point.
         this.lookUpDockContent.Show(this.sourceFieldsDockContent.Pane, this.sourceFieldsDockContent);
@@ -178,7 +178,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       this.customBucketsDockContent.Show(this.dockPanel);
       this.mappingTreeItemsDockContent.Show(this.customBucketsDockContent.Pane, this.customBucketsDockContent);
 
-      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.GlobalFilters).IsAllowed)
+      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.GlobalFilter).IsAllowed)
       {
         this.globalFilterDockContent.Show(this.mappingTreeItemsDockContent.Pane, DockAlignment.Top, 0.35);
         this.positionFilterDockContent.Show(this.globalFilterDockContent.Pane, this.globalFilterDockContent);
@@ -224,7 +224,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         return this.positionFilterDockContent;
 
       if (persistString == this.globalFilterDockContent.GetType().ToString()
-        && LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.GlobalFilters).IsAllowed)
+        && LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.GlobalFilter).IsAllowed)
         return this.globalFilterDockContent;
 
       if (persistString == this.outputFileDockContent.GetType().ToString())
@@ -237,7 +237,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         return this.sourceDataSchemeDockContent;
 
       if (persistString == this.customBucketsDockContent.GetType().ToString()
-        && LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.CustomBucketFeature).IsAllowed)
+        && LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.GlobalCustomBuckets).IsAllowed)
         return this.customBucketsDockContent;
 
       return null;
@@ -844,7 +844,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
     {
       // The exit action goes to the feature validator before the dirty check, so it runs even when
       // the user then cancels.
-      this.LayerManager.ActiveLayer.FeatureValidator.HandleFeatureAction(FeatureManager.FeatureAction.ApplicationExit, null);
+      this.LayerManager.ActiveLayer.FeatureValidator.HandleFeatureAction(FeatureManager.FeatureAction.OnMDIWindowClosed, null);
 
       // A clean project closes with no prompt. Answering No closes without saving.
       if (Controller.ControllerState.IsDirty)

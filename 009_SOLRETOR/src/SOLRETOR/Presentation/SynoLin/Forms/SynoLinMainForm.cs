@@ -274,7 +274,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             // dialog appears.
             using (new HourGlassHelper())
             {
-                featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RSTranslator);
+                featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RML4);
             }
             
             CreateNewConfigurationDialog dialog = new CreateNewConfigurationDialog(featureValidator);
@@ -1254,7 +1254,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             FeatureManager.FeatureValidator featureValidator = null;
             using (new HourGlassHelper())
             {
-                featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RSTranslator);
+                featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RML4);
             }
 
             HelpAboutDialog dlg = new HelpAboutDialog(footprint, featureValidator);
@@ -1322,7 +1322,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             {
                 using (new HourGlassHelper())
                 {
-                    featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RSTranslator);
+                    featureValidator = new FeatureManager.FeatureValidator(FeatureManager.FeatureSet.RML4);
                 }
             }
 

@@ -400,7 +400,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
         /// </summary>
         private bool AllowCustomBucketModification(bool showNotification = true)
         {
-            Response featureResponse = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.CustomStructMenu);
+            Response featureResponse = GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.GlobalCustomBuckets);
             if (!featureResponse.IsAllowed && showNotification)
             {
                 MessageBox.Show(featureResponse.Message, "Warning");
