@@ -160,7 +160,7 @@ namespace SOLRETOR.Business
         {
             foreach (RSTranslatorControllerStateDO.MappingTreeItemsRow mappingTreeItem in mappedTreeItems)
             {
-                if (mappingTreeItem.TreeItemMappingType == (int)TreeItemMappingType.InputDataSetColumn)
+                if (mappingTreeItem.TreeItemMappingType == (int)PositionDataTreeItemMappingType.InputDatasetColumn)
                 {
                     AddColumnMappedTreeItem(mappingTreeItem, replaceDic);
                     mappingTreeItem.SetInputDatasetColumnIDNull();
@@ -189,7 +189,7 @@ namespace SOLRETOR.Business
 
         private List<ExpressionColumnReference> GetColumnRefsInMappingTreeItem(RSTranslatorControllerStateDO.MappingTreeItemsRow mappingTreeItemsRow)
         {
-            if (mappingTreeItemsRow.TreeItemMappingType != (int)TreeItemMappingType.Expression || mappingTreeItemsRow.IsTreeItemValueNull())
+            if (mappingTreeItemsRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.Expression || mappingTreeItemsRow.IsTreeItemValueNull())
                 return null;
 
             return GetColumnRefsExpression(mappingTreeItemsRow.TreeItemValue);
@@ -376,7 +376,7 @@ namespace SOLRETOR.Business
         {
             RegexExpressionParser regExParser = new RegexExpressionParser();
 
-            if (filterItemRow.FilterTypeID != (int)CalculationType.Expression)
+            if (filterItemRow.FilterTypeID != (int)PositionDataFilterMappingType.Expression)
                 return;
 
             List<ExpressionColumnReference> listOfColumnsInExpression = GetColumnRefsExpression(filterItemRow.FilterValue);
@@ -479,7 +479,7 @@ namespace SOLRETOR.Business
         private void UpdateCalculatedFields(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
             List<UpdateMappingDescriptor> updateMappingDescriptors = affectedEntities
-                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.Calculation).ToList();
+                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.CalculatedFieldMapping).ToList();
             bool state_changed = false;
             foreach (UpdateMappingDescriptor updateMappingDescriptor in updateMappingDescriptors)
             {
@@ -497,7 +497,7 @@ namespace SOLRETOR.Business
         private void UpdateLookUpRules(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
             List<UpdateMappingDescriptor> updateMappingDescriptors = affectedEntities
-                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.EditableLookUp).ToList();
+                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.LookUpRuleMapping).ToList();
             bool state_changed = false;
             foreach (UpdateMappingDescriptor updateMappingDescriptor in updateMappingDescriptors)
             {
@@ -523,7 +523,7 @@ namespace SOLRETOR.Business
         private void UpdatePostProcessingRules(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
             List<UpdateMappingDescriptor> updateMappingDescriptors = affectedEntities
-                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.PostProcessing).ToList();
+                .Where(e => e.CleaningType == SynchronizationMappingCleaningType.PostProcessRulesMapping).ToList();
             bool state_changed = false;
             foreach (UpdateMappingDescriptor updateMappingDescriptor in updateMappingDescriptors)
             {

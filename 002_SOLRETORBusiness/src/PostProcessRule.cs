@@ -54,11 +54,11 @@ namespace SOLRETOR.Business
         /// <returns>Return xmlElement that contain post-processing rule.</returns>
         protected XmlElement GenerateEmptyNode(XmlDocument xmlDocument)
         {
-            // Only EmptyNode maps to an element name; any other rule type throws
+            // Only ReduceIfEmpty maps to an element name; any other rule type throws
             // NotImplementedException.
             switch(this.RuleType)
             {
-                case PostProcessRuleType.EmptyNode:
+                case PostProcessRuleType.ReduceIfEmpty:
                     return (xmlDocument.CreateElement(REDUCE_IF_EMPTY));
 
                 default:

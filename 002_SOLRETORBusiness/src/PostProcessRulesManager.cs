@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SOLRETOR.Business;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System.Xml;
 using System.Data;
 using SOLRETOR.Data;

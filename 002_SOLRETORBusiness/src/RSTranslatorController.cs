@@ -38,8 +38,8 @@ namespace SOLRETOR.Business
 
             layerManager.AddStateLayer(new SecuritiesStateLayer(ControllerState, new FeatureValidator(FeatureSet.RML4)));
 
-            // The manager starts on the mapping layer.
-            layerManager.ActiveLayerType = LayerType.MappingLayer;
+            // The manager starts on the Holdings layer.
+            layerManager.ActiveLayerType = LayerType.Holdings;
 
             return layerManager;
         }

@@ -350,8 +350,8 @@ namespace SOLRETOR.Business
             this.EnvironmentManager = new EnvironmentManager();
             // The common settings take the same environment manager created on the line above.
             this.CommonStateConfiguration = new CommonEnvironmentSettings(this.EnvironmentManager);
-            // The default comment comes from the input source layer's configuration.
-            this.UserCommentForMapFile = SOLRETOR.Business.Configuration.RSTranslatorConfiguration.Instance[LayerType.InputSource].UserCommentForMapFile;
+            // The default comment comes from the Holdings layer's configuration.
+            this.UserCommentForMapFile = SOLRETOR.Business.Configuration.RSTranslatorConfiguration.Instance[LayerType.Holdings].UserCommentForMapFile;
         }
 
         /// <summary>
@@ -910,7 +910,7 @@ namespace SOLRETOR.Business
             this.AddFilterExpressionItem(
                                         stateLayer,
                                         inputDataSetColumnID,
-                                        PositionDataFilterMappingType.CategoryValue,
+                                        PositionDataFilterMappingType.InputColumn,
                                         string.Empty,
                                         string.Empty,
                                         true,
@@ -1156,7 +1156,7 @@ namespace SOLRETOR.Business
 
             switch (treeItemMappingType)
             {
-                case PositionDataTreeItemMappingType.InputFileColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     {
                         // A null ID leaves the row of this type with no reference.
                         if (treeItemSourceColumnID != null)
@@ -1177,7 +1177,7 @@ namespace SOLRETOR.Business
                         break;
                     }
 
-                case PositionDataTreeItemMappingType.LookUpReference:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     {
                         if (lookUpRuleID != null)
                         {
@@ -1194,7 +1194,7 @@ namespace SOLRETOR.Business
                         break;
                     }
 
-                case PositionDataTreeItemMappingType.NotMapped:
+                case PositionDataTreeItemMappingType.Empty:
                     {
                         // Unary nodes keep a null value when unmapped; other nodes get an empty
                         // string.
@@ -1250,7 +1250,7 @@ namespace SOLRETOR.Business
 
             // Only the three dock mapping types are handled; any other type throws after the undo
             // state is saved.
-            if (treeItemMappingType == PositionDataTreeItemMappingType.InputFileColumn)
+            if (treeItemMappingType == PositionDataTreeItemMappingType.InputDatasetColumn)
             {
                 // The other reference fields are not cleared here, so any earlier reference of
                 // another type stays on the row.
@@ -1260,7 +1260,7 @@ namespace SOLRETOR.Business
             {
                 treeItem.CalculatedFieldID = sourceID;
             }
-            else if (treeItemMappingType == PositionDataTreeItemMappingType.LookUpReference)
+            else if (treeItemMappingType == PositionDataTreeItemMappingType.LookUpRule)
             {
                 treeItem.LookUpRuleID = sourceID;
             }
@@ -1615,9 +1615,9 @@ namespace SOLRETOR.Business
                 node.SetLookUpRuleIDNull();
                 // Mapping types that need a reference fall back to Constant once the reference is
                 // cleared. Expression and Constant rows keep their type.
-                if (node.TreeItemMappingType == (int)PositionDataTreeItemMappingType.NotMapped ||
+                if (node.TreeItemMappingType == (int)PositionDataTreeItemMappingType.Empty ||
                     node.TreeItemMappingType == (int)PositionDataTreeItemMappingType.CalculatedField ||
-                    node.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LookUpReference)
+                    node.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LookUpRule)
                 {
                     node.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Constant;
                 }
@@ -1772,7 +1772,7 @@ namespace SOLRETOR.Business
             if (positionGroup == null)
             {
                 // An unmapped unary node outside any group has its references cleared and is
-                // marked NotMapped, so it is not written out as an empty constant.
+                // marked Empty, so it is not written out as an empty constant.
                 if (mappingTreeItem.IsUnary && 
                     !stateLayer.IsMappingTreeItemMapped(mappingTreeItem))
                 {
@@ -1780,7 +1780,7 @@ namespace SOLRETOR.Business
                     mappingTreeItem.SetTreeItemValueNull();
                     mappingTreeItem.SetCalculatedFieldIDNull();
                     mappingTreeItem.SetLookUpRuleIDNull();
-                    mappingTreeItem.TreeItemMappingType = (int)PositionDataTreeItemMappingType.NotMapped;
+                    mappingTreeItem.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Empty;
                 }
 
                 this.NotifyMappingTreeItemMappingChanged(mappingTreeItem);
@@ -2052,7 +2052,7 @@ namespace SOLRETOR.Business
                 return false;
             }
 
-            if (leftRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.InputFileColumn && !leftRow.IsInputDatasetColumnIDNull() && !rightRow.IsInputDatasetColumnIDNull() && leftRow.InputDatasetColumnID == rightRow.InputDatasetColumnID)
+            if (leftRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.InputDatasetColumn && !leftRow.IsInputDatasetColumnIDNull() && !rightRow.IsInputDatasetColumnIDNull() && leftRow.InputDatasetColumnID == rightRow.InputDatasetColumnID)
             {
                 return true;
             }
@@ -2062,7 +2062,7 @@ namespace SOLRETOR.Business
                 return true;
             }
 
-            if (leftRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LookUpReference && !leftRow.IsLookUpRuleIDNull() && !rightRow.IsLookUpRuleIDNull() && leftRow.LookUpRuleID == rightRow.LookUpRuleID)
+            if (leftRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LookUpRule && !leftRow.IsLookUpRuleIDNull() && !rightRow.IsLookUpRuleIDNull() && leftRow.LookUpRuleID == rightRow.LookUpRuleID)
             {
                 return true;
             }
@@ -2072,7 +2072,7 @@ namespace SOLRETOR.Business
                 return true;
             }
 
-            if (leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.InputFileColumn || leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.CalculatedField || leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.LookUpReference)
+            if (leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.InputDatasetColumn || leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.CalculatedField || leftRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.LookUpRule)
             {
                 if (!leftRow.IsTreeItemValueNull() && !rightRow.IsTreeItemValueNull() && leftRow.TreeItemValue == rightRow.TreeItemValue)
                 {
@@ -2219,7 +2219,7 @@ namespace SOLRETOR.Business
 
             // For an input column the column name is passed along with the ID. For other mapping
             // types the name is null.
-            string sourceValue = mappingType == PositionDataTreeItemMappingType.InputFileColumn ?
+            string sourceValue = mappingType == PositionDataTreeItemMappingType.InputDatasetColumn ?
                 stateLayer.GetInputDatasetColumn(sourceID).ColumnName : null;
 
             this.CustomBucketsController.MapCustomBucketToItem(customBucketNodeType, customBucketRow, sourceID, sourceValue, mappingType);
@@ -3364,7 +3364,7 @@ namespace SOLRETOR.Business
 
             var layerConfiguration = stateLayer.LayerConfiguration;
             // Database-provider connections are not file paths, so they are never made relative.
-            if (ConnectionParams.GetConnectionType(layerConfiguration.InputSourceDataType) == DBConnectionType.DBProvider)
+            if (ConnectionParams.GetConnectionType(layerConfiguration.InputSourceDataType) == DBConnectionType.OLEDB)
             {
                 layerConfiguration.IsPathToInputSourceFileRelative = false;
                 return;

@@ -23,7 +23,7 @@ namespace SOLRETOR.Business
         /// </summary>
         public event EventHandler<LayerChangedEventArgs> LayerChangedEvent;
 
-        private LayerType activeLayerType = LayerType.LOCATION; // Active layer type
+        private LayerType activeLayerType = LayerType.Holdings; // Active layer type
         /// <summary>
         /// Setting the same type again does nothing, so LayerChangedEvent fires only on a real
         /// change.
@@ -70,9 +70,9 @@ namespace SOLRETOR.Business
         /// </summary>
         public void CreateNewMapping(Dictionary<LayerType, CreateNewConfigurationData> newMappingData)
         {
-            // The project name and rows limit come from the ACCOUNT settings for every layer, not
+            // The project name and rows limit come from the Holdings settings for every layer, not
             // from each layer's own settings.
-            var configuration = RSTranslatorConfiguration.Instance[LayerType.ACCOUNT];
+            var configuration = RSTranslatorConfiguration.Instance[LayerType.Holdings];
             if(layersList.Count == 0)
             {
                 throw new Exception("Layers are not added to manager.");
@@ -99,7 +99,7 @@ namespace SOLRETOR.Business
 
                 layer.LayerConfiguration.InputSourceDataType = ConnectionParams.GetConnectionTypeName(newLayerConfiguration.DataSourceType);
                 layer.LayerConfiguration.PositionsTableName = positionsTableName;
-                layer.LayerConfiguration.RMLSchemaLoaderType = (int)RMLSchemaLoaderTypeEnum.ftRMLSchema;
+                layer.LayerConfiguration.RMLSchemaLoaderType = (int)RMLSchemaLoaderType.Custom;
                 layer.LayerConfiguration.ConnectionString = pathToInputData;
 
                 // The old state is cleared before loading so rows from the previous mapping are

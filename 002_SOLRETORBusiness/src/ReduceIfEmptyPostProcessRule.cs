@@ -29,7 +29,7 @@ namespace SOLRETOR.Business
 
         public ReduceIfEmptyPostProcessRule()
         {
-            RuleType = PostProcessRuleType.EmptyNode;
+            RuleType = PostProcessRuleType.ReduceIfEmpty;
             WorkingNode = string.Empty;
             ConditionNode = string.Empty;
             // Defaults to an empty string, so a rule built without a value matches formatted data
@@ -42,7 +42,7 @@ namespace SOLRETOR.Business
         /// </summary>
         public ReduceIfEmptyPostProcessRule(string workingNode, string conditionNode, string conditionValue) : this()
         {
-            RuleType = PostProcessRuleType.EmptyNode;
+            RuleType = PostProcessRuleType.ReduceIfEmpty;
             WorkingNode = workingNode;
             ConditionNode = conditionNode;
             ConditionValue = conditionValue;
@@ -50,7 +50,7 @@ namespace SOLRETOR.Business
 
         public ReduceIfEmptyPostProcessRule(string workingNode, string conditionNode) : this()
         {
-            RuleType = PostProcessRuleType.EmptyNode;
+            RuleType = PostProcessRuleType.ReduceIfEmpty;
             WorkingNode = workingNode;
             ConditionNode = conditionNode;
             ConditionValue = DEFAULT_CONDITION_VALUE;

@@ -188,11 +188,11 @@ namespace BeldeVo
 
             switch (connType)
             {
-                case SOLRETOR.Data.Enums.DBConnectionType.Csv:
+                case SOLRETOR.Data.Enums.DBConnectionType.CSV:
                     {
                         return SOLRETOR.Common.Helpers.RelativePathHelper.RelativeToAbsolute(resultProperty, Controller.ControllerState.GetReferencePath());
                     }
-                case SOLRETOR.Data.Enums.DBConnectionType.OleDb:
+                case SOLRETOR.Data.Enums.DBConnectionType.OLEDB:
                     {
                         return resultProperty;
                     }
@@ -210,11 +210,11 @@ namespace BeldeVo
             {
                 // Unknown types fall back to the CSV entry.
                 default:
-                case SOLRETOR.Data.Enums.DBConnectionType.Csv:
+                case SOLRETOR.Data.Enums.DBConnectionType.CSV:
                     {
                         return CSV_TYPE_INDEX;
                     }
-                case SOLRETOR.Data.Enums.DBConnectionType.OleDb:
+                case SOLRETOR.Data.Enums.DBConnectionType.OLEDB:
                     {
                         return OLEDB_TYPE_INDEX;
                     }
@@ -664,7 +664,7 @@ namespace BeldeVo
             {
                 case CSV_TYPE_INDEX:
                     {
-                        validationResult = ValidateDataSourceConnection(DBConnectionType.Csv, textBox.Text);
+                        validationResult = ValidateDataSourceConnection(DBConnectionType.CSV, textBox.Text);
 
                         if (validationResult.Succeeded == false)
                         {
@@ -675,7 +675,7 @@ namespace BeldeVo
                     break;
                 case OLEDB_TYPE_INDEX:
                     {
-                        validationResult = ValidateDataSourceConnection(DBConnectionType.OleDb, textBox.Text);
+                        validationResult = ValidateDataSourceConnection(DBConnectionType.OLEDB, textBox.Text);
 
                         if (validationResult.Succeeded == false)
                         {

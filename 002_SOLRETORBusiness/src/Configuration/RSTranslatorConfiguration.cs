@@ -262,7 +262,7 @@ namespace SOLRETOR.Business.Configuration
                 var dict = configurations.ToDictionary(i => i.LayerType, i => i);
                 layerConfigurationsDic = dict;
 
-                // Runs only after the dictionary is assigned, because it reads the Generic entry
+                // Runs only after the dictionary is assigned, because it reads the Holdings entry
                 // through the indexer.
                 PostProcessConfigurations();
             }
@@ -377,9 +377,9 @@ namespace SOLRETOR.Business.Configuration
 
         private void PostProcessConfigurations()
         {
-            // Throws KeyNotFoundException if the file has no Generic entry. Generic is the
+            // Throws KeyNotFoundException if the file has no Holdings entry. Holdings is the
             // fallback source for DefaultProjectName.
-            var settingOfGeneric = this[LayerType.Generic];
+            var settingOfGeneric = this[LayerType.Holdings];
 
             foreach (var traslatorConfig in layerConfigurationsDic.Values)
             {

@@ -108,11 +108,11 @@ namespace SOLRETOR.Business.EnvironmentSettings
           return false;
         }
       }
-      if (ValidateLayerEnvironmentSettings(LayerType.LEFT_LAYER, referencePath) != (int)EnvironmentValidationLayerErrorType.NO_ERROR)
+      if (ValidateLayerEnvironmentSettings(LayerType.Holdings, referencePath) != (int)EnvironmentValidationLayerErrorType.NO_ERROR)
       {
         return false;
       }
-      if (ValidateLayerEnvironmentSettings(LayerType.RIGHT_LAYER, referencePath) != (int)EnvironmentValidationLayerErrorType.NO_ERROR)
+      if (ValidateLayerEnvironmentSettings(LayerType.Securities, referencePath) != (int)EnvironmentValidationLayerErrorType.NO_ERROR)
       {
         return false;
       }

@@ -1,7 +1,7 @@
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -101,7 +101,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
         {
             switch (nodeType)
             {
-                case CustomBucketNodeType.CustomBucketKey:
+                case CustomBucketNodeType.CustomBucketDimension:
                     {
                         customBucketRow.CustomDimensionMappingType = (int)mappingType;
                         customBucketRow.CustomDimensionValue = columnName;
@@ -115,13 +115,13 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
                             customBucketRow.SetCustomDimensionColumnIDNull();
                             customBucketRow.SetCustomDimensionLookUpRuleIDNull();
                         }
-                        else if (mappingType == PositionDataTreeItemMappingType.TranslatorDataField)
+                        else if (mappingType == PositionDataTreeItemMappingType.InputDatasetColumn)
                         {
                             customBucketRow.SetCustomDimensionCalculatedFieldIDNull();
                             customBucketRow.SetCustomDimensionLookUpRuleIDNull();
                             customBucketRow.CustomDimensionColumnID = sourceID;
                         }
-                        else if (mappingType == PositionDataTreeItemMappingType.LookUpRuleField)
+                        else if (mappingType == PositionDataTreeItemMappingType.LookUpRule)
                         {
                             customBucketRow.SetCustomDimensionCalculatedFieldIDNull();
                             customBucketRow.SetCustomDimensionColumnIDNull();
@@ -143,13 +143,13 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
                             customBucketRow.SetCustomBucketValueColumnIDNull();
                             customBucketRow.SetCustomBucketValueLookUpRuleIDNull();
                         }
-                        else if (mappingType == PositionDataTreeItemMappingType.TranslatorDataField)
+                        else if (mappingType == PositionDataTreeItemMappingType.InputDatasetColumn)
                         {
                             customBucketRow.SetCustomBucketValueCalculatedFieldIDNull();
                             customBucketRow.SetCustomBucketValueLookUpRuleIDNull();
                             customBucketRow.CustomBucketValueColumnID = sourceID;
                         }
-                        else if (mappingType == PositionDataTreeItemMappingType.LookUpRuleField)
+                        else if (mappingType == PositionDataTreeItemMappingType.LookUpRule)
                         {
                             customBucketRow.SetCustomBucketValueCalculatedFieldIDNull();
                             customBucketRow.SetCustomBucketValueColumnIDNull();
@@ -174,7 +174,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
         {
             switch (nodeType)
             {
-                case CustomBucketNodeType.CustomBucketKey:
+                case CustomBucketNodeType.CustomBucketDimension:
                     {
                         customBucketRow.CustomDimensionMappingType = (int)mappingType;
 
@@ -245,7 +245,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
         {
             switch (nodeType)
             {
-                case CustomBucketNodeType.CustomBucketKey:
+                case CustomBucketNodeType.CustomBucketDimension:
                     {
                         customBucketRow.SetCustomDimensionColumnIDNull();
                         customBucketRow.SetCustomDimensionValueNull();
@@ -284,7 +284,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
                     // be found after the reload.
                     columnName = replaceDic.Keys.Contains(columnName) ? replaceDic[columnName] : columnName;
 
-                    var newItem = new CustomBucketReloadItem(bucket.ID, columnName, CustomBucketNodeType.CustomBucketKey,
+                    var newItem = new CustomBucketReloadItem(bucket.ID, columnName, CustomBucketNodeType.CustomBucketDimension,
                         !bucket.IsCustomDimensionCalculatedFieldIDNull() ? (int?)bucket.CustomDimensionCalculatedFieldID : null,
                         !bucket.IsCustomDimensionLookUpRuleIDNull() ? (int?)bucket.CustomDimensionLookUpRuleID : null,
                         !bucket.IsCustomDimensionPostProcessRuleIDNull() ? (int?)bucket.CustomDimensionPostProcessRuleID : null);
@@ -347,7 +347,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
 
                 switch (reloadItem.NodeType)
                 {
-                    case CustomBucketNodeType.CustomBucketKey:
+                    case CustomBucketNodeType.CustomBucketDimension:
                         {
                             // Only the column, calculated field and look-up rule IDs are restored.
                             // The display value and the post-process rule ID from the item are not
@@ -427,12 +427,12 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
         {
             switch (nodeType)
             {
-                case CustomBucketNodeType.CustomBucketKey:
+                case CustomBucketNodeType.CustomBucketDimension:
                     if (!customBucket.IsCustomDimensionColumnIDNull() || !customBucket.IsCustomDimensionCalculatedFieldIDNull() ||
                         !customBucket.IsCustomDimensionLookUpRuleIDNull())
                         return true;
                     
-                    else if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.StaticManualValue)
+                    else if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.Empty)
                     {
                         return true;
                     }
@@ -444,7 +444,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
                     if (!customBucket.IsCustomBucketValueColumnIDNull() || !customBucket.IsCustomBucketValueCalculatedFieldIDNull() ||
                         !customBucket.IsCustomBucketValueLookUpRuleIDNull())
                         return true;
-                    else if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.StaticManualValue)
+                    else if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.Empty)
                     {
                         return true;
                     }

@@ -6,7 +6,6 @@ using System.Reflection;
 
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.ErrorProvider;
 
 namespace SOLRETOR.Business.Helpers
 {

@@ -5,12 +5,12 @@ namespace SOLRETOR.Business.Helpers
     public class ProcessingTypeHelper
     {
         /// <summary>
-        /// Reference layers always process immediately, whatever the flag. Other layers are
+        /// The Securities layer always processes immediately, whatever the flag. Other layers are
         /// immediate only when uniqHoldingsChecked is set.
         /// </summary>
         public static ProcessingType CalculateProcessingType (LayerType layerType, bool uniqHoldingsChecked = false)
         {
-            if (layerType == LayerType.References)
+            if (layerType == LayerType.Securities)
             {
                 return ProcessingType.Immediate;
             }

@@ -39,7 +39,7 @@ namespace SOLRETOR.Business.LoadSave
 
         public BaseLoadSaveMappingController CreateLoadSaveController(MappingFileFormatVersionID versionType)
         {
-            // Only V1 is registered. Any other version throws with its numeric value.
+            // Only Version_1 is registered. Any other version throws with its numeric value.
             if(supportedControllers.ContainsKey(versionType) == false)
             {
                 throw new RSTranslatorControllerProjectVersionUnsupportedException((int)versionType);
@@ -58,7 +58,7 @@ namespace SOLRETOR.Business.LoadSave
         {
             supportedControllers = new Dictionary<MappingFileFormatVersionID, BaseLoadSaveMappingController>();
 
-            supportedControllers.Add(MappingFileFormatVersionID.V1, new LoadSaveMappingController());
+            supportedControllers.Add(MappingFileFormatVersionID.Version_1, new LoadSaveMappingController());
         }
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
 namespace SOLRETOR.Business.MappingValidation
 {

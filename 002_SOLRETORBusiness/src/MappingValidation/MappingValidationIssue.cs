@@ -1,6 +1,6 @@
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
 namespace SOLRETOR.Business.MappingValidation
 {

@@ -1,5 +1,4 @@
 using SOLRETOR.Business.Reporting;
-using SOLRETOR.Data.Models;
 
 namespace SOLRETOR.Business.OutputFileGeneration
 {

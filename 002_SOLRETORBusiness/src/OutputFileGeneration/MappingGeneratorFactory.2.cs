@@ -69,9 +69,9 @@ namespace SOLRETOR.Business.OutputFileGeneration
         private void RegisterMappingGenerators()
         {
             supportedGenerators = new Dictionary<MappingGeneratorType, BaseMappingGenerator>();
-            // XML is the only type registered. Dictionary.Add throws on a duplicate key, so each
+            // RSTranslator is the only type registered. Dictionary.Add throws on a duplicate key, so each
             // type can be registered only once.
-            supportedGenerators.Add(MappingGeneratorType.XML, new RSTranslatorMappingGenerator());
+            supportedGenerators.Add(MappingGeneratorType.RSTranslator, new RSTranslatorMappingGenerator());
         }
 
         #endregion

@@ -223,7 +223,7 @@ namespace SOLRETOR.Business.Query
 
         private ProcessingType GetProcessingType(XmlNode node, LayerType layerType)
         {
-            ProcessingType result = ProcessingType.None;
+            ProcessingType result = ProcessingType.Reporting;
 
             XmlNode processingTypeForInsertingToSqlTableNode = node.SelectSingleNode(LayerSettings("PositionData_ProcessingType_XPath"));
             result = ProcessingTypeHelper.CalculateProcessingType(layerType, false);

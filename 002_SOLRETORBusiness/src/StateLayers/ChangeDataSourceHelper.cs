@@ -279,7 +279,7 @@ namespace SOLRETOR.Business.StateLayers
 
         List<ExpressionColumnReference> GetColumnRefsInMappingTreeItem(RSTranslatorControllerStateDO.MappingTreeItemsRow mappingTreeItemsRow)
         {
-            if (mappingTreeItemsRow.TreeItemMappingType != (int)TranslatorVariableType.ExpressionWithPlaceHolders || mappingTreeItemsRow.IsTreeItemValueNull())
+            if (mappingTreeItemsRow.TreeItemMappingType != (int)PositionDataTreeItemMappingType.Expression || mappingTreeItemsRow.IsTreeItemValueNull())
             {
                 return null;
             }
@@ -423,7 +423,7 @@ namespace SOLRETOR.Business.StateLayers
 
         void UpdateCalculatedFields(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
-            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.UpdateCalculatedFields).ToList();
+            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.CalculatedFieldMapping).ToList();
             bool anyFieldUpdated = false;
             foreach (var changedColumn in columnChanges)
             {
@@ -443,7 +443,7 @@ namespace SOLRETOR.Business.StateLayers
 
         void UpdateLookUpRules(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
-            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.UpdateLookUpRules).ToList();
+            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.LookUpRuleMapping).ToList();
             bool someChange = false;
 
             foreach (var changedColumn in columnChanges)
@@ -477,7 +477,7 @@ namespace SOLRETOR.Business.StateLayers
 
         void UpdatePostProcessingRules(List<UpdateMappingDescriptor> affectedEntities, Dictionary<string, string> replaceDic)
         {
-            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.UpdatePostProcessingRules).ToList();
+            var columnChanges = affectedEntities.Where(e => e.CleaningType == SynchronizationMappingCleaningType.PostProcessRulesMapping).ToList();
             bool someChange = false;
 
             foreach (var changedColumn in columnChanges)

@@ -257,12 +257,12 @@ namespace SOLRETOR.Business.StateLayers
                 && !tmp.IsFilterExpressionIDNull());
 
             var filtersByValue = filterExpressionItems
-                .Where(item => item.FilterTypeID == (long)PositionDataFilterMappingType.ConstValue
+                .Where(item => item.FilterTypeID == (long)PositionDataFilterMappingType.Expression
                 && !item.IsFilterValueNull());
 
             var regexParser = new RegexExpressionParser();
 
-            // Column filters are matched by column ID, while constant-value filters are matched by
+            // Column filters are matched by column ID, while expression filters are matched by
             // the column name appearing in their value text.
             var selected = columnFilters.Where(tmp => tmp.InputDatasetColumnID == column.ID).ToList();
             filterItemsReferredToInputColumnName.AddRange(selected);
@@ -277,8 +277,8 @@ namespace SOLRETOR.Business.StateLayers
         }
 
         /// <summary>
-        /// The result is gathered in four ways: a direct column ID, a column name inside a constant
-        /// value, a calculated field whose expression names the column, and a lookup rule bound to
+        /// The result is gathered in four ways: a direct column ID, a column name inside an
+        /// expression, a calculated field whose expression names the column, and a lookup rule bound to
         /// the column. An item can appear more than once if it matches more than one way.
         /// </summary>
         public List<MappingTreeItemsRow> GetMappingItemsReferredToInputColumn(InputDatasetColumnsRow column)
@@ -294,7 +294,7 @@ namespace SOLRETOR.Business.StateLayers
 
             // Test mode value.
             var treeItemsTestModeValue = mappingTreeItems.Where(mappingTreeItem =>
-                mappingTreeItem.TreeItemMappingType == (int)PositionDataTreeItemMappingType.ConstValue
+                mappingTreeItem.TreeItemMappingType == (int)PositionDataTreeItemMappingType.Expression
                 && !mappingTreeItem.IsTreeItemValueNull());
 
             // Calculated field mapping.
@@ -356,7 +356,7 @@ namespace SOLRETOR.Business.StateLayers
                 {
                     customBucketValueReferredToInputColumnName.Add(item);
                 }
-                if (item.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.ConstValue
+                if (item.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.Expression
                     && !item.IsCustomBucketValueNull() && parser.IsNameInExpression(item.CustomBucketValue, column.ColumnName))
                 {
                     customBucketValueReferredToInputColumnName.Add(item);
@@ -394,7 +394,7 @@ namespace SOLRETOR.Business.StateLayers
                 {
                     customBucketDimensionReferredToInputColumnName.Add(item);
                 }
-                if (item.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.ConstValue
+                if (item.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.Expression
                     && !item.IsCustomDimensionValueNull() && parser.IsNameInExpression(item.CustomDimensionValue, column.ColumnName))
                 {
                     customBucketDimensionReferredToInputColumnName.Add(item);
@@ -449,7 +449,7 @@ namespace SOLRETOR.Business.StateLayers
             foreach (var item in this.GetMappingItemsReferredToInputColumn(row))
             {
                 // The mapping type itself is left unchanged here, unlike the lookup and
-                // calculated-field cleanups, which reset it to Default.
+                // calculated-field cleanups, which reset it to Constant.
                 item.SetInputDatasetColumnIDNull();
                 item.SetTreeItemValueNull();
             }
@@ -700,10 +700,10 @@ namespace SOLRETOR.Business.StateLayers
                         }
                     }
                     break;
-                case PositionDataTreeItemMappingType.EmptyField:
+                case PositionDataTreeItemMappingType.Empty:
                     nodeText = "<Empty Field>";
                     break;
-                // Const and Default mappings show the stored value text.
+                // Constant and Expression mappings show the stored value text.
                 default:
                     if (!string.IsNullOrEmpty(columnValue))
                     {
@@ -736,7 +736,7 @@ namespace SOLRETOR.Business.StateLayers
                         null, mappingType,
                         string.Format("[{0}]", this.GetInputDatasetColumn(element.CustomDimensionColumnID).ColumnName), columnName, element.ID);
             }
-            if (element.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.ConstValue)
+            if (element.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.Expression)
             {
                 return new UpdateMappingDescriptor(
                         null, mappingType,
@@ -766,7 +766,7 @@ namespace SOLRETOR.Business.StateLayers
                         null, mappingType,
                         string.Format("[{0}]", this.GetInputDatasetColumn(element.CustomBucketValueColumnID).ColumnName), columnName, element.ID);
             }
-            if (element.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.ConstValue)
+            if (element.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.Expression)
             {
                 return new UpdateMappingDescriptor(
                         null, mappingType,
@@ -1232,8 +1232,8 @@ namespace SOLRETOR.Business.StateLayers
 
             newRow.CanBeDeleted = true;
 
-            newRow.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Default;
-            newRow.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Default;
+            newRow.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Constant;
+            newRow.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Constant;
 
             this.ControllerState.StateDO.GlobalCustomBuckets.AddGlobalCustomBucketsRow(newRow);
             // AcceptChanges on the whole StateDO commits pending changes in every table, not just
@@ -1254,8 +1254,8 @@ namespace SOLRETOR.Business.StateLayers
             newRow.SetCustomBucketValueColumnIDNull();
             newRow.CanBeDeleted = true;
 
-            newRow.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Default;
-            newRow.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Default;
+            newRow.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Constant;
+            newRow.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Constant;
 
             newRow.CustomDimensionValue = customBucketKey;
             newRow.CustomBucketValue = customBucketValue;
@@ -1773,7 +1773,7 @@ namespace SOLRETOR.Business.StateLayers
 
             MappingTreeItemsRow newRow = this.ControllerState.StateDO.MappingTreeItems.NewMappingTreeItemsRow();
 
-            newRow.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Default;
+            newRow.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Constant;
 
             newRow.WorkingPositionID = workingPositionID;
             newRow.ID = itemID;
@@ -2039,19 +2039,19 @@ namespace SOLRETOR.Business.StateLayers
             foreach (var item in this.GetMappingTreeItemsByLookUpRuleID(ruleID))
             {
                 item.SetLookUpRuleIDNull();
-                item.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
 
             // Remove from buckets.
             foreach (var item in this.GetCustomBucketsValuesReferredToLookUpRule(ruleID))
             {
                 item.SetCustomBucketValueLookUpRuleIDNull();
-                item.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
             foreach (var item in this.GetCustomBucketsDimensionsReferredToLookUpRule(ruleID))
             {
                 item.SetCustomDimensionLookUpRuleIDNull();
-                item.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
         }
 
@@ -2082,19 +2082,19 @@ namespace SOLRETOR.Business.StateLayers
             foreach (var item in this.GetMappingTreeItemsByCalculatedFieldID(calculatedFieldID))
             {
                 item.SetCalculatedFieldIDNull();
-                item.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.TreeItemMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
 
             // Remove from buckets.
             foreach (var item in this.GetCustomBucketsValuesReferredToCalculatedField(calculatedFieldID))
             {
                 item.SetCustomBucketValueCalculatedFieldIDNull();
-                item.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.CustomBucketValueMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
             foreach (var item in this.GetCustomBucketsDimensionsReferredToCalculatedFieldID(calculatedFieldID))
             {
                 item.SetCustomDimensionCalculatedFieldIDNull();
-                item.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Default;
+                item.CustomDimensionMappingType = (int)PositionDataTreeItemMappingType.Constant;
             }
        }
 
@@ -2377,7 +2377,7 @@ namespace SOLRETOR.Business.StateLayers
                 newRow.ConditionNode = reduceIfEmptyRule.ConditionNode;
                 newRow.ConditionValue = reduceIfEmptyRule.ConditionValue;
                 newRow.Expression = string.Empty;
-                newRow.ExpressionResult = (int)SOLRETOR.Data.Enums.PostProcessExpressionResult.True;
+                newRow.ExpressionResult = (int)SOLRETOR.Data.Enums.PostProcessExpressionRuleResult.SumValue;
             }
             else if (SOLRETOR.Data.Enums.PostProcessRuleType.Expression == postProcessRule.RuleType)
             {
@@ -2441,12 +2441,12 @@ namespace SOLRETOR.Business.StateLayers
             int mappedGlobalCustomBuckets = 0;
             foreach (GlobalCustomBucketsRow customBucket in globalCustomBuckets)
             {
-                if (this.IsCustomBucketItemMapped(customBucket, SOLRETOR.Data.Enums.CustomBucketNodeType.Value))
+                if (this.IsCustomBucketItemMapped(customBucket, SOLRETOR.Data.Enums.CustomBucketNodeType.CustomBucketValue))
                 {
                     mappedGlobalCustomBuckets++;
                     break;
                 }
-                if (this.IsCustomBucketItemMapped(customBucket, SOLRETOR.Data.Enums.CustomBucketNodeType.Dimension))
+                if (this.IsCustomBucketItemMapped(customBucket, SOLRETOR.Data.Enums.CustomBucketNodeType.CustomBucketDimension))
                 {
                     mappedGlobalCustomBuckets++;
                     break;
@@ -2478,7 +2478,7 @@ namespace SOLRETOR.Business.StateLayers
                     // line.
                     if (!item.IsUnary && !item.IsRestricted && item.IsUsedForMapping && !IsMappingTreeItemMapped(item))
                     {
-                        UpdateTreeItemMapping(item, Data.Enums.PositionDataTreeItemMappingType.Default, null, null, null, item.TestModeConstant, false);
+                        UpdateTreeItemMapping(item, Data.Enums.PositionDataTreeItemMappingType.Constant, null, null, null, item.TestModeConstant, false);
                         errors.Add(String.Format("SUCCESS: {0} has beed filled with {1}.", itemMappingName, item.TestModeConstant));
                     }
                     else

@@ -1,7 +1,8 @@
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
+using SOLRETOR.Data.Enums;
 
 namespace SOLRETOR.Common.Helpers
 {
@@ -277,7 +278,7 @@ namespace SOLRETOR.Common.Helpers
         }
 
         /// <summary>
-        /// Filter items of the Column, AggregatedColumn and Expression types are matched on
+        /// Filter items of the InputColumn, AggregatedColumn and Expression types are matched on
         /// InputDatasetColumnID. Deleted filter items and deleted input columns are never counted.
         /// </summary>
         private static HashSet<InputDatasetColumnsRow> UpdateDataSetFiltersColumnMapping(List<InputDatasetColumnsRow> inputDatasetColumns,
@@ -288,9 +289,9 @@ namespace SOLRETOR.Common.Helpers
 
             var validFilterExpressionItems = (from row in filterExpressionItems
                                               where row.RowState != DataRowState.Deleted
-                                                    && (row.FilterTypeID == (long)FilterExpressionItemType.Column
-                                                        || row.FilterTypeID == (long)FilterExpressionItemType.AggregatedColumn
-                                                        || row.FilterTypeID == (long)FilterExpressionItemType.Expression)
+                                                    && (row.FilterTypeID == (long)PositionDataFilterMappingType.InputColumn
+                                                        || row.FilterTypeID == (long)PositionDataFilterMappingType.AggregatedColumn
+                                                        || row.FilterTypeID == (long)PositionDataFilterMappingType.Expression)
                                               select row);
 
             foreach (var inputColumn in inputDatasetColumns)
@@ -345,7 +346,7 @@ namespace SOLRETOR.Common.Helpers
 
             var validFilterExpressionItemsExpressionItems = (from filterItem in filterExpressionItems
                                                              where filterItem.RowState != DataRowState.Deleted
-                                                                   && filterItem.FilterTypeID == (long)FilterExpressionItemType.Expression
+                                                                   && filterItem.FilterTypeID == (long)PositionDataFilterMappingType.Expression
                                                                    && !filterItem.IsFilterValueNull()
                                                              select filterItem).ToList();
 

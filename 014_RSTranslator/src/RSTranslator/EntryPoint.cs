@@ -664,7 +664,7 @@ using SOLRETOR.FeatureManager;
                 }
 
                 if ((layerType == LayerType.Holdings) && (queryDictionary.Count == 1) &&
-                    (queryDictionary.ElementAt(0).Value.ProcessingType == ProcessingType.Full))
+                    (queryDictionary.ElementAt(0).Value.ProcessingType == ProcessingType.Immediate))
                 {
                     var queryResult = reader.ExecuteReader(queryData.holdingOnlyFilterExpression.ToString(), queryData.holdingColumnName.ToString() + ", " + ServiceColumnsHelper.Instance.RowIDColumnName);
                     var helpContainer = new RowDescriptorContainer();
@@ -913,7 +913,7 @@ using SOLRETOR.FeatureManager;
         public static string PrepareCSVSchemaFile(ConnectionParams connParams, QueryData queryData)
         {
             string schemaIniFolder = "";
-            if (connParams.ConnectionType != DBConnectionType.CSV && connParams.ConnectionType != DBConnectionType.DBF)
+            if (connParams.ConnectionType != DBConnectionType.CSV && connParams.ConnectionType != DBConnectionType.CSV)
             {
                 throw new System.IO.InvalidDataException("Given sourceType not found");
             }

@@ -31,7 +31,7 @@ namespace SOLRETOR.Business.MappingValidation.Rules
         // Errors.
         bool isObligatory = !bucket.CanBeDeleted;
 
-        if (!stateLayer.IsCustomBucketItemMapped(bucket, CustomBucketNodeType.key))
+        if (!stateLayer.IsCustomBucketItemMapped(bucket, CustomBucketNodeType.CustomBucketDimension))
         {
           string issueDescription = isObligatory ? GLOBAL_OBLIGATORY_CUSTOM_BUCKET_ITEM_HAS_NO_KEY_DEFINED : GLOBAL_CUSTOM_BUCKET_ITEM_HAS_NO_KEY_DEFINED;
 
@@ -48,7 +48,7 @@ namespace SOLRETOR.Business.MappingValidation.Rules
           validationResult.AddValidationIssue(validationIssue);
         }
 
-        if (!stateLayer.IsCustomBucketItemMapped(bucket, CustomBucketNodeType.value))
+        if (!stateLayer.IsCustomBucketItemMapped(bucket, CustomBucketNodeType.CustomBucketValue))
         {
           string issueDescription = isObligatory ? GLOBAL_OBLIGATORY_CUSTOM_BUCKET_ITEM_HAS_NO_VALUE_DEFINED : GLOBAL_CUSTOM_BUCKET_ITEM_HAS_NO_VALUE_DEFINED;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
 namespace SOLRETOR.Business.MappingValidation.Rules
 {
@@ -54,7 +54,7 @@ namespace SOLRETOR.Business.MappingValidation.Rules
         {
           var validationIssueType = MappingValidationIssueType.Error;
           // Demo-level items are downgraded to Warnings; all other levels report an Error.
-          if (mappingTreeItem.ValidationLevel == (int)ValidationLevel.Demo)
+          if (mappingTreeItem.ValidationLevel == (int)ValidationLevelType.Demo)
           {
             validationIssueType = MappingValidationIssueType.Warning;
           }

@@ -1,5 +1,5 @@
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System.Collections.Generic;
 
 namespace SOLRETOR.Business.MappingValidation.Rules

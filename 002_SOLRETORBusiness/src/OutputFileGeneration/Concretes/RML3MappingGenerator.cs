@@ -12,7 +12,7 @@ using SOLRETOR.Business.Reporting;
 using SOLRETOR.Common;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Common.Helpers;
 
 namespace SOLRETOR.Business.OutputFileGeneration.Concretes
@@ -510,7 +510,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
                 // Only file-based lookup sources get their path made absolute against the
                 // reference path.
-                if (row.SourceType == ConnectionParams.GetConnectionTypeName(DBConnectionType.FILE))
+                if (row.SourceType == ConnectionParams.GetConnectionTypeName(DBConnectionType.CSV))
                 {
                     row.LookUpSource = RelativePathHelper.RelativeToAbsolute(row.LookUpSource, controllerState.GetReferencePath());
                 }
@@ -944,7 +944,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         }
 
         /// <summary>
-        /// Reports the item's post-process rule and then its mapping. Only REQUIRED and CONDITIONAL
+        /// Reports the item's post-process rule and then its mapping. Only Expression and ReduceIfEmpty
         /// rules are handled; any other rule type throws.
         /// </summary>
         private void ProcessReporting(MappingTreeItemsRow treeItem, System.Xml.XmlElement node, System.Xml.XmlElement parentNode, string value = "")
@@ -957,11 +957,11 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 string conditionValue = string.Empty;
                 string expression = string.Empty;
                 string ruleType = ((PostProcessRuleType)ppRow.RuleType).ToString();
-                if (ppRow.RuleType == (int)PostProcessRuleType.REQUIRED)
+                if (ppRow.RuleType == (int)PostProcessRuleType.Expression)
                 {
                     expression = ppRow.Expression;
                 }
-                else if (ppRow.RuleType == (int)PostProcessRuleType.CONDITIONAL)
+                else if (ppRow.RuleType == (int)PostProcessRuleType.ReduceIfEmpty)
                 {
                     conditionNode = ppRow.ConditionNode;
                     conditionValue = ppRow.ConditionValue;
@@ -1026,17 +1026,17 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         {
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.INPUT_DATASET_COLUMN:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     return "Source Field";
-                case PositionDataTreeItemMappingType.CALCULATED_FIELD:
+                case PositionDataTreeItemMappingType.CalculatedField:
                     return "Calculated Field";
-                case PositionDataTreeItemMappingType.LOOK_UP_RULE:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     return "LookUp Rule";
-                case PositionDataTreeItemMappingType.CONSTANT_VALUE:
+                case PositionDataTreeItemMappingType.Constant:
                     return "Constant";
-                case PositionDataTreeItemMappingType.EXPRESSION:
+                case PositionDataTreeItemMappingType.Expression:
                     return "Expression";
-                case PositionDataTreeItemMappingType.NONE:
+                case PositionDataTreeItemMappingType.Empty:
                     return "<empty>";
             }
             return "<unknown>";
@@ -1182,7 +1182,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             if (treeItem.IsRestricted && !IsTreeItemMapped(treeItem))
             {
                 treeItemValue = treeItem.TreeItemName;
-                mappingType = PositionDataTreeItemMappingType.CONSTANT_VALUE;
+                mappingType = PositionDataTreeItemMappingType.Constant;
             }
             return GetTextValueForTreeItemRow(inputColumnID, calcFieldID, lookUpRuleId, mappingType, treeItemValue);
         }
@@ -1197,7 +1197,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             string localNodeInnerText = null;
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.INPUT_DATASET_COLUMN:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     if (!inputDatasetColumnID.HasValue)
                         return string.Empty;
                     var columns = controllerState.GetInputDatasetColumns().Where(innerItem => innerItem.ID == inputDatasetColumnID.Value);
@@ -1207,14 +1207,14 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                         columns.First().ColumnName); 
                     
                     break;
-                case PositionDataTreeItemMappingType.CONSTANT_VALUE:
+                case PositionDataTreeItemMappingType.Constant:
                     // A constant is quoted once: "x" stays as it is and x becomes "x".
                     if(StringHelper.IsStringEnquoted(treeItemValue))
                         localNodeInnerText = string.Format("{0}", treeItemValue);
                     else 
                         localNodeInnerText = string.Format("\"{0}\"", treeItemValue);
                     break;
-                case PositionDataTreeItemMappingType.CALCULATED_FIELD:
+                case PositionDataTreeItemMappingType.CalculatedField:
                     if(!calculatedFieldID.HasValue)
                         return string.Empty;
 
@@ -1224,7 +1224,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
                     localNodeInnerText = cf.Expression;
                     break;
-                case PositionDataTreeItemMappingType.LOOK_UP_RULE:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     if (!lookUpRuleID.HasValue)
                         return string.Empty;
 
@@ -1236,10 +1236,10 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                     // column.
                     localNodeInnerText = StringHelper.EmbraceColumnName(luRule.ColumnNameToAdd);
                     break;
-                case PositionDataTreeItemMappingType.EXPRESSION:
+                case PositionDataTreeItemMappingType.Expression:
                     localNodeInnerText = treeItemValue;
                     break;
-                case PositionDataTreeItemMappingType.NONE:
+                case PositionDataTreeItemMappingType.Empty:
                     localNodeInnerText = string.Empty;
                     break;
                 default:
@@ -1321,7 +1321,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         private bool LookupForCustomBucketKey(XmlElement resultNode, GlobalCustomBucketsRow customBucketRow)
         {
             XmlNodeList xmlNodeEleemnts = resultNode.SelectNodes(
-                string.Format(CUSTOM_BUCKET_KEY_XPATH, GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CUSTOM_BUCKET_KEY)));
+                string.Format(CUSTOM_BUCKET_KEY_XPATH, GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CustomBucketDimension)));
 
             if (xmlNodeEleemnts == null || xmlNodeEleemnts.Count == 0)
                 return false;
@@ -1339,11 +1339,11 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             int? calculatedFieldID = null;
             int? lookUpRuleID = null;
             string stringValue = null;
-            PositionDataTreeItemMappingType mappingType = PositionDataTreeItemMappingType.NONE;
+            PositionDataTreeItemMappingType mappingType = PositionDataTreeItemMappingType.Empty;
 
             switch (nodeType)
             {
-                case CustomBucketNodeType.CUSTOM_BUCKET_KEY:
+                case CustomBucketNodeType.CustomBucketDimension:
                     {
                         inputDatasetColumnID = customBucketRow.IsCustomDimensionColumnIDNull() ? null : (int?)customBucketRow.CustomDimensionColumnID;
                         calculatedFieldID = customBucketRow.IsCustomDimensionCalculatedFieldIDNull() ? null : (int?)customBucketRow.CustomDimensionCalculatedFieldID;
@@ -1352,7 +1352,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                         stringValue = customBucketRow.IsCustomDimensionValueNull() ? null : customBucketRow.CustomDimensionValue;
                         break;
                     }
-                case CustomBucketNodeType.CUSTOM_BUCKET_VALUE:
+                case CustomBucketNodeType.CustomBucketValue:
                     {
                         inputDatasetColumnID = customBucketRow.IsCustomBucketValueColumnIDNull() ? null : (int?)customBucketRow.CustomBucketValueColumnID;
                         calculatedFieldID = customBucketRow.IsCustomBucketValueCalculatedFieldIDNull() ? null : (int?)customBucketRow.CustomBucketValueCalculatedFieldID;
@@ -1391,7 +1391,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             //add first dimension
             var nodeKey = xmlDocument.CreateElement(CUSTOM_BUCKET_KEY_ATTRIBUTE);
-            string keyValue = GetCustomBucketRowRepresentation(globalCustomBucketRowToAdd, CustomBucketNodeType.CUSTOM_BUCKET_KEY);
+            string keyValue = GetCustomBucketRowRepresentation(globalCustomBucketRowToAdd, CustomBucketNodeType.CustomBucketDimension);
             nodeKey.InnerText = keyValue;
             nodeLocal.AppendChild(nodeKey);
 
@@ -1414,7 +1414,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             //add second dimension 
             var nodeValue = xmlDocument.CreateElement(CUSTOM_BUCKET_VALUE_ATTRIBUTE);
 
-            string value = GetCustomBucketRowRepresentation(globalCustomBucketRowToAdd, CustomBucketNodeType.CUSTOM_BUCKET_VALUE);
+            string value = GetCustomBucketRowRepresentation(globalCustomBucketRowToAdd, CustomBucketNodeType.CustomBucketValue);
             // The value is post-processed per position with the rendered key. The report below
             // gets the value before post-processing.
             string postProcessedValue = controllerState.CustomBucketsController.PostprocessCustomBucketValue(globalCustomBucketRowToAdd, nodeKey.InnerText, value, positionRow);
@@ -1501,7 +1501,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             {
                 GlobalCustomBucketsRow gcbr = dependableDataRow as GlobalCustomBucketsRow;
                 
-                if(!gcbr.IsCustomBucketValueColumnIDNull() && gcbr.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.INPUT_DATASET_COLUMN)
+                if(!gcbr.IsCustomBucketValueColumnIDNull() && gcbr.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.InputDatasetColumn)
                 {
                     InputDatasetColumnsRow  cv = controllerState.GetInputDatasetColumn(gcbr.CustomBucketValueColumnID);
 
@@ -1515,7 +1515,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                             inputColumn.TreeCounter + inputColumn.CustomBucketsCounter, inputColumn.FilterCounter));
                     }
                 }
-                if (!gcbr.IsCustomDimensionColumnIDNull() && gcbr.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.INPUT_DATASET_COLUMN)
+                if (!gcbr.IsCustomDimensionColumnIDNull() && gcbr.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.InputDatasetColumn)
                 {
                     InputDatasetColumnsRow cv = controllerState.GetInputDatasetColumn(gcbr.CustomDimensionColumnID);
 
@@ -1602,14 +1602,14 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 string calculatedColumnExpression = string.Empty;
                 string filterExpressionName = string.Empty;
                 LookUpRuleDescription lookUpRuleDescription = null;
-                if (currentMappingTokenRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.CALCULATED_FIELD)
+                if (currentMappingTokenRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.CalculatedField)
                 {
                     CalculatedFieldsRow cf = controllerState.GetCalculatedFieldByID(currentMappingTokenRow.CalculatedFieldID);
                     calculatedFiledName = cf.ColumnName;
                     calculatedColumnExpression = cf.Expression;
 
                 }
-                if (currentMappingTokenRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LOOK_UP_RULE)
+                if (currentMappingTokenRow.TreeItemMappingType == (int)PositionDataTreeItemMappingType.LookUpRule)
                 {
                     LookUpRulesRow luRow = controllerState.GetLookUpRuleRowByID(currentMappingTokenRow.LookUpRuleID);
                     if (luRow == null)

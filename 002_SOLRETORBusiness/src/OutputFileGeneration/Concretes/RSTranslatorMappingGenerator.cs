@@ -12,7 +12,7 @@ using SOLRETOR.Common.Helpers;
 using SOLRETOR.Common.Utility;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
 namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 {
@@ -293,7 +293,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 lookUpRule.LookUpKey = StringHelper.EmbraceColumnName(lookUpRule.LookUpKey);
                 lookUpRule.LookUpValue = StringHelper.EmbraceColumnName(lookUpRule.LookUpValue);
 
-                if (lookUpRule.SourceType == ConnectionParams.GetConnectionTypeName(DBConnectionType.TextFile))
+                if (lookUpRule.SourceType == ConnectionParams.GetConnectionTypeName(DBConnectionType.CSV))
                 {
                     lookUpRule.LookUpSource = RelativePathHelper.RelativeToAbsolute(lookUpRule.LookUpSource, layer.ControllerState.GetReferencePath());
                 }
@@ -952,7 +952,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
         /// <summary>
         /// Reports the item's post-process rule, if it has one, then the mapping. A rule type other
-        /// than Expression or Condition throws. Unmapped items that are not active unary items get
+        /// than Expression or ReduceIfEmpty throws. Unmapped items that are not active unary items get
         /// no mapping report. For grouped items, the XPath reported is the parent's and the value
         /// is the element name. Active ungrouped unary items always report TRUE.
         /// </summary>
@@ -971,7 +971,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 {
                     expression = postProcessRule.Expression;
                 }
-                else if (postProcessRule.RuleType == (Int32)PostProcessRuleType.Condition)
+                else if (postProcessRule.RuleType == (Int32)PostProcessRuleType.ReduceIfEmpty)
                 {
                     conditionNode = postProcessRule.ConditionNode;
                     conditionValue = postProcessRule.ConditionValue;
@@ -1044,11 +1044,11 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         {
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.SourceField:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     return "Source Field";
                 case PositionDataTreeItemMappingType.CalculatedField:
                     return "Calculated Field";
-                case PositionDataTreeItemMappingType.LookUpRules:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     return "LookUp Rule";
                 case PositionDataTreeItemMappingType.Constant:
                     return "Constant";
@@ -1237,7 +1237,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.SourceField:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     if (!inputDatasetColumnID.HasValue)
                     {
                         return string.Empty;
@@ -1277,7 +1277,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
                     inputValue = calculatedFieldRow.Expression;
                     break;
-                case PositionDataTreeItemMappingType.LookUpRules:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     if (!lookUpRuleID.HasValue)
                     {
                         return string.Empty;
@@ -1396,7 +1396,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         {
             // The key XPath from the layer is a format string, and the key's text is put into its
             // {0}. Quotes inside the key text become part of the XPath.
-            var xPath = string.Format(stateLayer.GetCustomBucketsKeyXPath(placeID), GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.Key));
+            var xPath = string.Format(stateLayer.GetCustomBucketsKeyXPath(placeID), GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.CustomBucketDimension));
             var trueIfContainsKey = resultNode.SelectNodes(xPath);
             if (trueIfContainsKey == null || trueIfContainsKey.Count == 0)
             {
@@ -1417,7 +1417,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             switch (nodeType)
             {
-                case CustomBucketNodeType.Key:
+                case CustomBucketNodeType.CustomBucketDimension:
 
                     inputDatasetColumnID = customBucketRow.IsCustomDimensionColumnIDNull() ? null : (Int32?)customBucketRow.CustomDimensionColumnID;
                     calculatedFieldColumnID = customBucketRow.IsCustomDimensionCalculatedFieldIDNull() ? null : (Int32?)customBucketRow.CustomDimensionCalculatedFieldID;
@@ -1426,7 +1426,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                     valueToProcess = customBucketRow.IsCustomDimensionValueNull() ? null : customBucketRow.CustomDimensionValue;
 
                     break;
-                case CustomBucketNodeType.Value:
+                case CustomBucketNodeType.CustomBucketValue:
 
                     inputDatasetColumnID = customBucketRow.IsCustomBucketValueColumnIDNull() ? null : (Int32?)customBucketRow.CustomBucketValueColumnID;
                     calculatedFieldColumnID = customBucketRow.IsCustomBucketValueCalculatedFieldIDNull() ? null : (Int32?)customBucketRow.CustomBucketValueCalculatedFieldID;
@@ -1470,7 +1470,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             controllerState.ReportingProxy.OnCustomBucketStarted(CUSTOM_BUCKET_NAME_ATTRIBUTE);
 
             var customBucketKeyNode = xmlDocument.CreateElement(CUSTOM_BUCKET_KEY_ATTRIBUTE);
-            var keyInnerText = GetCustomBucketRowRepresentation(stateLayer, globalCustomBucketRowToAdd, CustomBucketNodeType.Key);
+            var keyInnerText = GetCustomBucketRowRepresentation(stateLayer, globalCustomBucketRowToAdd, CustomBucketNodeType.CustomBucketDimension);
 
             customBucketKeyNode.InnerText = keyInnerText;
             customBucketSection.AppendChild(customBucketKeyNode);
@@ -1493,7 +1493,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             var customBucketValueNode = xmlDocument.CreateElement(CUSTOM_BUCKET_VALUE_ATTRIBUTE);
 
-            var innerText = GetCustomBucketRowRepresentation(stateLayer, globalCustomBucketRowToAdd, CustomBucketNodeType.Value);
+            var innerText = GetCustomBucketRowRepresentation(stateLayer, globalCustomBucketRowToAdd, CustomBucketNodeType.CustomBucketValue);
             // The value written is the controller's processed value. The report below receives the
             // unprocessed text.
             var processedValue = controllerState.CustomBucketsController.PostprocessCustomBucketValue(stateLayer, globalCustomBucketRowToAdd, customBucketKeyNode.InnerText, innerText, positionRow);
@@ -1589,7 +1589,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             {
                 var customBucketRow = customBucket as GlobalCustomBucketsRow;
 
-                if (!customBucketRow.IsCustomBucketValueColumnIDNull() && customBucketRow.CustomBucketValueMappingType == (Int32)PositionDataTreeItemMappingType.SourceField)
+                if (!customBucketRow.IsCustomBucketValueColumnIDNull() && customBucketRow.CustomBucketValueMappingType == (Int32)PositionDataTreeItemMappingType.InputDatasetColumn)
                 {
                     var columnRow = controllerState.GetInputDatasetColumn(customBucketRow.CustomBucketValueColumnID);
                     // Reference equality: the row from the controller must be the very same row
@@ -1600,7 +1600,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                     }
                 }
 
-                if (!customBucketRow.IsCustomDimensionColumnIDNull() && customBucketRow.CustomDimensionMappingType == (Int32)PositionDataTreeItemMappingType.SourceField)
+                if (!customBucketRow.IsCustomDimensionColumnIDNull() && customBucketRow.CustomDimensionMappingType == (Int32)PositionDataTreeItemMappingType.InputDatasetColumn)
                 {
                     var columnRow = controllerState.GetInputDatasetColumn(customBucketRow.CustomDimensionColumnID);
                     if ((object)inputColumn == (object)columnRow)
@@ -1676,7 +1676,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                     calculatedFieldFormula = calculatedFieldRow.Expression;
                 }
 
-                if (treeItemRow.TreeItemMappingType == (Int32)Data.Enums.PositionDataTreeItemMappingType.LookUpRules)
+                if (treeItemRow.TreeItemMappingType == (Int32)Data.Enums.PositionDataTreeItemMappingType.LookUpRule)
                 {
                     var lookUpRuleRow = stateLayer.GetLookUpRuleRowByID(treeItemRow.LookUpRuleID);
                     if (lookUpRuleRow == null)

@@ -10,7 +10,6 @@ using SOLRETOR.Business.Reporting.Enums;
 using SOLRETOR.Common.Extensions.System;
 using SOLRETOR.Common.Extensions.System.Xml.Linq;
 using SOLRETOR.Data;
-using SOLRETOR.Data.Deprecated;
 using SOLRETOR.Model;
 
 namespace SOLRETOR.Business.Reporting.ConcreteGenerators

@@ -2,7 +2,6 @@ using CoreUtilities;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using SOLRETOR.Data.FilterExpressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
-using SOLRETOR.Data.Repository.Services.Reporting.DataModel;
-using SOLRETOR.Data.Repository.Services.Reporting.Generator;
 using System;
 using System.Linq;
 

@@ -46,8 +46,8 @@ namespace RSTranslator.Output
             // Add throws on a duplicate key, so each format is listed only once.
             supportedFormatters.Add(GeneratorOutputFormatType.Rml3, typeof(RML3DataFormatter));
             supportedFormatters.Add(GeneratorOutputFormatType.Rml3DPlain, typeof(RM3DPlainDataFormatter));
-            supportedFormatters.Add(GeneratorOutputFormatType.Rml4H, typeof(RML4HoldingsDataFormatter));
-            supportedFormatters.Add(GeneratorOutputFormatType.Rml4S, typeof(RML4SecuritiesDataFormatter));
+            supportedFormatters.Add(GeneratorOutputFormatType.Rml4Holdings, typeof(RML4HoldingsDataFormatter));
+            supportedFormatters.Add(GeneratorOutputFormatType.Rml4Securities, typeof(RML4SecuritiesDataFormatter));
         }
     }
 }

@@ -68,11 +68,11 @@ namespace RSTranslator.Utils
         public void Init(string connectionString, DBConnectionType connectionType)
         {
             this.ConnectionType = connectionType;
-            if (connectionType == DBConnectionType.ADOConnection)
+            if (connectionType == DBConnectionType.CSV)
             {
                 RowIDColumnName = DEFAULT_ROW_NUMBER_COLUMN_NAME;
             }
-            else if (connectionType == DBConnectionType.OleDbConnection)
+            else if (connectionType == DBConnectionType.OLEDB)
             {
 				// OleDb connections must carry a "Row ID" key naming the row id column. A missing
 				// or empty value aborts initialisation.

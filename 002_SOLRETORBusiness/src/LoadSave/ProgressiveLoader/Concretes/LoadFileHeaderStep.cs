@@ -5,7 +5,6 @@ using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 using XmlHelper;
 using System.Data;
-using SOLRETOR.Data.RSTranslatorControllerStateDOTableAdapters;
 using SOLRETOR.Business.EnvironmentSettings;
 using System.Windows.Forms;
 
@@ -65,7 +64,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
 
         private bool Validate(RSTranslatorControllerState controllerState)
         {
-            if (controllerState.FileHeader.FileVersionID == MappingFileFormatVersionID.RMLVersion2)
+            if (controllerState.FileHeader.FileVersionID == MappingFileFormatVersionID.Default)
             {
                 // Files in this format version are refused outright, with no conversion attempted.
                 ErrorDescription = string.Format("This project version was created in previous (non-RML4) version of SynoLin and currently can not be opened.");

@@ -26,7 +26,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
         /// <param name="controllerState">The state of the controller</param>
         /// <param name="manager"></param>
         /// <returns></returns>
-        public override bool Load(SOLRETOR.Data.RSTranslatorControllerState controllerState, SOLRETOR.Business.RSTranslatorLayerManager manager)
+        public override bool Load(SOLRETOR.Business.RSTranslatorControllerState controllerState, SOLRETOR.Business.RSTranslatorLayerManager manager)
         {
             try
             {

@@ -30,7 +30,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
         /// <param name="controllerState">The state of the controller</param>
         /// <param name="layerManager">The layer manager</param>
         /// <returns></returns>
-        public override bool Load(SOLRETOR.Data.RSTranslatorControllerState controllerState, SOLRETOR.Business.RSTranslatorLayerManager layerManager)
+        public override bool Load(SOLRETOR.Business.RSTranslatorControllerState controllerState, SOLRETOR.Business.RSTranslatorLayerManager layerManager)
         {
             try
             {

@@ -27,7 +27,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
                 // The loader kind comes from the layer's own settings, while the file paths come
                 // from the shared configuration.
                 BaseRMLSchemaLoader loader = RMLSchemeLoaderFactory.Instance.CreateRMLSchemeLoader(
-                    stateLayer.LayerConfiguration.RMLSchemaLoaderType);
+                    (RMLSchemaLoaderType)stateLayer.LayerConfiguration.RMLSchemaLoaderType);
 
                 // Replaces any schema data the layer already had.
                 stateLayer.RMLSchemaData =

@@ -11,7 +11,7 @@ using SOLRETOR.Presentation.SynoLin.Dialogs;
 using SOLRETOR.Data.Enums;
 using WeifenLuo.WinFormsUI.Docking;
 using SOLRETOR.Presentation.SynoLin.Helpers;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Business;
 using SOLRETOR.Business.StateLayers;
 
@@ -449,7 +449,7 @@ namespace RSTranslator.Forms.FloatingDockContents
             // Only a single left click starts a drag, so a double click can still open the editor.
             if (e.Button == MouseButtons.Left && e.Clicks == 1)
             {
-                HandleDragDrop(calcFieldsDataGrid, e, PositionDataTreeItemMappingType.CalculatedFields);
+                HandleDragDrop(calcFieldsDataGrid, e, PositionDataTreeItemMappingType.CalculatedField);
             }
         }
     }

@@ -5,7 +5,7 @@ using SOLRETOR.Common.Extensions;
 using SOLRETOR.Common.Helpers;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Presentation.SynoLin.Controls.SearchControl;
 using SOLRETOR.Presentation.SynoLin.DataAccess;
 using SOLRETOR.Presentation.SynoLin.Dialogs;
@@ -829,7 +829,7 @@ namespace RSTranslator.Forms.FloatingDockContents
         {
             switch (filterType)
             {
-                case PositionDataFilterMappingType.SourceField:
+                case PositionDataFilterMappingType.InputColumn:
                     return "Source Field";
                 case PositionDataFilterMappingType.Constant:
                     return "Constant";
@@ -976,7 +976,7 @@ namespace RSTranslator.Forms.FloatingDockContents
                 MultipleFieldsDraggableItem dragItem =
                     e.Data.GetData(typeof(MultipleFieldsDraggableItem)) as MultipleFieldsDraggableItem;
 
-                // One criterion is added per dragged column, each as a SourceField with empty
+                // One criterion is added per dragged column, each as an InputColumn with empty
                 // operation and value. Only the last add notifies subscribers.
                 for (int columnIndex = 0; columnIndex < dragItem.SourceColumns.Count; columnIndex++)
                 {
@@ -987,7 +987,7 @@ namespace RSTranslator.Forms.FloatingDockContents
                     //. call a method that adds item
                     bool shouldNotifySubscribers = (columnIndex == dragItem.SourceColumns.Count - 1);
 
-                    ControlAddFilterExpressionItem(row.ID, PositionDataFilterMappingType.SourceField,
+                    ControlAddFilterExpressionItem(row.ID, PositionDataFilterMappingType.InputColumn,
                         string.Empty, string.Empty, shouldNotifySubscribers, activeFilterExpressionID.Value);
                 }
             }
@@ -1007,7 +1007,7 @@ namespace RSTranslator.Forms.FloatingDockContents
         }
 
         /// <summary>
-        /// Copy is allowed only for multi-field drags. Row-variable and row-filtering items return
+        /// Copy is allowed only for multi-field drags. Calculated-field and look-up rule drags return
         /// early and leave the effect at its default.
         /// </summary>
         private void filterCriteriaGrid_DragEnter(object sender, DragEventArgs e)
@@ -1018,9 +1018,9 @@ namespace RSTranslator.Forms.FloatingDockContents
                     e.Data.GetData(typeof(MultipleFieldsDraggableItem)) as MultipleFieldsDraggableItem;
 
                 PositionDataTreeItemMappingType dragItemMappingType = FieldTypeMappingTypeConversionHelper.GetMappingItemEquivalent(dragItem.DragFieldType);
-                if (PositionDataTreeItemMappingType.RowVariable == dragItemMappingType)
+                if (PositionDataTreeItemMappingType.CalculatedField == dragItemMappingType)
                     return;
-                if (PositionDataTreeItemMappingType.RowFiltering == dragItemMappingType)
+                if (PositionDataTreeItemMappingType.LookUpRule == dragItemMappingType)
                     return;
                 e.Effect = DragDropEffects.Copy;
             }

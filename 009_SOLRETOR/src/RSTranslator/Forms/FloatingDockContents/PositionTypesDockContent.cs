@@ -259,11 +259,11 @@ namespace RSTranslator.Forms.FloatingDockContents
             // selected.
             positionTypeDataGrid.Rows[activePositiondRowInDataGrid].Selected = true;
 
-            bool isUPFTactive = layerManager.ActiveLayer.LayerType == LayerType.FundingSourceTemplateLayer;
+            bool isUPFTactive = layerManager.ActiveLayer.LayerType == LayerType.Holdings;
 
             UseUniqProcessingTypeColumn.Visible = isUPFTactive;
 
-            // The U column is shown only for a FundingSourceTemplateLayer, and only when the UPFT
+            // The U column is shown only for the Holdings layer, and only when the UPFT
             // feature is allowed.
             if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings).IsAllowed)
             {

@@ -23,7 +23,7 @@ namespace RSTranslator.Forms.FloatingDockContents
 		{
 			// Mapping info is regenerated on every layer change so the preview follows the newly
 			// active layer.
-			var mappingInfo = childForm.Controller.ControllerState.GenerateMappingInfoToString(layerManager, MappingGeneratorType.Default);
+			var mappingInfo = childForm.Controller.ControllerState.GenerateMappingInfoToString(layerManager, MappingGeneratorType.RSTranslator);
 			BindSourceDataSchemaAsync(mappingInfo);
 		}
 

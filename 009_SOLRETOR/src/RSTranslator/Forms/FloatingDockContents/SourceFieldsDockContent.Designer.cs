@@ -356,7 +356,7 @@ namespace RSTranslator.Forms.FloatingDockContents
         private void availableFieldsDataGrid_MouseDown(object sender, MouseEventArgs e)
         {
             //DragDrop is for column dragging
-            HandleDragDrop(availableFieldsDataGrid, e, PositionDataTreeItemMappingType.Input);
+            HandleDragDrop(availableFieldsDataGrid, e, PositionDataTreeItemMappingType.InputDatasetColumn);
 
             if ((e.Button & MouseButtons.Right) == MouseButtons.Right && availableFieldsDataGrid.SelectedRows.Count > 0)
             {

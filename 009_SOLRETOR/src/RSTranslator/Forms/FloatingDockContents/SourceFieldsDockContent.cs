@@ -138,7 +138,7 @@ namespace RSTranslator.Forms.FloatingDockContents
                 // rows 0 and 1 get false and row 2 gets true.
                 bool appendToRight = i == selectedRowsCount - 1;
 
-                GetActiveStateLayer().AddFilterExpressionItem(selectedInputDatasetColumn.ID, PositionDataFilterMappingType.Unmapped, String.Empty, String.Empty, appendToRight, expressionId, forGlobalFilter);
+                GetActiveStateLayer().AddFilterExpressionItem(selectedInputDatasetColumn.ID, PositionDataFilterMappingType.InputColumn, String.Empty, String.Empty, appendToRight, expressionId, forGlobalFilter);
             }
         }
 

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 
 using SOLRETOR.Presentation.SynoLin.Helpers;
-using MappingTreeItemsRow = SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow;
+using MappingTreeItemsRow = SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow;
 
 namespace ZalveRix.Forms.FloatingDockContents
 {
@@ -87,7 +87,7 @@ namespace ZalveRix.Forms.FloatingDockContents
                 this.Text = "Mapping Tree Items";
             }
         }
-        public void BindName(SOLRETOR.Data.ZalveRixControllerStateDO.WorkingPositionsRow activePositionRow)
+        public void BindName(SOLRETOR.Data.RSTranslatorControllerStateDO.WorkingPositionsRow activePositionRow)
         {
             // An empty description gives a title from the root node text. Example: root "Payments"
             // gives "Payments(...)".
@@ -102,7 +102,7 @@ namespace ZalveRix.Forms.FloatingDockContents
 
             return;
         }
-        public void UpdateTreeNodeForMappingItem(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow mappingItem)
+        public void UpdateTreeNodeForMappingItem(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow mappingItem)
         {
             // Refreshes the single node for this row in place, without rebuilding the tree.
             SOLRETOR.Presentation.SynoLin.Helpers.MappingTreeViewHelper.UpdateTreeNode(
@@ -119,7 +119,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// Retrieves the MappingTreeItemsRow object from the selected TreeItem in the mapping treeview
         /// </summary>
         /// <returns></returns>
-        public SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow GetMappingTreeItemRowForSelectedTreeItem()
+        public SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow GetMappingTreeItemRowForSelectedTreeItem()
         {
             // Returns null when nothing is selected or the node's tag is not a mapping row.
             // Callers treat null as "no item".
@@ -127,18 +127,18 @@ namespace ZalveRix.Forms.FloatingDockContents
             if (activeNode == null)
                 return null;
 
-            if(!(activeNode.Tag is  SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow))
+            if(!(activeNode.Tag is  SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow))
                 return null;
 
-            return activeNode.Tag as  SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow;
+            return activeNode.Tag as  SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow;
            
         }
 
-        public void EditSwitchableMappingTreeItem(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow)
+        public void EditSwitchableMappingTreeItem(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow)
         {
             if (currentRow != null)
             {
-                List<SOLRETOR.Data.ZalveRixControllerStateDO.InputDatasetColumnRow> columns = this.GetActiveStateLayer().GetInputDatasetColumns();
+                List<SOLRETOR.Data.RSTranslatorControllerStateDO.InputDatasetColumnsRow> columns = this.GetActiveStateLayer().GetInputDatasetColumns();
                 SOLRETOR.Business.PostProcessRule postProcessRule = this.GetActiveStateLayer().GetPostProcessRuleByMappingItem(currentRow);
 
                 SOLRETOR.Presentation.SynoLin.Dialogs.SelectSwitchableMappingTreeItemDialog dlg = new SOLRETOR.Presentation.SynoLin.Dialogs.SelectSwitchableMappingTreeItemDialog(this.GetActiveStateLayer(), currentRow);
@@ -148,7 +148,7 @@ namespace ZalveRix.Forms.FloatingDockContents
                 {
                     // The update targets the row behind the current selection, so currentRow is
                     // expected to be that same row, as the shown callers pass it.
-                    SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+                    SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
 
                     // Activation comes from the dialog here, whereas EditMappingTreeItem always
                     // passes true and so always activates the item.
@@ -164,12 +164,12 @@ namespace ZalveRix.Forms.FloatingDockContents
             }
         }
 
-        internal void SelectTreeNodeByMappingItemRecursive(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow mappingItem, TreeNode currentNode)
+        internal void SelectTreeNodeByMappingItemRecursive(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow mappingItem, TreeNode currentNode)
         {
             SOLRETOR.Presentation.SynoLin.Helpers.MappingTreeViewHelper.SelectTreeNodeByMappingItemRecursive(this.mappingTreeView, mappingItem, currentNode);
         }
 
-        public void EditMappingTreeItem(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow)
+        public void EditMappingTreeItem(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow)
         {
             if (currentRow == null)
                 return;
@@ -180,7 +180,7 @@ namespace ZalveRix.Forms.FloatingDockContents
             if (dlg.DialogResult != DialogResult.OK)
                 return;
 
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
 
             // Editing a plain mapping always marks the item active.
             this.GetActiveStateLayer().UpdateTreeItemMapping(activeMappingItem,
@@ -192,7 +192,7 @@ namespace ZalveRix.Forms.FloatingDockContents
                             true);
         }
 
-        public void EditPostProcessRuleForItem(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow, PostProcessRuleType ruleType)
+        public void EditPostProcessRuleForItem(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow, PostProcessRuleType ruleType)
         {
             if (currentRow == null)
             {
@@ -205,7 +205,7 @@ namespace ZalveRix.Forms.FloatingDockContents
 
             // A node holds at most one post-process rule. Asking for the other kind while one
             // exists only warns. With no rule yet, the dialog receives null and creates one.
-            if (ruleType == PostProcessRuleType.ReduceIfEmptyRule)
+            if (ruleType == PostProcessRuleType.ReduceIfEmpty)
             {
                 ReduceIfEmptyPostProcessRule reduceIfEmptyPostProcessRule = postProcessRule as ReduceIfEmptyPostProcessRule;
 
@@ -227,7 +227,7 @@ namespace ZalveRix.Forms.FloatingDockContents
                     this.GetActiveStateLayer().UpdatePostProcessRuleForMappingRow(currentRow, updatedPostProcessRule, true);
                 }
             }
-            else if (ruleType == PostProcessRuleType.ExpressionRule)
+            else if (ruleType == PostProcessRuleType.Expression)
             {
                 ExpressionPostProcessRule expressionPostProcessRule = postProcessRule as ExpressionPostProcessRule;
 
@@ -256,7 +256,7 @@ namespace ZalveRix.Forms.FloatingDockContents
             }
             else
             {
-                // Only ReduceIfEmptyRule and ExpressionRule are supported. Any other value throws.
+                // Only ReduceIfEmpty and Expression are supported. Any other value throws.
                 throw new ArgumentOutOfRangeException("ruleType");
             }
         }
@@ -272,7 +272,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         public void ActivateMappingTreeItem(bool isActive)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem = 
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem = 
                 this.GetMappingTreeItemRowForSelectedTreeItem();
 
             this.GetActiveStateLayer().ActivateTreeNode(activeMappingItem.ID, isActive);
@@ -296,7 +296,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         private void mappingTreeView_DragDrop(object sender, DragEventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.WorkingPositionsRow activePositionRow =
+            SOLRETOR.Data.RSTranslatorControllerStateDO.WorkingPositionsRow activePositionRow =
                this.GetActiveStateLayer().GetPositionByID(
                this.GetActiveStateLayer().GetActivePositionID());
             SOLRETOR.Data.PositionType activePositionType = SOLRETOR.Data.PostionTypeProxy.Instance.GetPostionTypeByID(activePositionRow.TypeID);
@@ -376,7 +376,7 @@ namespace ZalveRix.Forms.FloatingDockContents
 
         private void mappingTreeView_DoubleClick(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem = this.GetMappingTreeItemRowForSelectedTreeItem();
             if (activeMappingItem == null)
                 return;
 
@@ -478,7 +478,7 @@ namespace ZalveRix.Forms.FloatingDockContents
 
         }
 
-        private bool IsCurrentRowActive(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow)
+        private bool IsCurrentRowActive(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow)
         {
             return currentRow.IsActive;
         }
@@ -489,7 +489,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         private void mappingTreeView_DragEnter(object sender, DragEventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.WorkingPositionsRow activePositionRow = 
+            SOLRETOR.Data.RSTranslatorControllerStateDO.WorkingPositionsRow activePositionRow = 
                 this.GetActiveStateLayer().GetPositionByID(
                 this.GetActiveStateLayer().GetActivePositionID());
             SOLRETOR.Data.PositionType activePositionType = SOLRETOR.Data.PostionTypeProxy.Instance.GetPostionTypeByID(activePositionRow.TypeID);
@@ -747,9 +747,9 @@ namespace ZalveRix.Forms.FloatingDockContents
             if (rootNode == null)
                 return;
 
-            if (rootNode.Tag is SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow)
+            if (rootNode.Tag is SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow)
             {
-                SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow treeItem = rootNode.Tag as SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow;
+                SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow treeItem = rootNode.Tag as SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow;
                 if (this.IsTreeItemMapped(treeItem))
                 {
                     // The mapped node and every ancestor up to the root are expanded, so the node
@@ -770,7 +770,7 @@ namespace ZalveRix.Forms.FloatingDockContents
             }
         }
 
-        private bool IsTreeItemMapped(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow treeItem)
+        private bool IsTreeItemMapped(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow treeItem)
         {
             // Mapped means a source column, a literal value or a calculated field is set. A
             // lookup-rule ID alone does not count here.
@@ -817,7 +817,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         public void DisplayAppopriatePopupMenuForMappingTreeView(int x, int y)
         {            
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow seletectedItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow seletectedItem = this.GetMappingTreeItemRowForSelectedTreeItem();
             if (seletectedItem == null)
                 return;
 
@@ -953,8 +953,8 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         private void CheckObligatoryOfSelecetedItem()
         {
-           List<SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow> mappingItemForPosition = GetActiveStateLayer().GetMappingTreeItems();
-           SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow seletectedItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+           List<SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow> mappingItemForPosition = GetActiveStateLayer().GetMappingTreeItems();
+           SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow seletectedItem = this.GetMappingTreeItemRowForSelectedTreeItem();
            bool canDelete = this.CheckObligatoryRecursive(seletectedItem, mappingItemForPosition);
 
            if(canDelete)
@@ -975,12 +975,12 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// with a null ParentID are never treated as children. Example: item 5 is not obligatory
         /// and row 9 has ParentID 5 and is obligatory, so the result for 5 is true.
         /// </summary>
-        public bool CheckObligatoryRecursive(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow item, List<SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow> mappingItemForPosition)
+        public bool CheckObligatoryRecursive(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow item, List<SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow> mappingItemForPosition)
         {
             if (item.IsObligatory)
                 return true;
 
-            foreach (SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow child in mappingItemForPosition.Where(di => (!di.IsParentIDNull() && di.ParentID == item.ID)))
+            foreach (SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow child in mappingItemForPosition.Where(di => (!di.IsParentIDNull() && di.ParentID == item.ID)))
             {
                 if (CheckObligatoryRecursive(child, mappingItemForPosition))
                     return true;
@@ -1021,7 +1021,7 @@ namespace ZalveRix.Forms.FloatingDockContents
 
         private void editMappingToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
             // Shared by the leaf menu and the unary-mappable menu. Switchable items go to the
             // switchable dialog.
             if (currentRow.IsUnary || currentRow.IsRestricted)
@@ -1132,14 +1132,14 @@ namespace ZalveRix.Forms.FloatingDockContents
 
         private void ApplyMappingToAllPositionTypes()
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeTreeItem = this.GetMappingTreeItemRowForSelectedTreeItem();
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeTreeItem = this.GetMappingTreeItemRowForSelectedTreeItem();
             SOLRETOR.Business.StateLayers.StateLayer mappingLayer = this.GetActiveStateLayer();
             this.GetActiveStateLayer().ControllerState.ApplyMappingToAllPositionTypes(mappingLayer, activeTreeItem);
         }
 
         private void DuplicateSelectedMappingTreeItem(bool duplicateMapping)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem =
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem =
                 this.GetMappingTreeItemRowForSelectedTreeItem();
             if (activeMappingItem == null)
                 return;
@@ -1161,7 +1161,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         private void DeleteSelectedMappingTreeItem(bool forceDelete)
         {
             this.popupMenuDuplicate.Hide();
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow activeMappingItem =
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow activeMappingItem =
                 this.GetMappingTreeItemRowForSelectedTreeItem();
             if (activeMappingItem == null)
                 return;
@@ -1175,7 +1175,7 @@ namespace ZalveRix.Forms.FloatingDockContents
                 // Nothing is deleted unless the user answers Yes.
                 if (MessageBox.Show(String.Format("Are you sure you want to remove '{0}' from Mapping Tree?", activeMappingItem.TreeItemName), "Information", MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
                 {
-                    SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow rowToCleanupMapping = activeMappingItem;
+                    SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow rowToCleanupMapping = activeMappingItem;
                     this.GetActiveStateLayer().DeleteMappingTreeItem(rowToCleanupMapping.ID, true, true);
                     // Recounts column usage after every structural change so the source-column
                     // counts stay in step with the tree.
@@ -1184,7 +1184,7 @@ namespace ZalveRix.Forms.FloatingDockContents
             }
         }
 
-        private void AskUserAndCleanupTreeNodeMapping(SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow rowToCleanupMapping)
+        private void AskUserAndCleanupTreeNodeMapping(SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow rowToCleanupMapping)
         {
             // The mapping is cleared only on Yes.
             if (MessageBox.Show(String.Format("Do you want to clear field for item '{0}'?", rowToCleanupMapping.TreeItemName), "Information", MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
@@ -1202,39 +1202,39 @@ namespace ZalveRix.Forms.FloatingDockContents
         /// </summary>
         private void editPostProcessRuleRootToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmptyRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmpty);
 
         }
 
         private void editPostProcessRuleToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmptyRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmpty);
         }
 
         private void editPostProcessRuleDuplicateToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmptyRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmpty);
         }
 
         private void editExpressionPostProcessRuleToolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ExpressionRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.Expression);
         }
 
         private void editExpressionPostProcessRuleToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ExpressionRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.Expression);
         }
 
         private void editExpressionPostProcessRuleToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SOLRETOR.Data.ZalveRixControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
-            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.ExpressionRule);
+            SOLRETOR.Data.RSTranslatorControllerStateDO.MappingTreeItemsRow currentRow = this.GetMappingTreeItemRowForSelectedTreeItem();
+            this.EditPostProcessRuleForItem(currentRow, SOLRETOR.Data.Enums.PostProcessRuleType.Expression);
         }
         #endregion
 

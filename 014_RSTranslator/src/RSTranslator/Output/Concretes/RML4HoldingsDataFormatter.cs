@@ -79,16 +79,16 @@ namespace RSTranslator.Output.Concretes
             RML4HoldingsDataWriter rml4HoldingDataWriter = new RML4HoldingsDataWriter(this, queryInfo, dataIndices, new DefaultRML4HoldingsDataWritingRule(base.UseConstrainedHoldings));
 
             ConfigurationHelper configurationHelper = base.configurationHelper;
-            string skippedNodeList = configurationHelper.LayerSettings(LayerType.MAP_PRE, "SkipFieldMapListRule_XPath");
+            string skippedNodeList = configurationHelper.LayerSettings(LayerType.Holdings, "SkipFieldMapListRule_XPath");
             rml4HoldingDataWriter.AddOutputDataRule(skippedNodeList, new SkipRML4HoldingDataWritingRule(base.UseConstrainedHoldings));
 
-            string skippedNodeList2 = configurationHelper.LayerSettings(LayerType.MAP_PRE, "MultiplyHoldingsListRule_XPath");
+            string skippedNodeList2 = configurationHelper.LayerSettings(LayerType.Holdings, "MultiplyHoldingsListRule_XPath");
             rml4HoldingDataWriter.AddOutputDataRule(skippedNodeList2, new HoldingsListRML4HoldingsDataWritingRule(base.UseConstrainedHoldings));
 
-            string skippedNodeList3 = configurationHelper.LayerSettings(LayerType.MAP_PRE, "MultiplyWeightedHoldingsListRule_XPath");
+            string skippedNodeList3 = configurationHelper.LayerSettings(LayerType.Holdings, "MultiplyWeightedHoldingsListRule_XPath");
             rml4HoldingDataWriter.AddOutputDataRule(skippedNodeList3, new WeightedHoldingsListRML4HoldingsDataWritingRule(base.UseConstrainedHoldings));
 
-            string skippedNodeList4 = configurationHelper.LayerSettings(LayerType.MAP_PRE, "DistinctGroupToWeightRule_XPath");
+            string skippedNodeList4 = configurationHelper.LayerSettings(LayerType.Holdings, "DistinctGroupToWeightRule_XPath");
             rml4HoldingDataWriter.AddOutputDataRule(skippedNodeList4, new DistinctGroupToWeightDataWritingRule(base.UseConstrainedHoldings));
 
             // The rules added above are handed over first, so they are in place before Process

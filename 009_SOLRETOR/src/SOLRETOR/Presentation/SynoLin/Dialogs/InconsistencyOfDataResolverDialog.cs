@@ -1,7 +1,6 @@
 using SOLRETOR.Business;
 using SOLRETOR.Common.Extensions;
 using SOLRETOR.Common.Helpers;
-using SOLRETOR.Data.Metadata;
 using SOLRETOR.Presentation.SynoLin.Controls.ProgressiveLoader;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using SOLRETOR.Business;
 using SOLRETOR.Business.Helpers;
 using SOLRETOR.Common.Logging;
 using SOLRETOR.Common.Lists;
-using SOLRETOR.Data.Constants;
 
 using SOLRETOR.Business.Errors;
 using static AdvancedDataGridView.TreeGridView;
@@ -86,7 +85,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
                 RuleType = PostProcessRuleType.Expression,
                 Expression = textExpression.Text,
                 WorkingNode = xsltPath,
-                ExpressionResult = retValueTrue ? PostProcessExpressionRuleResult.True : PostProcessExpressionRuleResult.False
+                ExpressionResult = retValueTrue ? PostProcessExpressionRuleResult.SumValue : PostProcessExpressionRuleResult.SumExcluded
             };                        
             
             return postProcess;
@@ -119,7 +118,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
             this.FillColumnNames();
             
             // True is the default; an existing rule's result replaces it just below.
-            this.SetResultUIButtons(PostProcessExpressionRuleResult.True); // default Settting
+            this.SetResultUIButtons(PostProcessExpressionRuleResult.SumValue); // default Settting
 
             if (postProcessRule != null)
             {
@@ -134,8 +133,8 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
         protected void SetResultUIButtons(PostProcessExpressionRuleResult value)
         {
-            rBtnTrue.Checked = value == PostProcessExpressionRuleResult.True;
-            rBtnFalse.Checked = value == PostProcessExpressionRuleResult.False;
+            rBtnTrue.Checked = value == PostProcessExpressionRuleResult.SumValue;
+            rBtnFalse.Checked = value == PostProcessExpressionRuleResult.SumExcluded;
         }
 
         /// <summary>

@@ -7,12 +7,10 @@ using System.Windows.Forms;
 
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Data.Enums;
 using SOLRETOR.Business;
 using SOLRETOR.Presentation.SynoLin.Helpers;
-using SOLRETOR.Data.Constants;
-using SOLRETOR.Data.Templates;
 using SOLRETOR.FeatureManager;
 
 namespace SOLRETOR.Presentation.SynoLin.Dialogs
@@ -230,18 +228,18 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
         }
 
         /// <summary>
-        /// Calculated and LookUp are checked only if their radio is still enabled. When disabled,
+        /// CalculatedField and LookUpRule are checked only if their radio is still enabled. When disabled,
         /// the Constant fallback set by FillColumnValues stays in effect.
         /// </summary>
         protected virtual void SetSelectedFilterType(PositionDataTreeItemMappingType filterMappingType)
         {
             switch (filterMappingType)
             {
-                case PositionDataTreeItemMappingType.SourceColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     treeMappingItemSourceColumnData.Checked = true;
                     comboTreeMappingItemSource.Select();
                     break;
-                case PositionDataTreeItemMappingType.Calculated:
+                case PositionDataTreeItemMappingType.CalculatedField:
                     if(calculatedFieldsRBtn.Enabled)
                     {
                         calculatedFieldsRBtn.Checked = true;
@@ -249,7 +247,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
                         break;
                     }
                     break;
-                case PositionDataTreeItemMappingType.LookUp:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     if (lookUpRulesRBtn.Enabled)
                     {
                         lookUpRulesRBtn.Checked = true;
@@ -273,7 +271,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
         }
 
         /// <summary>
-        /// Checks run in a fixed order, and SourceColumn is the result when no other radio is
+        /// Checks run in a fixed order, and InputDatasetColumn is the result when no other radio is
         /// checked, including when none is checked at all.
         /// </summary>
         protected virtual PositionDataTreeItemMappingType GetSelectedTreeItemType()
@@ -285,12 +283,12 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
             if (calculatedFieldsRBtn.Checked)
             {
-                return PositionDataTreeItemMappingType.Calculated;
+                return PositionDataTreeItemMappingType.CalculatedField;
             }
 
             if (lookUpRulesRBtn.Checked)
             {
-                return PositionDataTreeItemMappingType.LookUp;
+                return PositionDataTreeItemMappingType.LookUpRule;
             }
 
             if (sourceTreeMappingItemExpression.Checked)
@@ -303,7 +301,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
                 return PositionDataTreeItemMappingType.Empty;
             }
 
-            return PositionDataTreeItemMappingType.SourceColumn;
+            return PositionDataTreeItemMappingType.InputDatasetColumn;
         }
 
         /// <summary>
@@ -312,7 +310,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
         /// </summary>
         private int? GetSelectedSourceColumnID()
         {
-            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.SourceColumn)
+            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.InputDatasetColumn)
             {
                 return null;
             }
@@ -323,7 +321,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
         private int? GetSelectedCalculatedFieldID()
         {
-            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.Calculated)
+            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.CalculatedField)
             {
                 return null;
             }
@@ -333,7 +331,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
         private int? GetSelectedLookUpRuleID()
         {
-            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.LookUp)
+            if (GetSelectedTreeItemType() != PositionDataTreeItemMappingType.LookUpRule)
             {
                 return null;
             }
@@ -391,13 +389,13 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.SourceColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     if (selectedInputDatasetColumnID == null)
                     {
                         break;
                     }
 
-                    // The cast runs only after the null check, so a SourceColumn row without a
+                    // The cast runs only after the null check, so an InputDatasetColumn row without a
                     // column ID keeps the combo unselected.
                     comboTreeMappingItemSource.SelectedValue = (int)selectedInputDatasetColumnID;
                     break;
@@ -410,7 +408,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
                     textExpression.Text = value;
                     break;
 
-                case PositionDataTreeItemMappingType.Calculated:
+                case PositionDataTreeItemMappingType.CalculatedField:
 
                     if (selectedCalculatedFieldID == null)
                     {
@@ -422,7 +420,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
                     break;
 
-                case PositionDataTreeItemMappingType.LookUp:
+                case PositionDataTreeItemMappingType.LookUpRule:
 
                     if (selectedLookUpRuleID == null)
                     {
@@ -558,7 +556,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
         }
 
         /// <summary>
-        /// Double-clicking a field name sets the combo text for SourceColumn and inserts the name
+        /// Double-clicking a field name sets the combo text for InputDatasetColumn and inserts the name
         /// into the text box for Constant or Expression. Other methods ignore it.
         /// </summary>
         private void sourceFieldsDataGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
@@ -567,7 +565,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
             switch (GetSelectedTreeItemType())
             {
-                case PositionDataTreeItemMappingType.SourceColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     comboTreeMappingItemSource.Text = fieldName;
                     break;
 

@@ -11,10 +11,8 @@ using SOLRETOR.Business;
 using SOLRETOR.Business.Configuration;
 using SOLRETOR.Common.Helpers;
 using SOLRETOR.Data;
-using SOLRETOR.Data.DataSets;
 using SOLRETOR.Data.Enums;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;
-using SOLRETOR.Data.RuleDO;
 using SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using SOLRETOR.Presentation.SynoLin.RuleEvaluators;
@@ -401,7 +399,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
     public String GetMapFileXmlContent()
     {
-      return GetControllerState().GenerateMappingInfoToString(this.LayerManager, MappingGeneratorType.VerificationTable);
+      return GetControllerState().GenerateMappingInfoToString(this.LayerManager, MappingGeneratorType.RSTranslator);
     }
 
     internal void ReloadCustomBuckets()
@@ -724,7 +722,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
     void OnOutputFileConditionChanged(object o, EventArgs e)
     {
-      this.outputFileDockContent.XmlEditorText = GetControllerState().GenerateMappingInfoToString(this.LayerManager, MappingGeneratorType.VerificationTable);
+      this.outputFileDockContent.XmlEditorText = GetControllerState().GenerateMappingInfoToString(this.LayerManager, MappingGeneratorType.RSTranslator);
     }
 
     void OnOutputFilesChanged(object o, EventArgs e)
@@ -773,8 +771,8 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       
       // One limit serves both result layers and takes the larger of the two: 500 and 2000 give
       // 2000.
-      var layerRowLimit = Math.Max(RSTranslatorConfiguration.Instance[LayerType.RML3].RowsLimitForOutputFiles,
-        RSTranslatorConfiguration.Instance[LayerType.RM3DMFB].RowsLimitForOutputFiles);
+      var layerRowLimit = Math.Max(RSTranslatorConfiguration.Instance[LayerType.Holdings].RowsLimitForOutputFiles,
+        RSTranslatorConfiguration.Instance[LayerType.Securities].RowsLimitForOutputFiles);
       
       this.rml3AndRm3dDockContent.XmlEditorText = this.Controller.LoadTextFromFile(path, layerRowLimit);
 
@@ -794,7 +792,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         {
           fileName = RelativePathHelper.RelativeToAbsolute(this.Controller.ControllerState.CommonStateConfiguration.OverlappedRecordsFilePath, Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
         }
-        this.GetOverlappedDataDockContent().BindSourceDataSchemaAsync(new ConnectionParams(fileName, DBConnectionType.CsvConnection));
+        this.GetOverlappedDataDockContent().BindSourceDataSchemaAsync(new ConnectionParams(fileName, DBConnectionType.CSV));
       }
       //Unprocessed data.
       this.GetUnprocessedDataDockContent().GridViewVisible = false;
@@ -808,7 +806,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         {
           fileName = RelativePathHelper.RelativeToAbsolute(this.Controller.ControllerState.CommonStateConfiguration.MissingRecordsFilePath, Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
         }
-        this.GetUnprocessedDataDockContent().BindSourceDataSchemaAsync(new ConnectionParams(fileName, DBConnectionType.CsvConnection));
+        this.GetUnprocessedDataDockContent().BindSourceDataSchemaAsync(new ConnectionParams(fileName, DBConnectionType.CSV));
       }
       
     }

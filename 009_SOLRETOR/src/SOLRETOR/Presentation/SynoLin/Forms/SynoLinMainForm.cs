@@ -492,7 +492,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
             // The sample is built from the whole layer manager with the real generator, not from
             // the selected position alone.
-            var mappingInfoAsXML = GetActiveMDIFormControllerState().GenerateMappingInfoToString(GetActiveMDIForm().LayerManager, Data.Enums.MappingGeneratorType.RealMappingGenerator);
+            var mappingInfoAsXML = GetActiveMDIFormControllerState().GenerateMappingInfoToString(GetActiveMDIForm().LayerManager, Data.Enums.MappingGeneratorType.RSTranslator);
             ViewResultXMLDialog dlg = new ViewResultXMLDialog(mappingInfoAsXML);
             dlg.Text = string.Format("Xml sample for posotion {0} ({1})", position.Description, PostionTypeProxy.Instance.GetPostionTypeByID(position.TypeID)).ToString();
             dlg.ShowDialog();
@@ -567,7 +567,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
                 bool generated = true;
                 if (!override_path)
                 {
-                    generated = GetActiveMDIFormControllerState().GenerateMappingFile(GetActiveMDIForm().LayerManager, configuration.IntermediateFilePath, configuration.ReportFilePath, Data.Enums.MappingGeneratorType.RealMappingGenerator);
+                    generated = GetActiveMDIFormControllerState().GenerateMappingFile(GetActiveMDIForm().LayerManager, configuration.IntermediateFilePath, configuration.ReportFilePath, Data.Enums.MappingGeneratorType.RSTranslator);
                     if (!generated)
                     {
                         ShowErrorDialog errorDlg = new ShowErrorDialog("Mapping file generation Error", string.Format("An error occured during generation of {0} and {1}.", configuration.IntermediateFilePath, configuration.ReportFilePath), string.Empty);
@@ -611,7 +611,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
             if (exportOutputFileDlg.ShowDialog() == DialogResult.OK)
             {
-                if (!GetActiveMDIFormControllerState().GenerateMappingFile(GetActiveMDIForm().LayerManager, exportOutputFileDlg.ExportFileName, exportOutputFileDlg.ReportFileName, Data.Enums.MappingGeneratorType.RealMappingGenerator))
+                if (!GetActiveMDIFormControllerState().GenerateMappingFile(GetActiveMDIForm().LayerManager, exportOutputFileDlg.ExportFileName, exportOutputFileDlg.ReportFileName, Data.Enums.MappingGeneratorType.RSTranslator))
                 {
                     ShowErrorDialog errorDlg = new ShowErrorDialog("Mapping file generation Error", string.Format("An error occured during generation of {0} and {1}.", exportOutputFileDlg.ExportFileName, exportOutputFileDlg.ReportFileName), string.Empty);
                     errorDlg.ShowDialog();
@@ -1315,8 +1315,8 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
                 featureValidator = this.GetActiveMDIForm().LayerManager.ActiveLayer.FeatureValidator;
                 // Both lists are empty when no project is open; with a project they hold display
                 // names in alphabetical order.
-                resultPositions = this.GetActiveMDIForm().LayerManager.GetStateLayerByType(Data.Enums.LayerType.RML).RMLSchemaData.RMLSchemaConfiguration.GetAvailablePositionsAlphabetically().Select(o => o.DisplayedPositionName).ToList();
-                reportPositions = this.GetActiveMDIForm().LayerManager.GetStateLayerByType(Data.Enums.LayerType.Report).RMLSchemaData.RMLSchemaConfiguration.GetAvailablePositionsAlphabetically().Select(o => o.DisplayedPositionName).ToList();
+                resultPositions = this.GetActiveMDIForm().LayerManager.GetStateLayerByType(Data.Enums.LayerType.Holdings).RMLSchemaData.RMLSchemaConfiguration.GetAvailablePositionsAlphabetically().Select(o => o.DisplayedPositionName).ToList();
+                reportPositions = this.GetActiveMDIForm().LayerManager.GetStateLayerByType(Data.Enums.LayerType.Securities).RMLSchemaData.RMLSchemaConfiguration.GetAvailablePositionsAlphabetically().Select(o => o.DisplayedPositionName).ToList();
             }
             else
             {

@@ -93,7 +93,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
         private void InitInfoSection()
         {
-            var columnTypeInt = (int)ColumnMappingType.DataColumn;
+            var columnTypeInt = (int)PositionDataTreeItemMappingType.InputDatasetColumn;
             var layerManager = _childForm.LayerManager;
             var builder = new StringBuilder();
             foreach (var layer in layerManager)
@@ -198,7 +198,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         {
             _childForm.SelectLayerTabByLayerType(issue.LayerType);
             // Custom bucket issues return before any position is focused or tree node selected.
-            if (issue.IssueSource == MappingValidationIssueSource.GlobalLayerCustomBucketsView)
+            if (issue.IssueSource == MappingValidationIssueSource.GlobalCustomBucketItem)
             {
                 _childForm.FocusOnGlobalCustomBucketsItem(issue.GlobalCustomBucketItem);
                 return;
@@ -209,16 +209,16 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             _childForm.FocusTreeViewOnSpecyfiedPositionId(issue.WorkingPositionID);
             switch (issue.IssueSource)
             {
-                case MappingValidationIssueSource.MappingTreeView:
+                case MappingValidationIssueSource.TreeItem:
                     _childForm.SelectTreeNodeByMappingItem(issue.MappingTreeItem);
                     break;
-                case MappingValidationIssueSource.GlobalLayerTreeView:
+                case MappingValidationIssueSource.FilterExpression:
                     _childForm.SelectFilterExpressionTreeNode(issue.FilterExpression);
                     break;
-                case MappingValidationIssueSource.GlobalLayerListView:
+                case MappingValidationIssueSource.FilterExpressionItem:
                     _childForm.SelectFilterExpressionItem(issue.FilterExpression, issue.FilterExpressionItem);
                     break;
-                case MappingValidationIssueSource.LookUpRulesView:
+                case MappingValidationIssueSource.LookUpRule:
                     _childForm.SelectLookUpRule(issue.LookUpRule);
                     break;
                 default:
@@ -307,11 +307,11 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             // Checks run in this order: custom bucket first, then lookup rule only when one is
             // attached, then no position ID means a global filter. A position ID that no longer
             // resolves shows "UNKNOWN".
-            if (item.IssueSource == MappingValidationIssueSource.GlobalLayerCustomBucketsView)
+            if (item.IssueSource == MappingValidationIssueSource.GlobalCustomBucketItem)
             {
                 return "Global Custom Bucket";
             }
-            if (item.LookUpRule != null && item.IssueSource == MappingValidationIssueSource.LookUpRulesView)
+            if (item.LookUpRule != null && item.IssueSource == MappingValidationIssueSource.LookUpRule)
             {
                 return "Lookup Rule";
             }

@@ -1,5 +1,5 @@
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System;
 
 namespace SOLRETOR.Presentation.SynoLin.Helpers

@@ -23,11 +23,11 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             switch (fieldType)
             {
                 case FieldType.Column:
-                    return PositionDataTreeItemMappingType.DatasetColumn;
+                    return PositionDataTreeItemMappingType.InputDatasetColumn;
                 case FieldType.CalculatedField:
                     return PositionDataTreeItemMappingType.CalculatedField;
                 case FieldType.LookupRule:
-                    return PositionDataTreeItemMappingType.LookUp;
+                    return PositionDataTreeItemMappingType.LookUpRule;
                 default:
                     throw new NotImplementedException();
             }
@@ -42,15 +42,15 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
         public static FieldType GetFieldTypeEquivalent(PositionDataTreeItemMappingType mappingType)
         {
             // This reverses GetMappingItemEquivalent for the same three pairs, so Column maps to
-            // DatasetColumn and back to Column. Filter, StandardValue, MultiMapWithoutAutofill and
+            // InputDatasetColumn and back to Column. Constant, Expression, Empty and
             // any other mapping type throw.
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.DatasetColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     return FieldType.Column;
                 case PositionDataTreeItemMappingType.CalculatedField:
                     return FieldType.CalculatedField;
-                case PositionDataTreeItemMappingType.LookUp:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     return FieldType.LookupRule;
                 default:
                     throw new NotImplementedException();

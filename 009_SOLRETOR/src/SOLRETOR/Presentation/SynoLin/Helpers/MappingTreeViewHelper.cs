@@ -129,10 +129,10 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             keyNode.ForeColor = MappingVisualizationHelper.GetTreeNodeColor(globalCustomBucket, true);
             valueNode.ForeColor = MappingVisualizationHelper.GetTreeNodeColor(globalCustomBucket, false);
 
-            keyNode.SelectedImageIndex = MappingVisualizationHelper.GetTreeIconIndex(globalCustomBucket, CustomBucketNodeType.DimensionKey);
+            keyNode.SelectedImageIndex = MappingVisualizationHelper.GetTreeIconIndex(globalCustomBucket, CustomBucketNodeType.CustomBucketDimension);
             keyNode.ImageIndex = keyNode.SelectedImageIndex;
 
-            valueNode.SelectedImageIndex = MappingVisualizationHelper.GetTreeIconIndex(globalCustomBucket, CustomBucketNodeType.DimensionValue);
+            valueNode.SelectedImageIndex = MappingVisualizationHelper.GetTreeIconIndex(globalCustomBucket, CustomBucketNodeType.CustomBucketValue);
             valueNode.ImageIndex = valueNode.SelectedImageIndex;
         }
 
@@ -156,7 +156,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                     }
                     break;
 
-                case PositionDataTreeItemMappingType.LookupRule:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     if (!mappingTreeItem.IsLookUpRuleIDNull())
                     {
                         RSTranslatorControllerStateDO.LookUpRulesRow lookUpRulesRow = lookUpRules.Where(item => item.ID == mappingTreeItem.LookUpRuleID).FirstOrDefault();
@@ -174,8 +174,8 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                     }
                     break;
 
-                case PositionDataTreeItemMappingType.RestrictedSelection:
-                    // Only a restricted selection that is neither unary nor restricted is shown as
+                case PositionDataTreeItemMappingType.Empty:
+                    // Only an Empty mapping on an item that is neither unary nor restricted is shown as
                     // "<Empty Field>"; otherwise it gets no value text.
                     if (!mappingTreeItem.IsUnary && !mappingTreeItem.IsRestricted)
                     {
@@ -240,9 +240,9 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
         {
             CustomBucketNodeDescripor descriptor = stateLayer.GetDescriptorForDock(keyNodePrefix, valueNodePrefix, true, customBucketRow, dataSetColumns, calculatedFields, lookUpRules);
             // The name node is updated last because it appends to the text already set on it.
-            keyNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, descriptor.KeyNode, stateLayer, CustomBucketNodeType.DimensionKey);
-            valueNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, descriptor.ValueNode, stateLayer, CustomBucketNodeType.DimensionValue);
-            nameNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, nameNode.Text, stateLayer, CustomBucketNodeType.Dimension);
+            keyNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, descriptor.KeyNode, stateLayer, CustomBucketNodeType.CustomBucketDimension);
+            valueNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, descriptor.ValueNode, stateLayer, CustomBucketNodeType.CustomBucketValue);
+            nameNode.Text = AddPostProcessRuleExtensionIfNeeded(customBucketRow, nameNode.Text, stateLayer, CustomBucketNodeType.CustomBucketName);
         }
 
         private static string AddPostProcessRuleExtensionIfNeeded(RSTranslatorControllerStateDO.GlobalCustomBucketsRow customBucketRow, string existingValue, StateLayer stateLayer, CustomBucketNodeType nodeType)

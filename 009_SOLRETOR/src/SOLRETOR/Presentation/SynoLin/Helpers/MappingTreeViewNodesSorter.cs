@@ -1,4 +1,4 @@
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Collections;

@@ -1,7 +1,7 @@
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -150,9 +150,9 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             if (!mappingTreeItem.IsCalculatedFieldIDNull()) return true;
             if (!mappingTreeItem.IsLookUpRuleIDNull()) return true;
             if (!mappingTreeItem.IsInputDatasetColumnIDNull()) return true;
-            // A standard value counts as mapped only for items that are neither unary nor
+            // An Empty mapping counts as mapped only for items that are neither unary nor
             // restricted.
-            if (mappingTreeItem.TreeItemMappingType == (int)PositionDataTreeItemMappingType.StandardValue) if (!mappingTreeItem.IsUnary && !mappingTreeItem.IsRestricted) return true;
+            if (mappingTreeItem.TreeItemMappingType == (int)PositionDataTreeItemMappingType.Empty) if (!mappingTreeItem.IsUnary && !mappingTreeItem.IsRestricted) return true;
             // A TreeItemValue that is not null but empty does not count as mapped.
             if (!mappingTreeItem.IsTreeItemValueNull()) if (!string.IsNullOrEmpty(mappingTreeItem.TreeItemValue)) return true;
             return false;
@@ -171,20 +171,20 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             if (checkKeyNode)
             {
                 if (!customBucket.IsCustomDimensionColumnIDNull()) return true;
-                // Unlike the tree-item overload, StandardValue alone counts as mapped here.
-                // CalculatedField and LookUp count only when their ID is also set.
-                if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.StandardValue) return true;
+                // Unlike the tree-item overload, Empty alone counts as mapped here.
+                // CalculatedField and LookUpRule count only when their ID is also set.
+                if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.Empty) return true;
                 if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.CalculatedField && !customBucket.IsCustomDimensionCalculatedFieldIDNull()) return true;
-                if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.LookUp && !customBucket.IsCustomDimensionLookUpRuleIDNull()) return true;
+                if (customBucket.CustomDimensionMappingType == (int)PositionDataTreeItemMappingType.LookUpRule && !customBucket.IsCustomDimensionLookUpRuleIDNull()) return true;
                 if (!customBucket.IsCustomDimensionValueNull()) if (!string.IsNullOrEmpty(customBucket.CustomDimensionValue)) return true;
                 return false;
             }
             else
             {
                 if (!customBucket.IsCustomBucketValueColumnIDNull()) return true;
-                if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.StandardValue) return true;
+                if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.Empty) return true;
                 if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.CalculatedField && !customBucket.IsCustomBucketValueCalculatedFieldIDNull()) return true;
-                if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.LookUp && !customBucket.IsCustomBucketValueLookUpRuleIDNull()) return true;
+                if (customBucket.CustomBucketValueMappingType == (int)PositionDataTreeItemMappingType.LookUpRule && !customBucket.IsCustomBucketValueLookUpRuleIDNull()) return true;
                 if (!customBucket.IsCustomBucketValueNull()) if (!string.IsNullOrEmpty(customBucket.CustomBucketValue)) return true;
                 return false;
             }
@@ -267,7 +267,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                 // 17/16.
                 switch ((PositionDataTreeItemMappingType)mappingTreeItem.TreeItemMappingType)
                 {
-                    case PositionDataTreeItemMappingType.DatasetColumn:
+                    case PositionDataTreeItemMappingType.InputDatasetColumn:
                         if (mappingTreeItem.IsObligatory)
                         {
                             return 10;
@@ -276,7 +276,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                         {
                             return 3;
                         }
-                    case PositionDataTreeItemMappingType.MultiMapWithoutAutofill:
+                    case PositionDataTreeItemMappingType.Constant:
                         if (mappingTreeItem.IsObligatory)
                         {
                             return 11;
@@ -285,7 +285,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                         {
                             return 4;
                         }
-                    case PositionDataTreeItemMappingType.Filter:
+                    case PositionDataTreeItemMappingType.Expression:
                         // filter mapped
                         if (mappingTreeItem.IsObligatory)
                         {
@@ -304,7 +304,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                         {
                             return 14;
                         }
-                    case PositionDataTreeItemMappingType.LookUp:
+                    case PositionDataTreeItemMappingType.LookUpRule:
                         if (mappingTreeItem.IsObligatory)
                         {
                             return 17;
@@ -313,8 +313,8 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                         {
                             return 16;
                         }
-                    // StandardValue shares icons 11 and 4 with MultiMapWithoutAutofill.
-                    case PositionDataTreeItemMappingType.StandardValue:
+                    // Empty shares icons 11 and 4 with Constant.
+                    case PositionDataTreeItemMappingType.Empty:
                         if (mappingTreeItem.IsObligatory)
                         {
                             return 11;
@@ -359,7 +359,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
         {
             // Only the dimension-name node reads the key columns. Every other node type is checked
             // against the bucket-value columns.
-            bool checkKeyNode = nodeType == CustomBucketNodeType.CustomDimensionName;
+            bool checkKeyNode = nodeType == CustomBucketNodeType.CustomBucketDimension;
             // if node is not mapped, there is no icon to use
             if (!IsMappingTreeItemMapped(customBucketRow, checkKeyNode))
             {
@@ -368,34 +368,34 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             }
 
             // the node is mapped
-            PositionDataTreeItemMappingType mappingType = PositionDataTreeItemMappingType.MultiMapWithoutAutofill;
-            // Node types other than the two cases keep MultiMapWithoutAutofill, so a mapped node
+            PositionDataTreeItemMappingType mappingType = PositionDataTreeItemMappingType.Constant;
+            // Node types other than the two cases keep Constant, so a mapped node
             // of another type shows icon 4.
             switch (nodeType)
             {
-                case CustomBucketNodeType.CustomDimensionName:
+                case CustomBucketNodeType.CustomBucketDimension:
                     mappingType = (PositionDataTreeItemMappingType)customBucketRow.CustomDimensionMappingType;
                     break;
-                case CustomBucketNodeType.CustomDimensionValue:
+                case CustomBucketNodeType.CustomBucketValue:
                     mappingType = (PositionDataTreeItemMappingType)customBucketRow.CustomBucketValueMappingType;
                     break;
             }
             switch (mappingType)
             {
-                case PositionDataTreeItemMappingType.DatasetColumn:
+                case PositionDataTreeItemMappingType.InputDatasetColumn:
                     return 3;
-                case PositionDataTreeItemMappingType.MultiMapWithoutAutofill:
+                case PositionDataTreeItemMappingType.Constant:
                     return 4;
-                case PositionDataTreeItemMappingType.Filter:
+                case PositionDataTreeItemMappingType.Expression:
                     // filter mapped
                     return 5;
                 case PositionDataTreeItemMappingType.CalculatedField:
                     // calc field mapped
                     return 14;
-                case PositionDataTreeItemMappingType.LookUp:
+                case PositionDataTreeItemMappingType.LookUpRule:
                     // rule mapped
                     return 16;
-                // StandardValue has no case here and returns 1, the same icon as an unmapped node.
+                // Empty has no case here and returns 1, the same icon as an unmapped node.
                 default:
                     return 1;
             }

@@ -12,7 +12,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
   using SOLRETOR.Common.Helpers;
   using SOLRETOR.Data;
   using SOLRETOR.Data.Enums;
-  using SOLRETOR.Data.RSTranslatorControllerStateDO;
+  using static SOLRETOR.Data.RSTranslatorControllerStateDO;
   using SOLRETOR.Presentation.SynoLin.Dialogs;
   using SOLRETOR.Presentation.SynoLin.Dialogs.ProgressiveLoader;
   using RSTranslator.Dialogs;
@@ -64,22 +64,22 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
         case ProgressiveLoaderStepType.LoadFileHeader:
           HandleLoadFileHeaderFailIssue();
           break;
-        case ProgressiveLoaderStepType.InputSourceLoad:
+        case ProgressiveLoaderStepType.ValidateInputSourceLocked:
           HandleInputSourceFileLocked();
           break;
-        case ProgressiveLoaderStepType.LoadMapping:
+        case ProgressiveLoaderStepType.LoadMappingDO:
           HandleLoadMappingFailIssue();
           break;
-        case ProgressiveLoaderStepType.UpdateConnectionString:
+        case ProgressiveLoaderStepType.LoadDataFromInputSource:
           HandleWrongConnectionStringIssue();
           break;
-        case ProgressiveLoaderStepType.CheckInputDSConsistancy:
+        case ProgressiveLoaderStepType.ValidateInputSourceConsistency:
           HandleInputSourceConsistencyIssue();
           break;
-        case ProgressiveLoaderStepType.CheckEnvironmentSettings:
+        case ProgressiveLoaderStepType.CopyEnvironmentSettings:
           HandleEnvironmentSettingsIssue();
           break;
-        case ProgressiveLoaderStepType.CheckAllowedFeatures:
+        case ProgressiveLoaderStepType.CheckLicenseFeatures:
           HandleAllowedFeaturesIssue();
           break;
       }

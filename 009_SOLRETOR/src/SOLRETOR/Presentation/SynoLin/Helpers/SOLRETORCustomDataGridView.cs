@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using SOLRETOR.Business;
 using SOLRETOR.Business.Helpers;
 using SOLRETOR.Business.StateLayers;
-using SOLRETOR.Data.RSTranslatorControllerStateDO;
+using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using System.Linq;
 
 namespace SOLRETOR.Presentation.SynoLin.Helpers

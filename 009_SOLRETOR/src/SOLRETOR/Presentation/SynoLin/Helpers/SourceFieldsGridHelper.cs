@@ -9,7 +9,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
   using SOLRETOR.Business.Helpers;
   using SOLRETOR.Business.StateLayers;
   using SOLRETOR.Data.Enums;
-  using SOLRETOR.Data.RSTranslatorControllerStateDO;
+  using static SOLRETOR.Data.RSTranslatorControllerStateDO;
   using SOLRETOR.Presentation.SynoLin.frmRsTranslatorMain;
   using SOLRETOR.Presentation.SynoLin.Properties;
 

@@ -23,19 +23,19 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
         {
             switch (type)
             {
-                case SynchronizationMappingCleaningType.WoringPositionLookupRulesID:
+                case SynchronizationMappingCleaningType.NodeMapping:
                     return "Mapping tree item";
-                case SynchronizationMappingCleaningType.CustomBucketsValueNodeID:
+                case SynchronizationMappingCleaningType.CustomBucketsValueMapping:
                     return "CustomBuckets item (Value)";
-                case SynchronizationMappingCleaningType.CustomBucketsKeyNodeID:
+                case SynchronizationMappingCleaningType.CustomBucketsDimensionMapping:
                     return "CustomBuckets item (Dimension)";
-                case SynchronizationMappingCleaningType.FilterExpressionsRuleName:
+                case SynchronizationMappingCleaningType.FilterMapping:
                     return "Filter expression (Rule name->Expression)";
-                case SynchronizationMappingCleaningType.CalculatedFieldsExpressionFieldName:
+                case SynchronizationMappingCleaningType.CalculatedFieldMapping:
                     return "Calculated Field";
-                case SynchronizationMappingCleaningType.LookUpRulesFieldName:
+                case SynchronizationMappingCleaningType.LookUpRuleMapping:
                     return "LookUp Rule";
-                case SynchronizationMappingCleaningType.WorkingPositionPostProcessingRulesID:
+                case SynchronizationMappingCleaningType.PostProcessRulesMapping:
                     return "PostProcessing Rule";
                 default:
                     return "Unknown";
@@ -54,7 +54,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                 var mappingPositionAndField = (row.MappedRow + " - " + row.SourceField);
                 // Custom bucket rows already carry "dimension - value" in MappedRow, so the source
                 // field is left off.
-                if (row.CleaningType == SynchronizationMappingCleaningType.CustomBucketsKeyNodeID || row.CleaningType == SynchronizationMappingCleaningType.CustomBucketsValueNodeID)
+                if (row.CleaningType == SynchronizationMappingCleaningType.CustomBucketsDimensionMapping || row.CleaningType == SynchronizationMappingCleaningType.CustomBucketsValueMapping)
                     mappingPositionAndField = row.MappedRow;
                 // The first entry for a position seeds the added and updated lists empty; later
                 // entries only append to the deleted list.
@@ -93,8 +93,8 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                 // directly.
                 if (items.Count() == 2)
                 {
-                    var dimension = items.Where(o => o.CleaningType == SynchronizationMappingCleaningType.CustomBucketsKeyNodeID).FirstOrDefault();
-                    var value = items.Where(o => o.CleaningType == SynchronizationMappingCleaningType.CustomBucketsValueNodeID).FirstOrDefault();
+                    var dimension = items.Where(o => o.CleaningType == SynchronizationMappingCleaningType.CustomBucketsDimensionMapping).FirstOrDefault();
+                    var value = items.Where(o => o.CleaningType == SynchronizationMappingCleaningType.CustomBucketsValueMapping).FirstOrDefault();
 
                     if (value != null && dimension != null)
                     {
@@ -110,7 +110,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                     {
                         CustomBucketNodeDescripor nodeTree = layer.GetCustomNodeInfo(string.Empty, string.Empty, true, customBucketRow);
                         string mappingItem = string.Empty;
-                        if (item.CleaningType == SynchronizationMappingCleaningType.CustomBucketsKeyNodeID)
+                        if (item.CleaningType == SynchronizationMappingCleaningType.CustomBucketsDimensionMapping)
                         {
                             var valueNodeName = string.IsNullOrEmpty(nodeTree.ValueNode) ? "<Empty Field>" : nodeTree.ValueNode;
                             mappingItem = item.MappedRow + " - " + valueNodeName;

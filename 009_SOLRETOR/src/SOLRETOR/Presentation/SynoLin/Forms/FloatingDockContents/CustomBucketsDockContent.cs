@@ -14,7 +14,6 @@ using SOLRETOR.Business;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using SOLRETOR.Presentation.SynoLin.Dialogs;
-using SOLRETOR.Data.DataAccess;
 
 using SOLRETOR.FeatureManager;
 
@@ -70,7 +69,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
             TreeNode globalCustomBucketNode = new TreeNode("Global Custom Buckets");
             // The root node carries ID -1 and a null row. Code that reads CustomBucket from a tag
             // must check NodeType first.
-            globalCustomBucketNode.Tag = new CustomBucketTreeNodeItem(-1, CustomBucketNodeType.GLOBAL_CUSTOM_BUCKET, null);
+            globalCustomBucketNode.Tag = new CustomBucketTreeNodeItem(-1, CustomBucketNodeType.GlobalCustomBucket, null);
             customBucketsTreeView.Nodes.Add(globalCustomBucketNode);
 
             foreach (RSTranslatorControllerStateDO.GlobalCustomBucketsRow customBucket in
@@ -79,15 +78,15 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
                 TreeNode customBucketNode = new TreeNode();
                 // The bucket node and its two children share the same ID and row. Only NodeType
                 // tells dimension, value and bucket apart.
-                customBucketNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.CUSTOM_BUCKET, customBucket);
+                customBucketNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.CustomBucketName, customBucket);
                 globalCustomBucketNode.Nodes.Add(customBucketNode);
 
                 TreeNode customDimensionNode = new TreeNode();
-                customDimensionNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.CUSTOM_DIMENSION, customBucket);
+                customDimensionNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.CustomBucketDimension, customBucket);
                 customBucketNode.Nodes.Add(customDimensionNode);
 
                 TreeNode customBucketValueNode = new TreeNode();
-                customBucketValueNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.BUCKET_VALUE, customBucket);
+                customBucketValueNode.Tag = new CustomBucketTreeNodeItem(customBucket.ID, CustomBucketNodeType.CustomBucketValue, customBucket);
                 customBucketNode.Nodes.Add(customBucketValueNode);
 
                 // Nodes are created without text, so what they show comes from this helper. It
@@ -118,7 +117,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
             // define out parameters explicitly.
             PostProcessRule postProcessRule = null;
             PositionDataTreeItemMappingType customBucketMappingType =
-                                    PositionDataTreeItemMappingType.STRING_VALUE;
+                                    PositionDataTreeItemMappingType.Constant;
             int? customBucketColumnID = null;
             int? customBucketCalculatedFielID = null;
             int? customBucketLookUpRuleID = null;
@@ -126,15 +125,15 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
 
             switch (customBucketNodeItem.NodeType)
             {
-                case CustomBucketNodeType.CUSTOM_DIMENSION:
+                case CustomBucketNodeType.CustomBucketDimension:
                     postProcessRule = GetPostProcessRuleForKey(customBucketNodeItem, out customBucketMappingType, out customBucketColumnID, out customBucketCalculatedFielID, out customBucketLookUpRuleID, out customBucketValue);
                     break;
 
-                case CustomBucketNodeType.BUCKET_VALUE:
+                case CustomBucketNodeType.CustomBucketValue:
                     postProcessRule = GetPostProcessRuleForValue(customBucketNodeItem, out customBucketMappingType, out customBucketColumnID, out customBucketCalculatedFielID, out customBucketLookUpRuleID, out customBucketValue);
                     break;
 
-                case CustomBucketNodeType.CUSTOM_BUCKET:
+                case CustomBucketNodeType.CustomBucketName:
                     // A bucket node has no mapping of its own, so only its post-process rule is
                     // looked up. Its column ID stays null.
                     postProcessRule = GetActiveStateLayer().GetPostProcessRuleByCustomBucketName(customBucketNodeItem.CustomBucket);
@@ -329,7 +328,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
             CustomBucketTreeNodeItem customBucketItem = selectedNode.Tag as CustomBucketTreeNodeItem;
             // The button deletes only when a bucket node is selected. It does nothing for the
             // root, dimension or value nodes.
-            if (customBucketItem == null || customBucketItem.NodeType != CustomBucketNodeType.CUSTOM_BUCKET)
+            if (customBucketItem == null || customBucketItem.NodeType != CustomBucketNodeType.CustomBucketName)
             {
                 return;
             }
@@ -364,8 +363,8 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
 
             // set the multimap using the dragged draggable items into dropped custom bucked
             CustomBucketTreeNodeItem customBucketTreeItem = dropNode.Tag as CustomBucketTreeNodeItem;
-            if (customBucketTreeItem.NodeType != CustomBucketNodeType.CUSTOM_DIMENSION &&
-                customBucketTreeItem.NodeType != CustomBucketNodeType.BUCKET_VALUE)
+            if (customBucketTreeItem.NodeType != CustomBucketNodeType.CustomBucketDimension &&
+                customBucketTreeItem.NodeType != CustomBucketNodeType.CustomBucketValue)
             {
                 return;
             }
@@ -452,13 +451,13 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
             // off below.
             switch (customBucketNodeItem.NodeType)
             {
-                case CustomBucketNodeType.CUSTOM_BUCKET:
+                case CustomBucketNodeType.CustomBucketName:
                     deleteToolStripMenuItem.Enabled = true;
                     this.editMappingToolStripMenuItem.Enabled = false;
                     this.clearFieldToolStripMenuItem.Enabled = false;
                     break;
-                case CustomBucketNodeType.CUSTOM_DIMENSION:
-                case CustomBucketNodeType.BUCKET_VALUE:
+                case CustomBucketNodeType.CustomBucketDimension:
+                case CustomBucketNodeType.CustomBucketValue:
                     deleteToolStripMenuItem.Enabled = false;
                     this.editMappingToolStripMenuItem.Enabled = true;
                     this.clearFieldToolStripMenuItem.Enabled = true;

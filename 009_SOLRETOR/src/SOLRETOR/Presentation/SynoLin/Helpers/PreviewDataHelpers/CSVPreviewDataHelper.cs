@@ -14,7 +14,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers.PreviewDataHelpers
     {
         protected override DBConnectionType GetDBConnectionType()
         {
-            return DBConnectionType.FileOrWebService;
+            return DBConnectionType.CSV;
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers.PreviewDataHelpers
             try
             {
                 InputDataStorageFillingHelper dataLoader = new InputDataStorageFillingHelper();
-                dataLoader.LoadDataFromInputSource(new ConnectionParams(connectionString, DBConnectionType.FileOrWebService), string.Empty, maxRowsCount, dataStorage, null);
+                dataLoader.LoadDataFromInputSource(new ConnectionParams(connectionString, DBConnectionType.CSV), string.Empty, maxRowsCount, dataStorage, null);
                 return true;
             }
             catch (Exception exc)

@@ -32,8 +32,8 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete
 
         public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
         {
-            // Unclassified queries bypass the grouping and take the base list behaviour.
-            if (queryInfo.ProcessingType == ProcessingType.UnClassified)
+            // Reporting queries bypass the grouping and take the base list behaviour.
+            if (queryInfo.ProcessingType == ProcessingType.Reporting)
             {
                 return base.WriteFieldList(layerType, formatter, queryInfo, positionType, fieldNode, currentRow, allData, dataIndices, distinctFieldName, layersConnector, indexForIDColumn);
             }

@@ -1,0 +1,10 @@
+namespace SOLRETOR.Data.Enums
+{
+    /// <summary>
+    /// Key of the output mapping generator in MappingGeneratorFactory.
+    /// </summary>
+    public enum MappingGeneratorType
+    {
+        RSTranslator
+    }
+}
