@@ -1,5 +1,4 @@
 using SOLRETOR.Business;
-using SOLRETOR.Business.MainLayers;
 using SOLRETOR.Business.MappingValidation;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Common;

@@ -1,5 +1,3 @@
-using SOLRETOR.Business.ExcelTranslator;
-using SOLRETOR.Business.MainLayers;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 

@@ -979,11 +979,14 @@ namespace SOLRETOR.Business
             newFilterExpression.FilterExpressionID = filterExpressionID;
             newFilterExpression.FilterExpressionType = filterExpressionType;
 
-            // When no operation is given, "==" is used. A non-empty operation argument is not
-            // stored on the new row.
+            // When no operation is given, "==" is used.
             if (string.IsNullOrEmpty(filterOperation))
             {
                 newFilterExpression.FilterOperation = DEFAULT_FILTER_OPERATION;
+            }
+            else
+            {
+                newFilterExpression.FilterOperation = filterOperation;
             }
 
             this.StateDO.FilterExpressionItems.AddFilterExpressionItemsRow(newFilterExpression);
@@ -2992,9 +2995,14 @@ namespace SOLRETOR.Business
                 return;
             }
 
-            // StateDO is replaced as a whole, so any row references held by views go stale. The
-            // notifications below make them reload.
+            // StateDO is replaced as a whole, so any row references held by views and by the
+            // layers' caches go stale. The caches are dropped, and the notifications below make
+            // the views reload.
             this.StateDO = newState.StateDO;
+            foreach (SOLRETOR.Business.StateLayers.StateLayer stateLayer in layerManager)
+            {
+                stateLayer.CleanupCaches();
+            }
             this.FileHeader = newState.FileHeader;
             // This goes through the property setter, which compares with the header just restored
             // and may set IsDirty. The line after it then overwrites IsDirty with the stored

@@ -128,6 +128,7 @@ namespace System.Data.OleDb
         public override string GetString(int ordinal) { return Convert.ToString(GetValue(ordinal), CultureInfo.InvariantCulture); }
         public override object GetValue(int ordinal) { return reader.GetValue(ordinal); }
         public override bool IsDBNull(int ordinal) { return reader.IsDBNull(ordinal); }
+        public override DataTable GetSchemaTable() { return reader.GetSchemaTable(); }
         public override bool NextResult() { return reader.NextResult(); }
         public override bool Read() { return reader.Read(); }
 

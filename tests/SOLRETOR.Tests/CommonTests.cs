@@ -18,6 +18,7 @@ namespace SOLRETOR.Tests
 
         public CommonTests()
         {
+            IsolatedAppData.Ensure();
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data")))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
@@ -108,30 +109,19 @@ namespace SOLRETOR.Tests
         [Fact]
         public void BatchSettingsAreSavedWithEncryptedPasswordsAndReadBack()
         {
-            string path = CIBConfigurationHelper.GetConfigFilePath();
-            string backup = File.Exists(path) ? File.ReadAllText(path) : null;
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            try
-            {
-                CIBConfigurationHelper.SaveConfiguration(folder, "user", "pässword", "PROD", folder, "Nightly", "run.bat", "Local", "web", "web-secret");
+            Directory.CreateDirectory(Path.GetDirectoryName(CIBConfigurationHelper.GetConfigFilePath()));
 
-                string saved = File.ReadAllText(path);
-                Assert.DoesNotContain("pässword", saved);
-                Assert.DoesNotContain("web-secret", saved);
+            CIBConfigurationHelper.SaveConfiguration(folder, "user", "pässword", "PROD", folder, "Nightly", "run.bat", "Local", "web", "web-secret");
 
-                CIBConfigurationHelper.LoadConfiguration();
-                Assert.Equal("pässword", CIBConfigurationHelper.UserPassword);
-                Assert.Equal("web-secret", CIBConfigurationHelper.WebUserPassword);
-                Assert.Equal("prod", CIBConfigurationHelper.DesirableEnvironment);
-                Assert.Equal("Nightly", CIBConfigurationHelper.BatchNameValue);
-            }
-            finally
-            {
-                if (backup == null)
-                    File.Delete(path);
-                else
-                    File.WriteAllText(path, backup);
-            }
+            string saved = File.ReadAllText(CIBConfigurationHelper.GetConfigFilePath());
+            Assert.DoesNotContain("pässword", saved);
+            Assert.DoesNotContain("web-secret", saved);
+
+            CIBConfigurationHelper.LoadConfiguration();
+            Assert.Equal("pässword", CIBConfigurationHelper.UserPassword);
+            Assert.Equal("web-secret", CIBConfigurationHelper.WebUserPassword);
+            Assert.Equal("prod", CIBConfigurationHelper.DesirableEnvironment);
+            Assert.Equal("Nightly", CIBConfigurationHelper.BatchNameValue);
         }
     }
 }

@@ -1,6 +1,5 @@
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Common.DataLoader;
 
 namespace SOLRETOR.Business.EnvironmentSettings
 {

@@ -65,6 +65,15 @@ namespace SOLRETOR.Business.Helpers
                     break;
             }
 
+            // Mono returns no raw XML for these sections, so there the section is read from the
+            // file itself.
+            if (want == null)
+            {
+                XmlDocument configDocument = new XmlDocument();
+                configDocument.Load(exeFilePath + ".config");
+                want = configDocument.SelectSingleNode("/configuration/LayersConfiguration/" + layerType + "/LayerSettings").OuterXml;
+            }
+
             Dictionary<string, string> dic = new Dictionary<string, string>();
 
             XmlDocument doc = new XmlDocument();

@@ -1,4 +1,3 @@
-using SOLRETOR.Common.Logging;
 using System.IO;
 using System.Windows.Forms;
 

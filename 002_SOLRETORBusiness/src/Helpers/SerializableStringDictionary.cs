@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System;
 using System.Xml.Serialization;
-using SOLRETOR.Common.Logging;
 
 namespace SOLRETOR.Business.Helpers
 {

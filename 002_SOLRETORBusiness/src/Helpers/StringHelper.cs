@@ -7,7 +7,7 @@ using System;
 
 namespace SOLRETOR.Business.Helpers
 {
-    public class StringHelper
+    public static class StringHelper
     {
         public static bool IsStringEnquoted(string str)
         {
@@ -40,7 +40,7 @@ namespace SOLRETOR.Business.Helpers
             return string.Format("\"{0}\"", str);
         }
 
-        public static string EmbraceColumnName(string columnName)
+        public static string EmbraceColumnName(this string columnName)
         {
             var badSymbols = " #./-+";
             var symbolsArr = badSymbols.ToCharArray();

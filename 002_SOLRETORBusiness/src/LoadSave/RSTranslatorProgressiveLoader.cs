@@ -3,7 +3,6 @@ using System.Linq;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes;
 using SOLRETOR.Business.LoadSave.ProgressiveLoader;
-using SOLRETOR.Business.LoadSave.ProgressiveLoader.Repository;
 using SOLRETOR.Data.Enums;
 
 namespace SOLRETOR.Business.LoadSave

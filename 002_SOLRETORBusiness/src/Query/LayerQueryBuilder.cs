@@ -357,7 +357,7 @@ namespace SOLRETOR.Business.Query
         private System.Collections.Hashtable GetConfigurationSettings(LayerType layerType)
         {
             // Get the configuration
-            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             // Get the section
             System.Collections.Hashtable settings = new System.Collections.Hashtable();

@@ -1,7 +1,6 @@
 using System;
 using SOLRETOR.Business;
 using SOLRETOR.Business.StateLayers;
-using SOLRETOR.Business.LoadSave.ProgressiveLoader.Repository;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 

@@ -9,7 +9,6 @@ using SOLRETOR.Business.Helpers;
 using SOLRETOR.Business.Reporting;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Common.Helpers;
-using SOLRETOR.Common.Utility;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;

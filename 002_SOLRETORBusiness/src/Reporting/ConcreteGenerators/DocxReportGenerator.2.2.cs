@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SOLRETOR.Business.Reporting.DataModel;
 
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
-using SOLRETOR.Common.Helpers.Extensions;
 using Body = DocumentFormat.OpenXml.Wordprocessing.Body;
 
 namespace SOLRETOR.Business.Reporting.ConcreteGenerators
@@ -225,8 +223,8 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                 }
 
                 List<ColumnUsageDataModel> rowsForWorkingPos = columnModelsForColumn.Where(row => row.WorkingPositionDescription == postion).ToList();
-                // The row already holds the source field name cell from CreateColumnNameTableRow.
-                WriteWorkingPositionsTableRow(table, currentTableRow, rowsForWorkingPos, skipColumnNameParam: true, emptyCellCount: 2);
+                // This table has a Filter expressions column; later rows skip the name and position cells.
+                WriteWorkingPositionsTableRow(table, currentTableRow, rowsForWorkingPos, addFilterExpression: true, emptyCellNumber: 2);
             }
         }
 
@@ -283,7 +281,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
             TableRow currentTableRow = columnTableRow;
             foreach (string posType in posAndRows.Keys)
             {
-                WriteWorkingPositionsTableRow(table, currentTableRow, posAndRows[posType], skipColumnNameParam: false, emptyCellCount: 3);
+                WriteWorkingPositionsTableRow(table, currentTableRow, posAndRows[posType], addFilterExpression: false, emptyCellNumber: 3);
 
                 // A new row is appended only between groups, so no empty row trails the last
                 // position.

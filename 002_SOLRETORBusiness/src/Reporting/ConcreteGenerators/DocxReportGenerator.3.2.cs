@@ -16,10 +16,10 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
         {
             var distinctLookUpRulesPart = rowsForLookUpRules.Select(s => new
             {
-                s.ColumnNameToAdd,
-                s.Source,
-                s.LookUpKey,
-                s.LookUpValue
+                s.LookUpRuleDescription.ColumnNameToAdd,
+                s.LookUpRuleDescription.Source,
+                s.LookUpRuleDescription.LookUpKey,
+                s.LookUpRuleDescription.LookUpValue
 
             }).Distinct();
             // Returns without writing anything when the rows hold more than one distinct

@@ -7,7 +7,6 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DocumentFormat.OpenXml.Packaging;
 
-using SOLRETOR.Business.Reporting.Configuration;
 using SOLRETOR.Common.Helpers;
 using System.ComponentModel.Design;
 using d = DocumentFormat.OpenXml.Drawing;

@@ -6,15 +6,10 @@ using System.Text;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using SOLRETOR.Business.Reporting.ReportSpecificDataModels;
 using SOLRETOR.Business.StateLayers;
-using SOLRETOR.Business.UIQueryModels;
 using BookmarkEnd = DocumentFormat.OpenXml.Wordprocessing.BookmarkEnd;
 using BookmarkStart = DocumentFormat.OpenXml.Wordprocessing.BookmarkStart;
-using Color = DocumentFormat.OpenXml.Drawing.Color;
-using Page = DocumentFormat.OpenXml.Wordprocessing.Page;
 using Shape = DocumentFormat.OpenXml.Vml.Shape;
-using ShapeType = DocumentFormat.OpenXml.Vml.ShapeType;
 using Stroke = DocumentFormat.OpenXml.Vml.Stroke;
 using StrokeJoinStyleValues = DocumentFormat.OpenXml.Vml.StrokeJoinStyleValues;
 using Underline = DocumentFormat.OpenXml.Wordprocessing.Underline;
@@ -182,6 +177,8 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
 			}
 
 
+			// The section properties (page size, header and footer) must be the body's last child.
+			body1.Append(body1.RemoveChild(body1.GetFirstChild<SectionProperties>()));
 			document1.Append(body1);
 			mainDocumentPart.Document = document1;
 		}

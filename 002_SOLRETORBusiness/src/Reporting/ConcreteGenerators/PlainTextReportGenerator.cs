@@ -102,6 +102,10 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
 
         private void WritePositionFilter(TextWriter writer, ReportingFilterExpressionDataModel expressionModel, bool forGlobalFilter)
         {
+            // A position without a filter has no filter model (the generator sets none); its section is left out.
+            if (expressionModel == null)
+                return;
+
             writer.WriteLine();
             writer.WriteLine(forGlobalFilter ? "GLOBAL FILTER" : "POSITION FILTER:");
 

@@ -37,11 +37,10 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
             {
                 using (StorageController storage = new StorageController(controllerState.MappingFileName))
                 {
-                    // Encoding.ASCII turns any non-ASCII header character into '?', so such
-                    // project names come back altered.
+                    // The header was written as UTF-8, so it is read back as UTF-8.
                     string header = storage.GetSectionValue("Header", false);
 
-                    MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(header));
+                    MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(header));
 
                     controllerState.FileHeader.LoadFromStream(stream);
 

@@ -38,9 +38,8 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
                 {
                     string mappingString = storage.GetSectionValue("Body", false);
 
-                    // Bytes are built with Encoding.ASCII, so non-ASCII characters in the body
-                    // become '?' before they are parsed.
-                    MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(mappingString));
+                    // The body was written as UTF-8, so it is read back as UTF-8.
+                    MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(mappingString));
 
                     // The factory selects the load/save implementation by file format version.
                     BaseLoadSaveMappingController loadSaveController = LoadSaveMappingControllerFactory.Instance.CreateLoadSaveController(
