@@ -99,6 +99,8 @@ namespace PrinoVia
             remoteConnectionMode = Settings.Default.remoteConnectionMode;
             remoteIncomingDir = remoteEnvironment + "/" + Settings.Default.remoteIncomingDir;
             remoteOutgoingDir = remoteEnvironment + "/" + Settings.Default.remoteOutgoingDir;
+            localIncomingDir = Settings.Default.localIncomingDir;
+            localOutgoingDir = Settings.Default.localOutgoingDir;
 
             // This is used to determine a position date
             enrichedPositionsDir = @"D:\ZALLERIA\EVTANIX\MSCI_PositionImport\downloads\";
@@ -111,11 +113,11 @@ namespace PrinoVia
 
             if (remoteConnectionMode.ToUpper() == "SFTP")
             {
-                sftp = new SftpRenci();
+                sftp = new SftpRenci(_server, _portNumber, _userName, _password);
             }
             else if (remoteConnectionMode.ToUpper() == "FTP")
             {
-                ftp = new Ftp();
+                ftp = new Ftp(_portNumber != 0 ? _server + ":" + _portNumber : _server, _userName, _password);
             }
         }
         /// <summary>
@@ -123,6 +125,27 @@ namespace PrinoVia
         /// and its value is the next element, so switch order does not matter.
         /// </summary>
         static int Main(string[] args)
+        {
+            try
+            {
+                if (!Debugger.IsAttached)
+                {
+                    CheckTalsaVelLicense();
+                }
+            } catch (Exception e)
+            {
+                Console.WriteLine(DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") + ":" + e.Message);
+                ERROR_CODE = -1;
+                Console.WriteLine((ERROR_CODE));
+                return ERROR_CODE;
+            }
+            return Run(args);
+        }
+
+        /// <summary>
+        /// The work after the licence check: parses the switches and runs the action.
+        /// </summary>
+        internal static int Run(string[] args)
         {
             
             const string helpString = @"
@@ -147,11 +170,6 @@ namespace PrinoVia
 
             try
             {
-                if (!Debugger.IsAttached)
-                {
-                    CheckTalsaVelLicense();
-                }
-
                 // /H only prints usage; parsing and the selected action still run.
                 if (args.Contains("/H"))
                 {
@@ -239,6 +257,8 @@ namespace PrinoVia
                     useGraddon = true;
                 }
 
+                InitSettings();
+
                 // The /DT text is inserted verbatim, not resolved. With mask "clnt_yyyymmdd.cntl",
                 // client "AB" and "/DT T1", _cntl is "AB_T1.cntl" and _cntlx is "AB_T1.cntlx". The
                 // tokens must be lowercase to be replaced.
@@ -265,7 +285,7 @@ namespace PrinoVia
                         // timeout just skips the download and leaves the exit code at 0.
                         if (outgoingFiles.Length > 0)
                         {
-                            uploadFiles(outgoingFiles, toDir);
+                            uploadFiles(outgoingFiles, remoteIncomingDir);
                             if (isMSProcessCompleted(remoteIncomingDir, _cntlx))
                             {
                                 Console.WriteLine("Waiting for processed files");
@@ -279,6 +299,7 @@ namespace PrinoVia
                     else if (action == "BACKTEST")
                     {
                         Thread.Sleep(5000);
+                        outgoingFiles = Directory.GetFiles(localOutgoingDir);
                         uploadFiles(outgoingFiles, remoteIncomingDir);
                         if (isMSProcessCompleted(remoteIncomingDir, _cntlx))
                         {
@@ -334,21 +355,20 @@ namespace PrinoVia
                     }
                     else if (action == "DOWNLOAD_MS")
                     {
-                        // fromDir and toDir come from fixed positions 1 and 2 of args, regardless
-                        // of switches. Only the FTP branch uses them; the SFTP branch uses the
-                        // configured folders.
-                        if (args.Length > 1)
+                        // fromDir and toDir come from /RMT and /LCL, else the configured folders.
+                        // Only the FTP branch uses them; the SFTP branch uses the configured folders.
+                        if (_remotePath != "")
                         {
-                            fromDir = args[1];
+                            fromDir = _remotePath;
                         }
                         else
                         {
                             fromDir = remoteOutgoingDir;
                         }
 
-                        if (args.Length > 2)
+                        if (_localPath != "")
                         {
-                            toDir = args[2];
+                            toDir = _localPath;
                         }
                         else
                         {

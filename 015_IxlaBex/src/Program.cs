@@ -7,6 +7,7 @@ using System.Net.Security;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Configuration;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
@@ -19,6 +20,7 @@ using IxlaBex.WSGatewayPortfolioManagement;
 using IxlaBex.WSGatewayRiskAnalysis;
 using IxlaBex.WSGatewayRiskServerDirect;
 using IxlaBex.WSGatewaySecurityData;
+using CustomBucketValueDataTypes = IxlaBex.WSGatewayPortfolioManagement.CustomBucketValueDataTypes;
 
 namespace IxlaBex
 {
@@ -90,10 +92,10 @@ namespace IxlaBex
 		private static readonly String PRD_ADDRESS = "https://ondemand.riskmetrics.com/ondemand/soap/";
 
 		/// <summary>
-		/// The endpoint addresses below are built from this UAT default at type load. Main rebuilds
-		/// them after /TE is parsed.
+		/// The endpoint addresses below are built from this default (the WSGatewayAddress setting, else
+		/// UAT) at type load. Run rebuilds them after /TE is parsed.
 		/// </summary>
-		private static String ADDRESS = UAT_ADDRESS;
+		private static String ADDRESS = ConfigurationManager.AppSettings["WSGatewayAddress"] ?? UAT_ADDRESS;
 
 		private static String USERNAME = "ws@company.example";
 		private static String PASSWORD = "<password>";
@@ -146,7 +148,6 @@ namespace IxlaBex
 				System.Net.ServicePointManager.ServerCertificateValidationCallback =
 			  (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
 
-				int index = 0;
 				var program = new Program();
 
 				// The licence check runs only when no debugger is attached.
@@ -154,6 +155,28 @@ namespace IxlaBex
 				{
 					program.CheckTalsaVelLicense();
 				}
+			}
+			catch (Exception e)
+			{
+				ERROR_CODE = -1;
+				Console.WriteLine(e.Message);
+				Console.WriteLine("Request completed with errors");
+				return ERROR_CODE;
+			}
+
+			return Run(args);
+		}
+
+		/// <summary>
+		/// The work after the licence check: parses the switches, runs the chosen action and
+		/// returns the exit code.
+		/// </summary>
+		internal static int Run(string[] args)
+		{
+			try
+			{
+				int index = 0;
+				var program = new Program();
 
 				// /H prints usage and carries on to the chosen action. An empty argument list
 				// prints usage inside the exception and exits with -1.
