@@ -227,7 +227,7 @@ namespace MidaDor {
                 return string.Empty;
             }
         }
-        public OleDbConnection Connection {
+        internal OleDbConnection Connection {
             get {
                 if (con == null) {
                     OleDbConnection conn = new OleDbConnection();

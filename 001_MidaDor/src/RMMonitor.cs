@@ -300,8 +300,8 @@ namespace MidaDor
         }
 
         /// <summary>
-        /// RML4 logs use double-underscore column names. The cache is cleared per pass so lookups
-        /// reflect the currently loaded patterns.
+        /// RML4 tables (Rml4Helper) name the columns HldStatus, ResolutionMessage and ProxyMessage.
+        /// The cache is cleared per pass so lookups reflect the currently loaded patterns.
         /// </summary>
         private void ProcessDataTable(IEnumerable<DataRow> dataTableRows, string rmMode)
         {
@@ -311,9 +311,9 @@ namespace MidaDor
 
             if (rmMode == "RML4")
             {
-                statusLevelColName = "Status__Level";
-                issueMessageColName = "Issue__Message";
-                proxyMessageColName = "Proxy__Message";
+                statusLevelColName = "HldStatus";
+                issueMessageColName = "ResolutionMessage";
+                proxyMessageColName = "ProxyMessage";
             }
 
             issueCache.Clear();

@@ -7,7 +7,6 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Xml.Linq;
 using System.Collections;
-using RSTranslator2;
 
 namespace MidaDor
 {

@@ -105,9 +105,9 @@ namespace MidaDor
             dtHoldings.Columns.Add(CB_CLIENT_MARKET_VALUE_CCY);
             dtHoldings.Columns.Add("Quantity");
             dtHoldings.Columns.Add("QuantityType");
-            dtHoldings.Columns.Add(CB_MIRINO_SECURITY_DESCRIPTION);
-            dtHoldings.Columns.Add(CB_MIRINO_POSITION_IS_PROXIED);
-            dtHoldings.Columns.Add(CB_MIRINO_POSITION_STATUS);
+            dtHoldings.Columns.Add(CB_RMG_SECURITY_DESCRIPTION);
+            dtHoldings.Columns.Add(CB_RMG_POSITION_IS_PROXIED);
+            dtHoldings.Columns.Add(CB_RMG_POSITION_STATUS);
             // The holding table has ten numbered bucket columns. Their names must match the fill
             // loop and both join projections.
             dtHoldings.Columns.Add("HldCustomBucketList");
@@ -273,17 +273,17 @@ namespace MidaDor
                                         clientMarketCurrency = cb.Value.Replace('\r', '0').Replace('\n', '\0');
                                         continue;
                                     }
-                                    else if (cb.Attribute("name").Value.Equals(CB_MIRINO_SECURITY_DESCRIPTION))
+                                    else if (cb.Attribute("name").Value.Equals(CB_RMG_SECURITY_DESCRIPTION))
                                     {
                                         positionDescription = cb.Value.Replace('\r', '0').Replace('\n', '\0');
                                         continue;
                                     }
-                                    else if (cb.Attribute("name").Value.Equals(CB_MIRINO_POSITION_IS_PROXIED))
+                                    else if (cb.Attribute("name").Value.Equals(CB_RMG_POSITION_IS_PROXIED))
                                     {
                                         isProxied = cb.Value.Replace('\r', '0').Replace('\n', '\0');
                                         continue;
                                     }
-                                    else if (cb.Attribute("name").Value.Equals(CB_MIRINO_POSITION_STATUS))
+                                    else if (cb.Attribute("name").Value.Equals(CB_RMG_POSITION_STATUS))
                                     {
                                         positionStatus = cb.Value.Replace('\r', '0').Replace('\n', '\0');
                                         continue;
@@ -335,9 +335,9 @@ namespace MidaDor
                         rowHolding[CB_CLIENT_MARKET_VALUE_CCY] = clientMarketCurrency;
                         rowHolding["Quantity"] = quantity;
                         rowHolding["QuantityType"] = quantityType;
-                        rowHolding[CB_MIRINO_SECURITY_DESCRIPTION] = positionDescription;
-                        rowHolding[CB_MIRINO_POSITION_IS_PROXIED] = isProxied;
-                        rowHolding[CB_MIRINO_POSITION_STATUS] = positionStatus;
+                        rowHolding[CB_RMG_SECURITY_DESCRIPTION] = positionDescription;
+                        rowHolding[CB_RMG_POSITION_IS_PROXIED] = isProxied;
+                        rowHolding[CB_RMG_POSITION_STATUS] = positionStatus;
                         rowHolding["HldCustomBucketList"] = remapIssueDescription;
                         // Only indices up to the number of distinct names seen so far are written,
                         // capped at nofHldCustomBucket. The columns are looked up by name, so the
@@ -696,10 +696,10 @@ namespace MidaDor
                 {
                     // This is an inner join on the priced security name. A holding whose name
                     // matches no security row is left out of the output, and a name found on
-                    // several security rows gives one output row per match. hldIssueDescription is
+                    // several security rows gives one output row per match. HldStatus is
                     // ERROR when either side's status is exactly "Error"; otherwise it is the
                     // security status upper-cased, so holding "Warning" with security "Ok" gives
-                    // "OK". secIssueDescription puts the security messages first, then "~", then
+                    // "OK". ResolutionMessage puts the security messages first, then "~", then
                     // the holding resolution messages, so "E1~M1" and "C1-Bad" give
                     // "E1~M1~C1-Bad". With no security messages it is only the holding text.
                     // ClientMarketValue, Quantity, InputPrice and securityMaturityDate are the
@@ -710,11 +710,11 @@ namespace MidaDor
                                 h => h.Field<String>(NS_PRICED_SECURITY_NAME_ELEM_NAME), s => s.Field<String>(NS_PRICED_SECURITY_NAME_ELEM_NAME), (h, s) => new
                                 {
                                     DateKey = h.Field<String>("DateKey"),
-                                    hldIssueDescription = qualifier + (h.Field<String>("HldStatus") == "Error" || s.Field<String>("SecStatus") == "Error" ? "ERROR" : s.Field<String>("SecStatus").ToUpper()) + qualifier,
+                                    HldStatus = qualifier + (h.Field<String>("HldStatus") == "Error" || s.Field<String>("SecStatus") == "Error" ? "ERROR" : s.Field<String>("SecStatus").ToUpper()) + qualifier,
                                     HoldingGroupName = qualifier + h.Field<String>("HoldingGroupName") + qualifier,
                                     HoldingName = qualifier + h.Field<String>("HoldingName") + qualifier,
                                     pName = qualifier + h.Field<String>(NS_PRICED_SECURITY_NAME_ELEM_NAME) + qualifier,
-                                    secIssueDescription = qualifier + (s.Field<String>("SecurityMessages").Length > 0 ? s.Field<String>("SecurityMessages") + "~" + h.Field<String>("SecResolutionMessage") : h.Field<String>("SecResolutionMessage")) + qualifier,
+                                    ResolutionMessage = qualifier + (s.Field<String>("SecurityMessages").Length > 0 ? s.Field<String>("SecurityMessages") + "~" + h.Field<String>("SecResolutionMessage") : h.Field<String>("SecResolutionMessage")) + qualifier,
                                     HoldingStatus = qualifier + h.Field<String>("HldStatus") + qualifier,
                                     HoldingIssueMessage = qualifier + h.Field<String>("SecResolutionMessage") + qualifier,
                                     ClientMarketValue = h.Field<String>(CLIENT_MARKET_VALUE_ELEM_NAME),
@@ -722,9 +722,9 @@ namespace MidaDor
                                     Quantity = h.Field<String>("Quantity"),
                                     QuantityType = qualifier + h.Field<String>("QuantityType") + qualifier,
                                     ProxyMessage = qualifier + h.Field<String>("ProxyMessage") + qualifier,
-                                    CB_MIRINOPositionDescription = qualifier + h.Field<String>(CB_MIRINO_SECURITY_DESCRIPTION) + qualifier,
-                                    CB_MIRINOPositionIsProxied = qualifier + h.Field<String>(CB_MIRINO_POSITION_IS_PROXIED) + qualifier,
-                                    CB_MIRINOPositionStatus = qualifier + h.Field<String>(CB_MIRINO_POSITION_STATUS) + qualifier,
+                                    CB_MIRINOPositionDescription = qualifier + h.Field<String>(CB_RMG_SECURITY_DESCRIPTION) + qualifier,
+                                    CB_MIRINOPositionIsProxied = qualifier + h.Field<String>(CB_RMG_POSITION_IS_PROXIED) + qualifier,
+                                    CB_MIRINOPositionStatus = qualifier + h.Field<String>(CB_RMG_POSITION_STATUS) + qualifier,
                                     HldCustomBucketList = qualifier + h.Field<String>("HldCustomBucketList") + qualifier,
                                     HldCustomBucket1 = qualifier + h.Field<String>("HldCustomBucket1") + qualifier,
                                     HldCustomBucket2 = qualifier + h.Field<String>("HldCustomBucket2") + qualifier,
@@ -820,11 +820,11 @@ namespace MidaDor
                     DataTable jsonData = CustomLINQtoDataSetMethods.CopyToDataTable(dtHoldings.AsEnumerable().Select(h => new
                     {
                         DateKey = h.Field<String>("DateKey"),
-                        hldIssueDescription = qualifier + (h.Field<String>("HldStatus") == "Proxy to cash" ? "WARN" : h.Field<String>("HldStatus").ToUpper()) + qualifier,
+                        HldStatus = qualifier + (h.Field<String>("HldStatus") == "Proxy to cash" ? "WARN" : h.Field<String>("HldStatus").ToUpper()) + qualifier,
                         HoldingGroupName = qualifier + h.Field<String>("HoldingGroupName") + qualifier,
                         HoldingName = qualifier + h.Field<String>("HoldingName") + qualifier,
                         pName = qualifier + h.Field<String>(NS_PRICED_SECURITY_NAME_ELEM_NAME) + qualifier,
-                        secIssueDescription = qualifier + h.Field<String>("SecResolutionMessage") + qualifier,
+                        ResolutionMessage = qualifier + h.Field<String>("SecResolutionMessage") + qualifier,
                         HoldingStatus = qualifier + h.Field<String>("HldStatus") + qualifier,
                         HoldingIssueMessage = qualifier + h.Field<String>("SecResolutionMessage") + qualifier,
                         ClientMarketValue = h.Field<String>(CLIENT_MARKET_VALUE_ELEM_NAME),
@@ -837,9 +837,9 @@ namespace MidaDor
                         valMessage = "NA",
                         enrichMessage = "NA",
                         ProxyMessage = qualifier + h.Field<String>("ProxyMessage") + qualifier,
-                        CB_MIRINOPositionDescription = qualifier + h.Field<String>(CB_MIRINO_SECURITY_DESCRIPTION) + qualifier,
-                        CB_MIRINOPositionIsProxied = qualifier + h.Field<String>(CB_MIRINO_POSITION_IS_PROXIED) + qualifier,
-                        CB_MIRINOPositionStatus = qualifier + h.Field<String>(CB_MIRINO_POSITION_STATUS) + qualifier,
+                        CB_MIRINOPositionDescription = qualifier + h.Field<String>(CB_RMG_SECURITY_DESCRIPTION) + qualifier,
+                        CB_MIRINOPositionIsProxied = qualifier + h.Field<String>(CB_RMG_POSITION_IS_PROXIED) + qualifier,
+                        CB_MIRINOPositionStatus = qualifier + h.Field<String>(CB_RMG_POSITION_STATUS) + qualifier,
                         HldCustomBucketList = qualifier + h.Field<String>("HldCustomBucketList") + qualifier,
                         HldCustomBucket1 = qualifier + h.Field<String>("HldCustomBucket1") + qualifier,
                         HldCustomBucket2 = qualifier + h.Field<String>("HldCustomBucket2") + qualifier,

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using SOLRETOR.DataAccess;
 
 namespace MidaDor {
     public partial class Rml4Helper {

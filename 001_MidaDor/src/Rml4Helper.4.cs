@@ -1,5 +1,4 @@
 using SOLRETOR.Common;
-using SOLRETOR.Configuration;
 using CsvHelper;
 using System;
 using System.Data;
@@ -17,16 +16,9 @@ namespace MidaDor
     /// Builds, merges and edits RML4 position files, and flattens risk result files into CSV
     /// tables.
     /// </summary>
-    public class Rml4Helper
+    public partial class Rml4Helper
 
     {
-        private const string RESULT_CELL_ELEM_NAME = "resultCell";
-        private const string HOLDING_GROUP_ELEM_NAME = "holdingGroup";
-        private const string PRICED_SECURITY_NAME_ELEM_NAME = "pricedSecurityName";
-        private const string CUSTOM_BUCKET_LIST_ELEM_NAME = "customBucketList";
-        private const string CUSTOM_BUCKET_ELEM_NAME = "customBucket";
-        private const string CALIBRATED_MODEL_ELEM_NAME = "calibratedModel";
-        private const string ET_SECURITY_TYPE = "securityType";
         /// <summary>
         /// Generate RMServer input File from a collateral file
         /// </summary>

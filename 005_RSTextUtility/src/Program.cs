@@ -20,7 +20,7 @@ namespace RSTextUtility
     /// <summary>
     /// A single helper instance is shared by every command and by the batch pipeline.
     /// </summary>
-    private static RSCSVHelper ch = new RSCSVHelper(CSVProcessingType.CSVORACLEDBQUOTEOUT);
+    private static RSCSVHelper ch = new RSCSVHelper(CSVProcessingType.ExternalLibraryProcessing);
     private static String holidaysPath = String.Empty;
     private const String HOLIDAY_CONFIG_FILE = "XHolidays.csv";
     private const string CONFIGURATION_DIR = "Configuration";
@@ -373,7 +373,7 @@ BatchConfiguration         : processing pipeline of commands from specified conf
           {
             // Only the tokens T_0, T_1, T_2 and T_LBD are replaced by a date. Any other value is
             // written to the column unchanged.
-            var xd = new XDateTime(DateTime.Now.ToString(), XDateTimeType.Date);
+            var xd = new XDateTime(DateTime.Now.ToString(), XDateTimeType.Business);
             Hashtable holidays = null;
             holidays = ch.CSVtoHashtable(holidaysPath);
             xd.Holidays = holidays;

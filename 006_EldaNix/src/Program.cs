@@ -21,9 +21,9 @@ namespace EldaNix
         const string HOLIDAY_CONFIG_FILE = "XHolidays.csv";
         const string CONFIGURATION_DIR = "Configuration";
         private static RmlOverrideHelper rh = new RmlOverrideHelper();
-        private static Rml3Helper rh3 = new Rml3Helper(CSVProcessingType.CsvExcel);
+        private static Rml3Helper rh3 = new Rml3Helper(CSVProcessingType.ExternalLibraryProcessing);
         private static Rml4Helper rh4 = new Rml4Helper();
-        private static RSCSVHelper ch = new RSCSVHelper(CSVProcessingType.CsvExcel);
+        private static RSCSVHelper ch = new RSCSVHelper(CSVProcessingType.ExternalLibraryProcessing);
         private static TableauXMLHelper th = new TableauXMLHelper();
         private static XsdHelper xh = new XsdHelper();
         private static ExcelHelper eh = new ExcelHelper();
@@ -202,13 +202,13 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                                 // EnforceWorkDay is used for an explicit offset or T_LBD. With no
                                 // offset the date type is Auto and the result is one business day
                                 // back.
-                                xdate.DateType = XDateTimeType.EnforceWorkDay;
+                                xdate.DateType = XDateTimeType.Business;
                                 xdate.LatestBusinessDay();
                             }
                             else
                             {
                                 xdate.Date = date;
-                                xdate.DateType = XDateTimeType.EnforceWorkDay;
+                                xdate.DateType = XDateTimeType.Business;
                                 short days = 0;
                                 // Substring(1) drops the leading 'T', so "T-3" gives -3 and "T+2"
                                 // gives 2. If parsing fails, days stays 0 and the date is not
@@ -220,7 +220,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                         else
                         {
                             xdate.Date = date;
-                            xdate.DateType = XDateTimeType.Auto;
+                            xdate.DateType = XDateTimeType.Business;
                             xdate.AddBusinessDays(-1);
                         }
                         // The date is returned as the process exit code, e.g. 15 March 2024
@@ -504,7 +504,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                     {
                         // The base is the current local time, so the added column depends on the
                         // day the command runs.
-                        XDateTime xdate = new XDateTime(DateTime.Now.ToString(), XDateTimeType.Auto);
+                        XDateTime xdate = new XDateTime(DateTime.Now.ToString(), XDateTimeType.Business);
                         holidays = ch.CSVtoHashtable(holidaysPath);
                         xdate.Holidays = holidays;
                         if (columnValue == "T_LBD")
@@ -789,19 +789,19 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                     switch (overrideFileType)
                     {
                         case "Default":
-                            rmlOverrides = rh.getRMLOverridesFromCSV(overrideFileType: MidaDor.overrideFileType.defaults, overrideFile: overrideFile);
+                            rmlOverrides = rh.getRMLOverridesFromCSV(ofType: MidaDor.overrideFileType.Default, path: overrideFile);
                             break;
                         case "SinkSchedule":
-                            rmlOverrides = rh.getRMLOverridesFromCSV(overrideFileType: MidaDor.overrideFileType.sinkSchedule, overrideFile: overrideFile);
+                            rmlOverrides = rh.getRMLOverridesFromCSV(ofType: MidaDor.overrideFileType.SinkSchedule, path: overrideFile);
                             break;
                         case "CashFlow":
-                            rmlOverrides = rh.getRMLOverridesFromCSV(overrideFileType: MidaDor.overrideFileType.cashFlow, overrideFile: overrideFile);
+                            rmlOverrides = rh.getRMLOverridesFromCSV(ofType: MidaDor.overrideFileType.CashFlow, path: overrideFile);
                             break;
                         case "CashFlowNotional":
-                            rmlOverrides = rh.getRMLOverridesFromCSV(overrideFileType: MidaDor.overrideFileType.cashFlowNotional, overrideFile: overrideFile);
+                            rmlOverrides = rh.getRMLOverridesFromCSV(ofType: MidaDor.overrideFileType.CashFlowNotional, path: overrideFile);
                             break;
                         case "PutCallSchedule":
-                            rmlOverrides = rh.getRMLOverridesFromCSV(overrideFileType: MidaDor.overrideFileType.putCallSchedule, overrideFile: overrideFile);
+                            rmlOverrides = rh.getRMLOverridesFromCSV(ofType: MidaDor.overrideFileType.PutCallSchedule, path: overrideFile);
                             break;
                         // An unknown override type leaves rmlOverrides null. The apply step below
                         // still runs with that null value.
@@ -813,7 +813,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
 
                     if (args[0] == "modifyRML3")
                     {
-                        rh3.applyRMLOverrides(inputFile: inputFile, overrideKey: overrideKey, rmlOverrides: rmlOverrides);
+                        rh3.applyRMLOverrides(sourceFile: inputFile, overridBy: overrideKey, ro: rmlOverrides);
                     }
                     else
                     {
@@ -822,7 +822,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                         // variant, securities for the Sec variant.
                         if (args[0] == "modifyRML4Sec") customFileName = "RML4Sec";
                         if (args[0] == "modifyRML4Hld") customFileName = "RML4Hld";
-                        rh4.applyRMLOverrides(customFileName: customFileName, inputFile: inputFile, overrideKey: overrideKey, rmlOverrides: rmlOverrides);
+                        rh4.applyRMLOverrides(RMLType: customFileName, sourceFile: inputFile, overridBy: overrideKey, ro: rmlOverrides);
                     }
 
                     RSRmlUtilsValid = true;
@@ -847,7 +847,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                     string inputDir = args[1];
                     string searchPattern = args[2];
 
-                    rh3.combineRMLPositions(inputDir: inputDir, searchPattern: searchPattern, outputFile: outputFile);
+                    rh3.combineRMLPositions(dir: inputDir, pattern: searchPattern, xmlDest: outputFile);
                     RSRmlUtilsValid = true;
                 }
                 catch (Exception e)
@@ -871,7 +871,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                     string searchPattern = args[2];
                     string outputFile = args[3];
 
-                    rh4.combineRMLPositions(inputDir: inputDir, searchPattern: searchPattern, outputFile: outputFile);
+                    rh4.combineRMLPositions(dir: inputDir, pattern: searchPattern, xmlDest: outputFile);
                     RSRmlUtilsValid = true;
                 }
                 catch (Exception e)

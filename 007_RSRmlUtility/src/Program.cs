@@ -27,7 +27,7 @@ namespace RSRmlUtility
         static Program()
         {
             Program.rh = new RmlOverrideHelper();
-            Program.rh3 = new Rml3Helper(CSVProcessingType.Batch);
+            Program.rh3 = new Rml3Helper(CSVProcessingType.ExternalLibraryProcessing);
             Program.rh4 = new Rml4Helper();
             Program.ERROR_CODE = 0;
         }

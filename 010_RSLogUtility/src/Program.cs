@@ -19,7 +19,7 @@ namespace RSLogUtility
         /// </summary>
         static int CORRECT_ARGS_COUNT = 4;
         static Rml4Helper rh4 = new Rml4Helper();
-        static Rml3Helper rh3 = new Rml3Helper(CSVProcessingType.PositionLog_CIB);
+        static Rml3Helper rh3 = new Rml3Helper(CSVProcessingType.ExternalLibraryProcessing);
 
         static int Main(string[] args)
         {

@@ -19,10 +19,14 @@ namespace System.Data.OleDb
         private static readonly Regex ColumnSetting = new Regex("^Col(\\d+)\\s*=\\s*(?:\"([^\"]*)\"|(\\S+))\\s*(\\w*)", RegexOptions.IgnoreCase);
         private static readonly Regex DelimitedFormat = new Regex(@"^Delimited\((.)\)$", RegexOptions.IgnoreCase);
 
+        /// <summary>
+        /// The text extensions Jet's text driver opens by default that SOLRETOR uses (RSTranslator
+        /// copies a CSV source to a .tmp file before reading it).
+        /// </summary>
         public static bool IsTextFile(string fileName)
         {
             string extension = Path.GetExtension(fileName).ToLowerInvariant();
-            return extension == ".csv" || extension == ".txt";
+            return extension == ".csv" || extension == ".txt" || extension == ".tmp";
         }
 
         public static void Load(SqliteConnection connection, string folder, string fileName)

@@ -3,6 +3,8 @@
 // them (stubs/OleDb/OleDb.props). Statements run on SQLite through Mono.Data.Sqlite:
 // - a text connection (Extended Properties naming "text") reads each CSV file of the Data Source
 //   folder as a table named by its file name, loaded when a statement first names it (CsvTable);
+// - an Excel connection (Extended Properties naming "Excel") reads the sheets of the workbook that
+//   Data Source names as tables named Sheet1$ (ExcelTable);
 // - any other connection opens the SQLite database file that Data Source names.
 // The provider name is kept for display only.
 using System.Collections.Generic;
@@ -17,6 +19,8 @@ namespace System.Data.OleDb
     {
         private SqliteConnection sqlite;
         private string textFolder;
+        private string workbook;
+        private bool workbookHeader;
         private readonly HashSet<string> loadedTables = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public OleDbConnection()
@@ -58,6 +62,14 @@ namespace System.Data.OleDb
                 textFolder = dataSource;
                 sqlite = new SqliteConnection("Data Source=:memory:");
             }
+            else if (Setting("Extended Properties").IndexOf("Excel", StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                if (!File.Exists(dataSource))
+                    throw new OleDbException("Could not find file '" + dataSource + "'.", null);
+                workbook = dataSource;
+                workbookHeader = ConnectionString.Replace(" ", string.Empty).IndexOf("HDR=NO", StringComparison.OrdinalIgnoreCase) < 0;
+                sqlite = new SqliteConnection("Data Source=:memory:");
+            }
             else
             {
                 if (!File.Exists(dataSource))
@@ -96,6 +108,10 @@ namespace System.Data.OleDb
             {
                 names = Directory.GetFiles(textFolder).Select(Path.GetFileName).Where(CsvTable.IsTextFile);
             }
+            else if (workbook != null)
+            {
+                names = ExcelTable.SheetNames(workbook);
+            }
             else
             {
                 List<string> tableNames = new List<string>();
@@ -130,10 +146,20 @@ namespace System.Data.OleDb
 
         /// <summary>
         /// For a text connection, loads each CSV file of the folder that the statement names and
-        /// that is not loaded yet.
+        /// that is not loaded yet; for an Excel connection, each sheet or range it names.
         /// </summary>
         internal void LoadTablesNamedIn(string statement)
         {
+            if (workbook != null)
+            {
+                foreach (string name in ExcelTable.TablesNamedIn(statement).Where(name => !loadedTables.Contains(name)).ToList())
+                {
+                    ExcelTable.Load(Sqlite, workbook, name, workbookHeader);
+                    loadedTables.Add(name);
+                }
+                return;
+            }
+
             if (textFolder == null)
                 return;
 
