@@ -6,6 +6,11 @@ namespace SOLRETOR.Business
         Warning,
         Error,
         Highlight,
+        None,
+        Normal,
+        Success,
+        Trace,
+        Info,
     }
     public interface ILogBuilder
     {

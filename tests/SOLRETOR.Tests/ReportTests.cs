@@ -57,7 +57,7 @@ namespace SOLRETOR.Tests
             using (WordprocessingDocument document = WordprocessingDocument.Open(report, false))
             {
                 var cells = document.MainDocumentPart.Document.Body.Descendants<Table>().First().Descendants<TableCell>().Select(cell => cell.InnerText).ToList();
-                Assert.Contains("Equity", cells);
+                Assert.Contains("Rule Name", cells);
                 Assert.Contains("Equities", cells);
             }
 

@@ -375,6 +375,8 @@ using SOLRETOR.FeatureManager;
 
             supportedOutputFormats.Add(new KeyValuePair<string, LayerType>("rml4", LayerType.Holdings), GeneratorOutputFormatType.Rml4Holdings);
             supportedOutputFormats.Add(new KeyValuePair<string, LayerType>("rml4", LayerType.Securities), GeneratorOutputFormatType.Rml4Securities);
+            supportedOutputFormats.Add(new KeyValuePair<string, LayerType>("rml3", LayerType.Holdings), GeneratorOutputFormatType.Rml3);
+            supportedOutputFormats.Add(new KeyValuePair<string, LayerType>("rml3", LayerType.Securities), GeneratorOutputFormatType.Rml3);
         }
 
         private static int Main(string[] arguments)
@@ -384,6 +386,14 @@ using SOLRETOR.FeatureManager;
                 return ReturnValues.PROCESSINGERROR;
             }
 
+            return Run(arguments);
+        }
+
+        /// <summary>
+        /// The work Main does once the licence check has passed.
+        /// </summary>
+        internal static int Run(string[] arguments)
+        {
             int errorCode = ReturnValues.OK;
 
             var culture = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
@@ -456,12 +466,12 @@ using SOLRETOR.FeatureManager;
             catch (ConfigurationException ex)
             {
                 errorCode = ReturnValues.ARGUMENTSERROR;
-                logBuilder.WriteLine(LogCategory.Error, BuildErrorMsg(ex.InnerException));
+                logBuilder.WriteLine(LogCategory.Error, BuildErrorMsg(ex));
             }
             catch (System.Configuration.ConfigurationErrorsException cex)
             {
                 errorCode = ReturnValues.ARGUMENTSERROR;
-                logBuilder.WriteLine(LogCategory.Error, BuildErrorMsg(cex.InnerException));
+                logBuilder.WriteLine(LogCategory.Error, BuildErrorMsg(cex));
             }
             catch (ValidationException vex)
             {
@@ -749,7 +759,7 @@ using SOLRETOR.FeatureManager;
             var retVal = new ProcessLayerDataParams();
             var builder = new LayerQueryBuilder();
 
-            string exePath = Assembly.GetEntryAssembly().Location;
+            string exePath = Assembly.GetExecutingAssembly().Location;
             DBConnectionType connectionType = ConnectionParams.GetConnectionType(sourceDataType);
             var connectionParams = new ConnectionParams(connectionString, connectionType);
             QueryData queryData = builder.Configure(layerType, ARGVALUE_CONFIGFILENAME, connectionString, exePath, logBuilder);
@@ -793,7 +803,7 @@ using SOLRETOR.FeatureManager;
         private static string GetLayerSpecificFileNameInFileFolder(LayerType layerType, string fileName)
         {
             string fileDir = Path.GetDirectoryName(fileName);
-            return GetLayerSpecificFileName(fileDir + Path.DirectorySeparatorChar, layerType, fileName);
+            return Path.Combine(fileDir, GetLayerSpecificFileName(string.Empty, layerType, fileName));
         }
 
         private static string GetLayerSpecificFileNameInTempFolder(LayerType layerType, string fileName)

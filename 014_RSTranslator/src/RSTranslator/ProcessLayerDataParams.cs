@@ -11,7 +11,7 @@ namespace RSTranslator
         public DBConnectionType connectionType;
         public QueryData queryData; 
         // to avoid wrong code logic possibility
-        public ReturnValues errorCode = ReturnValues.InternalError;
+        public int errorCode = ReturnValues.PROCESSINGERROR;
         /// <summary>
         /// Empty rather than null, so callers can concatenate or compare these paths without a null
         /// check.

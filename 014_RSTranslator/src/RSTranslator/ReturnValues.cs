@@ -1,12 +1,12 @@
 namespace RSTranslator
 {
-    public enum ReturnValues
+    public static class ReturnValues
     { 
-        OK = 0,
-        ConfigError = 1,
-        InternalError = 2,
-        EmptyPositions = 3,
-        ErrorsDuringProcessing = 4
+        public const int OK = 0,
+        ARGUMENTSERROR = 1,
+        PROCESSINGERROR = 2,
+        NOENOUGHDATAERROR = 3,
+        EXECUTIONERROR = 4;
     }
 
 }

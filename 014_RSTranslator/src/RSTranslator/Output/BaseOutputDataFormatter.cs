@@ -5,7 +5,6 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using SOLRETOR.Business.Query;
-using RSTranslator.Output.RML4HoldingsOutput.XMLTreeItems.Concretes;
 using SOLRETOR.Data.Enums;
 using RSTranslator.Utils;
 using RSTranslator.src.Output.LayersConnector;

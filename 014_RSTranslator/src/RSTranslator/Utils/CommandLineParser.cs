@@ -1,4 +1,3 @@
-using SOLRETOR.Common.Utils;
 using SOLRETOR.Data.Enums;
 
 namespace RSTranslator.Utils

@@ -28,6 +28,10 @@ namespace RSTranslator.Utils
             _colors[LogCategory.Warning] = ConsoleColor.Yellow;
             _colors[LogCategory.Error] = ConsoleColor.Red;
             _colors[LogCategory.Success] = ConsoleColor.Green;
+            _colors[LogCategory.None] = Console.ForegroundColor;
+            _colors[LogCategory.Output] = Console.ForegroundColor;
+            _colors[LogCategory.Trace] = Console.ForegroundColor;
+            _colors[LogCategory.Info] = Console.ForegroundColor;
         }
 
         public void Write(LogCategory category, string message)

@@ -1,8 +1,8 @@
 using System;
 using System.Data;
-using ZalveRix.Utils;
+using RSTranslator.Utils;
 
-namespace ZalveRix.Output
+namespace RSTranslator.Output
 {
     /// <summary>
     /// Writes only records whose row id more than one rule matched, one CSV line per matching rule,

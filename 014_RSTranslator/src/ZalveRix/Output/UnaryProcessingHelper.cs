@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml;
+using SOLRETOR.Business;
 using SOLRETOR.Business.Helpers;
 using SOLRETOR.Business.Query;
 using SOLRETOR.Data.Enums;
 
-namespace ZalveRix.Output
+namespace RSTranslator.Output
 {
     public class UnaryProcessingHelper
     {

@@ -40,7 +40,7 @@ namespace RSTranslator.Output.Concretes
 		/// <summary>
 		/// Initializes a new instance of the <see cref="RM3DPlainDataFormatter"/> class for writing formatted data to <see cref="StreamWriter"/> object.
 		/// </summary>
-		public RM3DPlainDataFormatter( string filename )
+		public RM3DPlainDataFormatter( string filename, string exePath )
 		{
 			PathHelper.EnsurePathExists( filename );
 

@@ -29,13 +29,15 @@ namespace RSTranslator.Output.Concretes
         // all write functions automatically write to this XmlWriter
         XmlWriter _writer;
         XmlWriter streamWriter { get { return this._writer; } }
+        string exePath;
 
         /// <summary>
         /// The filename will be the output file name for the RML3DataFormatter
         /// </summary>
         /// <param name="filename"></param>
-        public RML3DataFormatter(string filename)
+        public RML3DataFormatter(string filename, string exePath)
         {
+            this.exePath = exePath;
             PathHelper.EnsurePathExists(filename);
 
             // FileMode.Create truncates any existing file at this path, so each formatter instance
@@ -199,7 +201,7 @@ namespace RSTranslator.Output.Concretes
             // error if two rows share an id, and a missing id column makes this null.
             dt.PrimaryKey = new DataColumn[] { tempCol };
 
-            ConfigurationHelper configurationHelper = new ConfigurationHelper();
+            ConfigurationHelper configurationHelper = new ConfigurationHelper(exePath);
 
             foreach (DataRow row in dt.Rows)
             {
@@ -323,7 +325,7 @@ namespace RSTranslator.Output.Concretes
             endElementNeeded = true;
 
             // for each field, the default xml node "format" and "remove-empty" unless an attribute containing "raw-rata" or "remove-if-empty" exists for this field
-            QueryFieldValueFormat format = QueryFieldValueFormat.ESCAPE;
+            QueryFieldValueFormat format = QueryFieldValueFormat.EscapeText;
             // The names of the format and remove-if-empty attributes come from app settings; if
             // either key is absent, the CompareTo calls below throw a NullReferenceException.
             string formatConfigKeyName = ConfigurationManager.AppSettings["PositionData_FieldMap_Format"];
@@ -361,16 +363,16 @@ namespace RSTranslator.Output.Concretes
                     switch (dataRow[dataIndices[attr]].ToString())
                     {
                         case "preserve":
-                            format = QueryFieldValueFormat.PRESERVE;
+                            format = QueryFieldValueFormat.PreserveFormatting;
                             break;
                         case "escape":
-                            format = QueryFieldValueFormat.ESCAPE;
+                            format = QueryFieldValueFormat.EscapeText;
                             break;
                         case "unescape":
-                            format = QueryFieldValueFormat.UNESCAPE;
+                            format = QueryFieldValueFormat.UnescapeText;
                             break;
                         case "tag":
-                            format = QueryFieldValueFormat.TAG;
+                            format = QueryFieldValueFormat.FormatAsTag;
                             break;
                     }
                 }
@@ -378,7 +380,7 @@ namespace RSTranslator.Output.Concretes
                 else if (removeIfEmptyKeyName.CompareTo(attr.Name) != 0)
                 {
                     streamWriter.WriteStartAttribute(attr.Name);
-                    streamWriter.WriteValue(ApplyDataFormatting(QueryFieldValueFormat.ESCAPE, dataRow[dataIndices[attr]], dataRow[dataIndices[attr]].GetType()));
+                    streamWriter.WriteValue(ApplyDataFormatting(QueryFieldValueFormat.EscapeText, dataRow[dataIndices[attr]], dataRow[dataIndices[attr]].GetType()));
                     streamWriter.WriteEndAttribute();  // </fieldName "attribute name" = "escaped value"
                 }
             }
@@ -404,16 +406,16 @@ namespace RSTranslator.Output.Concretes
             string dataValue = string.Empty;
             switch (format)
             {
-                case QueryFieldValueFormat.ESCAPE:
+                case QueryFieldValueFormat.EscapeText:
                     dataValue = StringHelper.EscapeRawRata(dataString);
                     break;
-                case QueryFieldValueFormat.PRESERVE:
+                case QueryFieldValueFormat.PreserveFormatting:
                     dataValue = dataString;
                     break;
-                case QueryFieldValueFormat.TAG:
+                case QueryFieldValueFormat.FormatAsTag:
                     dataValue = StringHelper.TagRawRata(dataString);
                     break;
-                case QueryFieldValueFormat.UNESCAPE:
+                case QueryFieldValueFormat.UnescapeText:
                     dataValue = StringHelper.UnescapeRawRata(dataString);
                     break;
             }

@@ -265,7 +265,7 @@ namespace RSTranslator.Output.Concretes
         private void ProcessFieldNode(LayerType layerType, QueryInfo queryInfo, XmlNode fieldNode, DataRow dataRow, Dictionary<XmlNode,int> dataIndices, LayersConnector layersConnector, out bool endElementNeeded)
         {
             endElementNeeded = true;
-            var outputFormat = QueryFieldValueFormat.Escape;
+            var outputFormat = QueryFieldValueFormat.EscapeText;
             var outputFormatAttribute = LayerSettings("PositionData_FieldMap_Format");
             var removeIfEmptyAttribute = LayerSettings("PositionData_FieldMap_RemoveIfEmpty");
 
@@ -318,16 +318,16 @@ namespace RSTranslator.Output.Concretes
                         switch (dataRow[index].ToString())
                         {
                             case "preserve":
-                                outputFormat = QueryFieldValueFormat.Preserve;
+                                outputFormat = QueryFieldValueFormat.PreserveFormatting;
                                 break;
                             case "escape":
-                                outputFormat = QueryFieldValueFormat.Escape;
+                                outputFormat = QueryFieldValueFormat.EscapeText;
                                 break;
                             case "unescape":
-                                outputFormat = QueryFieldValueFormat.UnEscape;
+                                outputFormat = QueryFieldValueFormat.UnescapeText;
                                 break;
                             case "tag":
-                                outputFormat = QueryFieldValueFormat.Tag;
+                                outputFormat = QueryFieldValueFormat.FormatAsTag;
                                 break;
                         }
 
@@ -347,7 +347,7 @@ namespace RSTranslator.Output.Concretes
                     var attributeValueRaw = dataRow[index].ToString();
                     // Attributes are always escaped, whatever format was chosen for the element
                     // content.
-                    var attributeValue = StringHelper.ApplyDataFormatting(QueryFieldValueFormat.Escape, dataRow[index], attributeDataType);
+                    var attributeValue = StringHelper.ApplyDataFormatting(QueryFieldValueFormat.EscapeText, dataRow[index], attributeDataType);
 
                     var reducingDone = ApplyPostProcessingRuleForAttribute(queryInfo.PostProcessRules, fieldNode, attributeName,
                                                                            attributeValue, dataRow, dataIndices);

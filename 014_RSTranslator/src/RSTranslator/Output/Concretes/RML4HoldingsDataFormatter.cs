@@ -5,6 +5,7 @@ using RSTranslator.src.Output.LayersConnector;
 using RSTranslator.src.Output.LayersConnector.Data;
 using RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes;
 using RSTranslator.src.Output.RML4HoldingsOutput;
+using RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete;
 using RSTranslator.Utils;
 using System;
 using System.Collections.Generic;

@@ -24,9 +24,8 @@ namespace RSTranslator.Output.Concretes
             DataTable dt = new DataTable();
             dt.Load(dataReader);
 
-            // The id column is read as a string, so an id column of another type throws an
-            // InvalidCastException here.
-            result = dt.Rows.OfType<DataRow>().Select(dr => dr.Field<string>(idColumnName)).ToList();
+            // The id column is read as its text, whatever its type (a CSV row number is a Long).
+            result = dt.Rows.OfType<DataRow>().Select(dr => dr[idColumnName].ToString()).ToList();
 
             // The id column is removed so it does not appear in the CSV; the ids are returned to
             // the caller instead.

@@ -28,7 +28,7 @@ namespace SOLRETOR.Business.Helpers
             }
             // The file always goes in the same folder as the CSV, and that folder can hold only
             // one such file, so a second export there overwrites it.
-            string schemaPath = directory + @"\" + SHEMA_INI_FILE_NAME;
+            string schemaPath = Path.Combine(directory, SHEMA_INI_FILE_NAME);
             using (FileStream fileStream = new FileStream(schemaPath, FileMode.Create, FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fileStream))

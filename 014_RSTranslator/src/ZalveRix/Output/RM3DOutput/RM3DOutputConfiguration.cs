@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-namespace ZalveRix.Output.RM3DOutput
+namespace RSTranslator.Output.RM3DOutput
 {
     [XmlRoot]
     public class RM3DOutputConfiguration

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace ZalveRix.Output.RM3DOutput
+namespace RSTranslator.Output.RM3DOutput
 {
     /// <summary>
     /// Settings for one output position, read from XML attributes and child lists.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace ZalveRix.Output.RM3DOutput
+namespace RSTranslator.Output.RM3DOutput
 {
     /// <summary>
     /// One subfield entry, matched to an output node by XSLT path.

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Xml;
 using System.Data;
 using SOLRETOR.Business.Query;
-using RSTranslator.Business.ProcessingMappers.Concrete;
 
 namespace RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes
 {
@@ -28,7 +27,7 @@ namespace RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes
         {
         }
 
-        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
+        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector, int indexForIDColumn)
         {
             XmlNode fgrNode = GetNodeFromDataIndecesByName(dataIndices, HOLDING_GROUP_NAME);
             XmlNode groupNameNode = GetNodeFromDataIndecesByName(dataIndices, GROUP_NAME_FIELD);

@@ -18,7 +18,7 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete
         {
         }
 
-        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
+        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector, int indexForIDColumn)
         {
             bool ignoreSkipRule = true;
             formatter.WriteFieldListNonRecursive(layerType, queryInfo, fieldNode, currentRow, dataIndices, layersConnector, out ignoreSkipRule);

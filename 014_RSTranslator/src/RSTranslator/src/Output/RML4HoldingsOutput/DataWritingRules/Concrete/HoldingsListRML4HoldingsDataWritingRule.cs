@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RSTranslator.Output.Concretes;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Business.Mapping.Interfaces;
+using RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes;
 using System.Data;
 using System.Xml;
 using SOLRETOR.Business.Query;
@@ -30,7 +30,7 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete
         {
         }
 
-        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
+        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector, int indexForIDColumn)
         {
             // Reporting queries bypass the grouping and take the base list behaviour.
             if (queryInfo.ProcessingType == ProcessingType.Reporting)
@@ -75,7 +75,7 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete
         /// Returns true, meaning skip, when pricedSecurityName has no mapping or its value was
         /// already written. Otherwise it records the value and returns false.
         /// </summary>
-        public bool NeedSkipUniqueHoldingsRow(RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector)
+        public bool NeedSkipUniqueHoldingsRow(RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector)
         {
             KeyValuePair<XmlNode, int> pricedSecurityNameNode = dataIndices.Where(element => element.Key.Name == "pricedSecurityName").FirstOrDefault();
             if (pricedSecurityNameNode.Key == null)

@@ -17,12 +17,12 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput.DataWritingRules.Concrete
         {
         }
 
-        public override bool NeedSkipDataRow(RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, System.Collections.Generic.Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
+        public override bool NeedSkipDataRow(RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, System.Collections.Generic.Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector, int indexForIDColumn)
         {
             return NeedSkipMissedPricedSecurtyNameRow(formatter, queryInfo, positionType, fieldNode, currentRow, allData, dataIndices, distinctFieldName, layersConnector);
         }
 
-        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, System.Collections.Generic.Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector layersConnector, int indexForIDColumn)
+        public override bool WriteFieldList(LayerType layerType, RML4HoldingsDataFormatter formatter, QueryInfo queryInfo, string positionType, XmlNode fieldNode, DataRow currentRow, DataTable allData, System.Collections.Generic.Dictionary<XmlNode, int> dataIndices, string distinctFieldName, LayersConnector.LayersConnector layersConnector, int indexForIDColumn)
         {
             return false;
         }

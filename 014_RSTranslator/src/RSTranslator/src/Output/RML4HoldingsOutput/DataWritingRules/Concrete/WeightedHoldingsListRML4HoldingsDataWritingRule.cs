@@ -1,7 +1,6 @@
 using RSTranslator.Output.Concretes;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Business.Mapping.Interfaces;
-using RSTranslator.Business.ProcessingMappers.Concrete;
+using RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes;
 using SOLRETOR.Business.Query;
 using RSTranslator.src.Output.LayersConnector;
 
