@@ -6,11 +6,6 @@ namespace SOLRETOR.Business
         Warning,
         Error,
         Highlight,
-        None,
-        Normal,
-        Success,
-        Trace,
-        Info,
     }
     public interface ILogBuilder
     {

@@ -361,12 +361,12 @@ using SOLRETOR.FeatureManager;
 
         private static void PrintUsage()
         {
-            logBuilder.WriteLine(LogCategory.None, @"There are two different approaches to use the RSTranslator:");
-            logBuilder.WriteLine(LogCategory.None, @"   In case Holdings and Securities connection strings and source types are identical, use the following command line:");
-            logBuilder.WriteLine(LogCategory.None, Assembly.GetExecutingAssembly().GetName().Name + " -" + ARGNAME_SOURCETYPE + " (oledb | csv) [-" + ARGNAME_OUTPUTFORMATFILETYPE + " (rml4) ] -" + ARGNAME_CONNECTIONSTRING + " connection_string config_file_name result_file_name missing_records_file overlapped_records_file [-" + ARGNAME_LOCATIONFORTEMPFILES + " path_to_temp_files_folder][" + ARGNAME_CONSTRAINHOLDINGS + "] [" + ARGNAME_ENABLEFIELDSLEVELLOG + "]");
-            logBuilder.WriteLine(LogCategory.None, string.Empty);
-            logBuilder.WriteLine(LogCategory.None, @"   In case Holdings and Securities connection strings and/or source types are different, use the following command line:");
-            logBuilder.WriteLine(LogCategory.None, Assembly.GetExecutingAssembly().GetName().Name + " -" + ARGNAME_HOLDINGSSOURCETYPE + " (oledb | csv) -" + ARGNAME_SECURITIESSOURCETYPE + " (oledb | csv) [-" + ARGNAME_OUTPUTFORMATFILETYPE + " (rml4) ] -" + ARGNAME_HOLDINGSCONNECTIONSTRING + " holdings_connection_string -" + ARGNAME_SECURITIESCONNECTIONSTRING + " securities_connection_string [-" + ARGNAME_LOCATIONFORTEMPFILES + " path_to_temp_files_folder]config_file_name result_file_name missing_records_file overlapped_records_file [" + ARGNAME_CONSTRAINHOLDINGS + "] [" + ARGNAME_ENABLEFIELDSLEVELLOG + "]");
+            logBuilder.WriteLine(LogCategory.Output, @"There are two different approaches to use the RSTranslator:");
+            logBuilder.WriteLine(LogCategory.Output, @"   In case Holdings and Securities connection strings and source types are identical, use the following command line:");
+            logBuilder.WriteLine(LogCategory.Output, Assembly.GetExecutingAssembly().GetName().Name + " -" + ARGNAME_SOURCETYPE + " (oledb | csv) [-" + ARGNAME_OUTPUTFORMATFILETYPE + " (rml4) ] -" + ARGNAME_CONNECTIONSTRING + " connection_string config_file_name result_file_name missing_records_file overlapped_records_file [-" + ARGNAME_LOCATIONFORTEMPFILES + " path_to_temp_files_folder][" + ARGNAME_CONSTRAINHOLDINGS + "] [" + ARGNAME_ENABLEFIELDSLEVELLOG + "]");
+            logBuilder.WriteLine(LogCategory.Output, string.Empty);
+            logBuilder.WriteLine(LogCategory.Output, @"   In case Holdings and Securities connection strings and/or source types are different, use the following command line:");
+            logBuilder.WriteLine(LogCategory.Output, Assembly.GetExecutingAssembly().GetName().Name + " -" + ARGNAME_HOLDINGSSOURCETYPE + " (oledb | csv) -" + ARGNAME_SECURITIESSOURCETYPE + " (oledb | csv) [-" + ARGNAME_OUTPUTFORMATFILETYPE + " (rml4) ] -" + ARGNAME_HOLDINGSCONNECTIONSTRING + " holdings_connection_string -" + ARGNAME_SECURITIESCONNECTIONSTRING + " securities_connection_string [-" + ARGNAME_LOCATIONFORTEMPFILES + " path_to_temp_files_folder]config_file_name result_file_name missing_records_file overlapped_records_file [" + ARGNAME_CONSTRAINHOLDINGS + "] [" + ARGNAME_ENABLEFIELDSLEVELLOG + "]");
         }
 
         private static void FillSupportedOutputFileTypesList()
@@ -408,11 +408,11 @@ using SOLRETOR.FeatureManager;
                     return ReturnValues.ARGUMENTSERROR;
                 }
 
-                logBuilder.WriteLine(LogCategory.None, @"Configuring...");
+                logBuilder.WriteLine(LogCategory.Output, @"Configuring...");
 
                 if (!_appNamedArgs.ContainsKey(ARGNAME_OUTPUTFORMATFILETYPE))
                 {
-                    logBuilder.WriteLine(LogCategory.None, @"Output file format is not specified, using default RML3 one");
+                    logBuilder.WriteLine(LogCategory.Output, @"Output file format is not specified, using default RML3 one");
                     _appNamedArgs[ARGNAME_OUTPUTFORMATFILETYPE] = ARGVALUE_DEFAULTOUTPUTFORMAT;
                 }
 
@@ -423,7 +423,7 @@ using SOLRETOR.FeatureManager;
                 DecoratorFactoryInitializer.InitializeFactory();
 
                 // Process Holdings and Securities data
-                logBuilder.WriteLine(LogCategory.None, @"Processing Map file...");
+                logBuilder.WriteLine(LogCategory.Output, @"Processing Map file...");
 
                 var holdingsCS = _appNamedArgs[ARGNAME_HOLDINGSCONNECTIONSTRING];
                 var holdingsST = _appNamedArgs[ARGNAME_HOLDINGSSOURCETYPE];
@@ -439,7 +439,7 @@ using SOLRETOR.FeatureManager;
                     errorCode = ProcessLayerDataParallel(LayerType.Holdings, holdingsCS, holdingsST, connector);
                 }
                 long elapsedTime = DateTime.Now.Ticks - curTicks;
-                logBuilder.WriteLine(LogCategory.None, string.Format("Kernel processing took {0} msec", elapsedTime / 10000L));
+                logBuilder.WriteLine(LogCategory.Output, string.Format("Kernel processing took {0} msec", elapsedTime / 10000L));
                 // End of processing Holdings and Securities data
 
                 if (errorCode == ReturnValues.OK)
@@ -448,7 +448,7 @@ using SOLRETOR.FeatureManager;
 
                     if (_appNamedArgs.ContainsKey(ARGNAME_DATEVALUE))
                     {
-                        logBuilder.WriteLine(LogCategory.None, @"Report Batch: validating parameters...");
+                        logBuilder.WriteLine(LogCategory.Output, @"Report Batch: validating parameters...");
 
                         string errorMsg = "";
                         if (!CIBLauncher.ValidateArguments(_appNamedArgs, ref errorMsg))
@@ -457,7 +457,7 @@ using SOLRETOR.FeatureManager;
                         }
 
                         string launchMode = CIBLauncher.GetLaunchModeName(_appNamedArgs[EntryPoint.ARGNAME_LAUNCH_MODE]);
-                        logBuilder.WriteLine(LogCategory.None, string.Format(@"Report Batch: launching {0}...", launchMode));
+                        logBuilder.WriteLine(LogCategory.Output, string.Format(@"Report Batch: launching {0}...", launchMode));
 
                         CIBLauncher.Launch(_appNamedArgs, EntryPoint.ARGVALUE_RESULTFILENAME);
                     }
@@ -534,12 +534,12 @@ using SOLRETOR.FeatureManager;
                     reader.TableName = queryData.sourceTable;
                 }
 
-                logBuilder.WriteLine(LogCategory.None, " > Data Reader Version Info: " + reader.GetVersionInfo());
-                logBuilder.WriteLine(LogCategory.None, string.Format("Source map columns count: {0}", queryData.sourceColumnTypes.Keys.Count));
+                logBuilder.WriteLine(LogCategory.Output, " > Data Reader Version Info: " + reader.GetVersionInfo());
+                logBuilder.WriteLine(LogCategory.Output, string.Format("Source map columns count: {0}", queryData.sourceColumnTypes.Keys.Count));
 
-                logBuilder.Write(LogCategory.None, @"Retrieving row count ...");
+                logBuilder.Write(LogCategory.Output, @"Retrieving row count ...");
                 int totalSourceRowsCount = reader.GetRowCount();
-                logBuilder.WriteLine(LogCategory.None, " " + totalSourceRowsCount.ToString() + " row(s).");
+                logBuilder.WriteLine(LogCategory.Output, " " + totalSourceRowsCount.ToString() + " row(s).");
 
                 int totalProcessedRowsCount = 0;
                 FillSupportedOutputFileTypesList();
@@ -565,7 +565,7 @@ using SOLRETOR.FeatureManager;
 
                 if (hasGlobalFilter)
                 {
-                    logBuilder.WriteLine(LogCategory.None, "* Global Filter - " + queryData.globalFilterExpression.ToString());
+                    logBuilder.WriteLine(LogCategory.Output, "* Global Filter - " + queryData.globalFilterExpression.ToString());
                 }
 
                 foreach (KeyValuePair<string, QueryInfo> modelTypePair in queryDictionary)
@@ -593,7 +593,7 @@ using SOLRETOR.FeatureManager;
                             currentSourceTable = modelTypePair.Value.TableName;
                         }
 
-                        logBuilder.WriteLine(LogCategory.None, @"Preparing post process rules...");
+                        logBuilder.WriteLine(LogCategory.Output, @"Preparing post process rules...");
 
                         modelTypePair.Value.InitPostProcessingDataCache(reader, currentSourceTable, fieldString,
                                                                         additionalColumnName, modelTypePair.Value);
@@ -604,12 +604,12 @@ using SOLRETOR.FeatureManager;
                             ruleName = @" and Rule Name """ + modelTypePair.Value.RuleName + @"""";
                         }
 
-                        logBuilder.WriteLine(LogCategory.None, @"Execute query for Model Type """ + modelTypePair.Value.Name + @"""" + ruleName + @":");
-                        logBuilder.WriteLine(LogCategory.None, @"* Filter - " + filterString);
+                        logBuilder.WriteLine(LogCategory.Output, @"Execute query for Model Type """ + modelTypePair.Value.Name + @"""" + ruleName + @":");
+                        logBuilder.WriteLine(LogCategory.Output, @"* Filter - " + filterString);
                         var queryResult = reader.ExecuteReader(currentSourceTable, filterString, fieldString);
-                        logBuilder.WriteLine(LogCategory.None, "done");
+                        logBuilder.WriteLine(LogCategory.Output, "done");
 
-                        logBuilder.WriteLine(LogCategory.None, @"Write output data ... ");
+                        logBuilder.WriteLine(LogCategory.Output, @"Write output data ... ");
 
                         outputFormatter.ColumnsToSkip = new List<string> { additionalColumnName };
                         outputFormatter.UseConstrainedHoldings = _constrainHoldings;
@@ -617,7 +617,7 @@ using SOLRETOR.FeatureManager;
                         if (EnableFieldsLevelLog)
                         {
                             var fieldsLevelMessage = BuildFieldsLevelErrorMessage(reader, filterString, fieldString);
-                            logBuilder.WriteLine(LogCategory.None, fieldsLevelMessage);
+                            logBuilder.WriteLine(LogCategory.Output, fieldsLevelMessage);
                         }
 
                         var proceesedRowsIds = outputFormatter.WriteQueryResult(layerType, modelTypePair.Value, queryResult, additionalColumnName, layersConnector);
@@ -635,10 +635,10 @@ using SOLRETOR.FeatureManager;
                         queryResult.Close();
 
                         var sourceTableData = layerType.ToString();
-                        logBuilder.WriteLine(LogCategory.None,
+                        logBuilder.WriteLine(LogCategory.Output,
                                              string.Format(@"Processing {0} done, {1} row(s) processed", sourceTableData,
                                                            processedRecordsCount));
-                        logBuilder.WriteLine(LogCategory.None, string.Empty);
+                        logBuilder.WriteLine(LogCategory.Output, string.Empty);
 
                         totalProcessedRowsCount += processedRecordsCount;
                     }
@@ -709,15 +709,15 @@ using SOLRETOR.FeatureManager;
                 {
                     if (layerType == LayerType.Holdings)
                     {
-                        logBuilder.WriteLine(LogCategory.None, @"Total rows processed: " + totalProcessedRowsCount.ToString() + @" of " + totalSourceRowsCount.ToString());
-                        logBuilder.WriteLine(LogCategory.None, string.Empty);
+                        logBuilder.WriteLine(LogCategory.Output, @"Total rows processed: " + totalProcessedRowsCount.ToString() + @" of " + totalSourceRowsCount.ToString());
+                        logBuilder.WriteLine(LogCategory.Output, string.Empty);
                         return errorCode;
                     }
 
                 }
 
-                logBuilder.WriteLine(LogCategory.None, @"Total rows processed: " + totalProcessedRowsCount.ToString() + @" of " + totalSourceRowsCount.ToString());
-                logBuilder.WriteLine(LogCategory.None, string.Empty);
+                logBuilder.WriteLine(LogCategory.Output, @"Total rows processed: " + totalProcessedRowsCount.ToString() + @" of " + totalSourceRowsCount.ToString());
+                logBuilder.WriteLine(LogCategory.Output, string.Empty);
 
                 var missingRecordsTask = Task<int>.Factory.StartNew(() =>
                     ProcessMissingRecords(layerType, reader, queryData, errorCode, layerParams.connectionType)
@@ -771,10 +771,10 @@ using SOLRETOR.FeatureManager;
 
             string sourceTableData = layerType.ToString();
 
-            logBuilder.WriteLine(LogCategory.None, @"Processing complete, additional parameters read:");
-            logBuilder.WriteLine(LogCategory.None, string.Format(@" > Source data type for {0}: {1} ", sourceTableData, sourceDataType));
-            logBuilder.WriteLine(LogCategory.None, string.Format(@" > Connection string for {0}: {1}", sourceTableData, connectionString));
-            logBuilder.WriteLine(LogCategory.None, @"Initializing data reader...");
+            logBuilder.WriteLine(LogCategory.Output, @"Processing complete, additional parameters read:");
+            logBuilder.WriteLine(LogCategory.Output, string.Format(@" > Source data type for {0}: {1} ", sourceTableData, sourceDataType));
+            logBuilder.WriteLine(LogCategory.Output, string.Format(@" > Connection string for {0}: {1}", sourceTableData, connectionString));
+            logBuilder.WriteLine(LogCategory.Output, @"Initializing data reader...");
 
             retVal.exePath = exePath;
             retVal.queryData = queryData;
@@ -842,44 +842,44 @@ using SOLRETOR.FeatureManager;
 
         private static void PrintOutConfiguration()
         {
-            logBuilder.WriteLine(LogCategory.None, @"Configuration complete, parameters read:");
-            logBuilder.WriteLine(LogCategory.None, @" > Map file: " + ARGVALUE_CONFIGFILENAME);
-            logBuilder.WriteLine(LogCategory.None, @" > Result file: " + ARGVALUE_RESULTFILENAME);
-            logBuilder.WriteLine(LogCategory.None, @" > Unprocessed records file: " + ARGVALUE_MISSINGRECONRDSFILENAME);
-            logBuilder.WriteLine(LogCategory.None, @" > Overlapped records file: " + ARGVALUE_OVERLAPPEDRECORDSFILENAME);
+            logBuilder.WriteLine(LogCategory.Output, @"Configuration complete, parameters read:");
+            logBuilder.WriteLine(LogCategory.Output, @" > Map file: " + ARGVALUE_CONFIGFILENAME);
+            logBuilder.WriteLine(LogCategory.Output, @" > Result file: " + ARGVALUE_RESULTFILENAME);
+            logBuilder.WriteLine(LogCategory.Output, @" > Unprocessed records file: " + ARGVALUE_MISSINGRECONRDSFILENAME);
+            logBuilder.WriteLine(LogCategory.Output, @" > Overlapped records file: " + ARGVALUE_OVERLAPPEDRECORDSFILENAME);
 
             if (_appNamedArgs.ContainsKey(ARGNAME_SOURCETYPE))
             {
-                logBuilder.WriteLine(LogCategory.None, @" > Source data type: " + _appNamedArgs[ARGNAME_SOURCETYPE]);
+                logBuilder.WriteLine(LogCategory.Output, @" > Source data type: " + _appNamedArgs[ARGNAME_SOURCETYPE]);
             }
 
             if (_appNamedArgs.ContainsKey(ARGNAME_OUTPUTFORMATFILETYPE))
             {
-                logBuilder.WriteLine(LogCategory.None, @" > Output file format: " + _appNamedArgs[ARGNAME_OUTPUTFORMATFILETYPE]);
+                logBuilder.WriteLine(LogCategory.Output, @" > Output file format: " + _appNamedArgs[ARGNAME_OUTPUTFORMATFILETYPE]);
             }
 
             if (_appNamedArgs.ContainsKey(ARGNAME_HOLDINGSCONNECTIONSTRING))
             {
-                logBuilder.WriteLine(LogCategory.None, @" > Connection string for Holdings: " + _appNamedArgs[ARGNAME_HOLDINGSCONNECTIONSTRING]);
+                logBuilder.WriteLine(LogCategory.Output, @" > Connection string for Holdings: " + _appNamedArgs[ARGNAME_HOLDINGSCONNECTIONSTRING]);
             }
 
             if (_appNamedArgs.ContainsKey(ARGNAME_SECURITIESCONNECTIONSTRING))
             {
-                logBuilder.WriteLine(LogCategory.None, @" > Connection string for Securities: " + _appNamedArgs[ARGNAME_SECURITIESCONNECTIONSTRING]);
+                logBuilder.WriteLine(LogCategory.Output, @" > Connection string for Securities: " + _appNamedArgs[ARGNAME_SECURITIESCONNECTIONSTRING]);
             }
 
-            logBuilder.WriteLine(LogCategory.None, @" > Constrained Holdings Mode: "  + (_constrainHoldings ? "ENABLED" : "DISABLED"));
+            logBuilder.WriteLine(LogCategory.Output, @" > Constrained Holdings Mode: "  + (_constrainHoldings ? "ENABLED" : "DISABLED"));
 
-            logBuilder.WriteLine(LogCategory.None, @" > Postprocessing: " + (EnablePostProcess ? "ENABLED" : "DISABLED"));
+            logBuilder.WriteLine(LogCategory.Output, @" > Postprocessing: " + (EnablePostProcess ? "ENABLED" : "DISABLED"));
 
-            logBuilder.WriteLine(LogCategory.None, @" > Fields-level logging: " + (EnableFieldsLevelLog ? "ENABLED" : "DISABLED"));
+            logBuilder.WriteLine(LogCategory.Output, @" > Fields-level logging: " + (EnableFieldsLevelLog ? "ENABLED" : "DISABLED"));
 
-            logBuilder.WriteLine(LogCategory.None, @" > Temp Folder Path: " + TempFolderBasePath);
+            logBuilder.WriteLine(LogCategory.Output, @" > Temp Folder Path: " + TempFolderBasePath);
 
-            logBuilder.WriteLine(LogCategory.None, @" > Temp Folder Instance-Specific Suffix: " + TempFolderSuffix);
-            logBuilder.WriteLine(LogCategory.None, @"System-level parameters:");
-            logBuilder.WriteLine(LogCategory.None, @" > Framework Description :" + RuntimeInformation.FrameworkDescription);
-            logBuilder.WriteLine(LogCategory.None, string.Empty);
+            logBuilder.WriteLine(LogCategory.Output, @" > Temp Folder Instance-Specific Suffix: " + TempFolderSuffix);
+            logBuilder.WriteLine(LogCategory.Output, @"System-level parameters:");
+            logBuilder.WriteLine(LogCategory.Output, @" > Framework Description :" + RuntimeInformation.FrameworkDescription);
+            logBuilder.WriteLine(LogCategory.Output, string.Empty);
         }
 
         const int FILE_DELETION_DELAY = 1000;
@@ -979,18 +979,18 @@ using SOLRETOR.FeatureManager;
         {
             if (layerType == LayerType.Holdings)
             {
-                logBuilder.WriteLine(LogCategory.None, "Skipping unprocessed records file writing for Holdings");
+                logBuilder.WriteLine(LogCategory.Output, "Skipping unprocessed records file writing for Holdings");
                 return ReturnValues.OK;
             }
 
-            logBuilder.WriteLine(LogCategory.None, @"Writing unprocessed records file...");
+            logBuilder.WriteLine(LogCategory.Output, @"Writing unprocessed records file...");
             try
             {
                 var queryResult = reader.ExecuteReader(string.Empty, string.Empty);
                 var outputWriter = new MissingDataFormatter(GetLayerSpecificFileNameInFileFolder(layerType, ARGVALUE_MISSINGRECONRDSFILENAME));
                 bool hasRowID = (connectionType == DBConnectionType.CSV);
                 var rowsCount = outputWriter.WriteQueryResult(queryResult, queryResult.FieldCount, processedRecordsContainer, hasRowID);
-                logBuilder.WriteLine(LogCategory.None, @"done, " + rowsCount.ToString() + @" row(s) processed.");
+                logBuilder.WriteLine(LogCategory.Output, @"done, " + rowsCount.ToString() + @" row(s) processed.");
                 queryResult.Close();
                 outputWriter.Close();
             }
@@ -1007,7 +1007,7 @@ using SOLRETOR.FeatureManager;
         {
             if (layerType == LayerType.Holdings)
             {
-                logBuilder.WriteLine(LogCategory.None, "Skipping overlapped records file writing for Holdings");
+                logBuilder.WriteLine(LogCategory.Output, "Skipping overlapped records file writing for Holdings");
                 return ReturnValues.OK;
             }
 
@@ -1015,13 +1015,13 @@ using SOLRETOR.FeatureManager;
             {
                 if (queryData.queryDict.Keys.Count > 1)
                 {
-                    logBuilder.WriteLine(LogCategory.None, @"Writting overlapped recods file...");
+                    logBuilder.WriteLine(LogCategory.Output, @"Writting overlapped recods file...");
                     var queryResult = reader.ExecuteReader(string.Empty, string.Empty);
 
                     bool hasRowID = (connectionType == DBConnectionType.CSV);
                     var outputWriter = new OverlappedDataFormatter(GetLayerSpecificFileNameInFileFolder(layerType, ARGVALUE_OVERLAPPEDRECORDSFILENAME));
                     var rowsCount = outputWriter.WriteQueryResult(queryResult, queryResult.FieldCount, processedRecordsContainer, hasRowID);
-                    logBuilder.WriteLine(LogCategory.None, @"done, " + rowsCount.ToString() + @" row(s) processed.");
+                    logBuilder.WriteLine(LogCategory.Output, @"done, " + rowsCount.ToString() + @" row(s) processed.");
                     queryResult.Close();
                     outputWriter.Close();
                 }
@@ -1049,7 +1049,7 @@ using SOLRETOR.FeatureManager;
 
         private static void MergeOutputFiles()
         {
-            logBuilder.WriteLine(LogCategory.None, @"Merging Results file...");
+            logBuilder.WriteLine(LogCategory.Output, @"Merging Results file...");
 
             string holdingsResultFileName = GetLayerSpecificFileNameInTempFolder(LayerType.Holdings, ARGVALUE_RESULTFILENAME);
             string securitiesResultFileName = GetLayerSpecificFileNameInTempFolder(LayerType.Securities, ARGVALUE_RESULTFILENAME);
@@ -1059,12 +1059,12 @@ using SOLRETOR.FeatureManager;
             mergeDataSource.AddXmlFilePathForLayerType(LayerType.Holdings, holdingsResultFileName);
 
             OutputFileMerger.Merge(mergeDataSource, new HeaderDecorator(), ARGVALUE_RESULTFILENAME);
-            logBuilder.WriteLine(LogCategory.None, @"Deleting the temporary files...");
+            logBuilder.WriteLine(LogCategory.Output, @"Deleting the temporary files...");
 
             DeleteFileWithRetries(holdingsResultFileName);
             DeleteFileWithRetries(securitiesResultFileName);
 
-            logBuilder.WriteLine(LogCategory.None, @"done!");
+            logBuilder.WriteLine(LogCategory.Output, @"done!");
         }
 
         private static void LoadCommonData()

@@ -22,16 +22,12 @@ namespace RSTranslator.Utils
         static ConsoleLogBuilder()
         {
             _colors = new Dictionary<LogCategory, ConsoleColor>();
-            // Captures whatever colour the console had when the type was first used, so Normal
+            // Captures whatever colour the console had when the type was first used, so Output
             // text keeps the default colour.
-            _colors[LogCategory.Normal] = Console.ForegroundColor;
+            _colors[LogCategory.Output] = Console.ForegroundColor;
             _colors[LogCategory.Warning] = ConsoleColor.Yellow;
             _colors[LogCategory.Error] = ConsoleColor.Red;
-            _colors[LogCategory.Success] = ConsoleColor.Green;
-            _colors[LogCategory.None] = Console.ForegroundColor;
-            _colors[LogCategory.Output] = Console.ForegroundColor;
-            _colors[LogCategory.Trace] = Console.ForegroundColor;
-            _colors[LogCategory.Info] = Console.ForegroundColor;
+            _colors[LogCategory.Highlight] = ConsoleColor.Green;
         }
 
         public void Write(LogCategory category, string message)
@@ -54,7 +50,7 @@ namespace RSTranslator.Utils
         }
 
         /// <summary>
-        /// The caption goes through WriteLine with Normal, so it is never added to the error list.
+        /// The caption goes through WriteLine with Output, so it is never added to the error list.
         /// With no errors, only the caption prints.
         /// </summary>
         public void WriteAllCollectedErrors(bool writeCaption)
@@ -64,7 +60,7 @@ namespace RSTranslator.Utils
                 string caption = errorMessages.Count > 0
                     ? "Process completed with errors:"
                     : "Process completed successfully.";
-                WriteLine(LogCategory.Normal, caption);
+                WriteLine(LogCategory.Output, caption);
             }
             Console.ForegroundColor = _colors[LogCategory.Error];
             foreach (string error in errorMessages)

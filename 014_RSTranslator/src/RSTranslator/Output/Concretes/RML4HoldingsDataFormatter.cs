@@ -75,7 +75,7 @@ namespace RSTranslator.Output.Concretes
             DataTable distinctHoldingGroupNameTable = dt.DefaultView.ToTable(true, new string[1] { holdingGroupNameField.FieldNameUnique });
 
             ConsoleLogBuilder mylog = new ConsoleLogBuilder();
-            mylog.WriteLine(SOLRETOR.Business.LogCategory.Trace, string.Format("{0} Holding Groups found", distinctHoldingGroupNameTable.Rows.Count));
+            mylog.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("{0} Holding Groups found", distinctHoldingGroupNameTable.Rows.Count));
 
             RML4HoldingsDataWriter rml4HoldingDataWriter = new RML4HoldingsDataWriter(this, queryInfo, dataIndices, new DefaultRML4HoldingsDataWritingRule(base.UseConstrainedHoldings));
 

@@ -62,8 +62,8 @@ namespace RSTranslator.src.Utils
             // Throws if the launchmode argument is absent, because GetArgumentValue returns an
             // empty string here and ToLower is then called on it.
             string launchModeName = GetLaunchModeName(GetArgumentValue(ARGNAME_LAUNCH_MODE, appNamedArgs));
-            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Normal, string.Format("{0} Launcher Batch File: {1}", launchModeName, cibBatchFilePath));
-            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Normal, string.Format("{0} Launcher Command Line: {1}", launchModeName, loggedBatchFileArguments));
+            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("{0} Launcher Batch File: {1}", launchModeName, cibBatchFilePath));
+            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("{0} Launcher Command Line: {1}", launchModeName, loggedBatchFileArguments));
             // UseShellExecute false makes FileName run as an executable directly and lets the
             // child share this console.
             var cibBatchProcess = Process.Start(new ProcessStartInfo() { FileName = cibBatchFilePath, Arguments = cibBatchFileArguments, UseShellExecute = false });
@@ -116,7 +116,7 @@ namespace RSTranslator.src.Utils
             // "C:\out\importLogs\B.20240101" "D:\r\x.csv".
             result += "\"" + GetArgumentValue(ARGNAME_LOCATIONFOROUTPUTFILES, _appNamedArgs) + IMPORTLOGS_SUBPATH + GetArgumentValue(ARGNAME_BATCHNAMEVALUE, _appNamedArgs) + "." + batchPositionReportFileDate + "\" \"" + Path.GetDirectoryName(rmlFileName) + "\\" + Path.GetFileNameWithoutExtension(rmlFileName) + CSV_EXTENSION + "\"";
             var consoleLogBuilder = new ConsoleLogBuilder();
-            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Normal, string.Format("EldaNix Command Line: {0}", result));
+            consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("EldaNix Command Line: {0}", result));
             
             return result;
         }

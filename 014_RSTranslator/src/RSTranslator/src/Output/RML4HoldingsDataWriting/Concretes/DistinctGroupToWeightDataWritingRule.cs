@@ -56,7 +56,7 @@ namespace RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes
             if (string.IsNullOrEmpty(groupName))
             {
                 ConsoleLogBuilder consoleLogBuilder = new ConsoleLogBuilder();
-                consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Info, string.Format("{0} item mapping isn't found, processing as-is.", GROUP_NAME_FIELD));
+                consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("{0} item mapping isn't found, processing as-is.", GROUP_NAME_FIELD));
 
                 bool ignoreSkipRule = true;
                 formatter.WriteFieldListNonRecursive(layerType, queryInfo, fieldNode, currentRow, dataIndices, layersConnector, out ignoreSkipRule);
@@ -97,7 +97,7 @@ namespace RSTranslator.src.Output.RML4HoldingsDataWriting.Concretes
             if (result == null)
             {
                 ConsoleLogBuilder consoleLogBuilder = new ConsoleLogBuilder();
-                consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Info, string.Format("{0} item mapping isn't found, processing as-is.", name));
+                consoleLogBuilder.WriteLine(SOLRETOR.Business.LogCategory.Output, string.Format("{0} item mapping isn't found, processing as-is.", name));
             }
 
             return result;
