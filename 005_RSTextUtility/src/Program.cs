@@ -14,7 +14,7 @@ namespace RSTextUtility
   {
 
     /// <summary>
-    /// The process exit code: 0 on success, -1 once any exception reaches Main's catch block.
+    /// The process exit code: 0 on success, -1 once any exception reaches Main's or Run's catch block.
     /// </summary>
     private static int ERROR_CODE = 0;
     /// <summary>
@@ -82,6 +82,30 @@ namespace RSTextUtility
     {
       try
       {
+        // The licence check is skipped under a debugger, so debug runs behave differently from
+        // normal runs on an unlicensed machine.
+        if (!Debugger.IsAttached)
+        {
+          CheckTalsaVelLicense();
+        }
+      }
+      catch (Exception ex)
+      {
+        System.Console.WriteLine(ex.Message);
+        ERROR_CODE = -1;
+        return ERROR_CODE;
+      }
+      return Run(args);
+    }
+
+    /// <summary>
+    /// The work after the licence check: reads the settings and runs the command named by the
+    /// first argument. Returns the exit code.
+    /// </summary>
+    internal static int Run(string[] args)
+    {
+      try
+      {
         var usage = @"
 Usage: RSTextUtility.exe commandName
 
@@ -98,12 +122,6 @@ TransformExcelSource       : extract a range of data from Excel workbook
 BatchConfiguration         : processing pipeline of commands from specified config file
 
 ";
-        // The licence check is skipped under a debugger, so debug runs behave differently from
-        // normal runs on an unlicensed machine.
-        if (!Debugger.IsAttached)
-        {
-          CheckTalsaVelLicense();
-        }
         // This must run before dispatch because BatchConfiguration and AddCol read holidaysPath.
         InitSettings();
         if (args.Contains("/H") || args.Length == 0)

@@ -70,9 +70,6 @@ namespace RSRmlUtility
 
         private static int Main(string[] args)
         {
-            // Lists eight commands. ReadPositions_RML4, ComparePositions_RML3 and
-            // WritePositions_RML4 are accepted below but do not appear here.
-            string usage = string.Concat(new string[] { "\r\n\r\nUsage: RSRmlUtility.exe commandName\r\n\r\n", "commandName ", "(one of the following)", "\r\n", "--Modify RML commands", "\r\n", "modifyRML3", "                 ", ": post process RML3 file", "\r\n", "modifyRML4Sec", "              ", ": post process Securities of RML4 file", "\r\n", "modifyRML4Hld", "              ", ": post process Holdings of RML4 file", "\r\n", "CombinePositions_RML3", "      ", ": concatenate multiple RML3 files", "\r\n", "CombinePositions_RML4", "      ", ": concatenate multiple RML4 files", "\r\n", "deleteHoldingGroup", "         ", ": delete holding group from RML4 file", "\r\n", "\r\n", "--MSCI RM Result commands", "\r\n", "ProcessRiskResultsStats", "    ", ": convert RM XML Report Result to CSV", "\r\n", "ProcessRiskResultsPnL", "      ", ": convert RM XML Report Result of Simulated PnL to CSV", "\r\n", "\r\n" });
             try
             {
                 // The licence check runs only when no debugger is attached.
@@ -80,6 +77,27 @@ namespace RSRmlUtility
                 {
                     Program.CheckTalsaVelLicense();
                 }
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine(exception.Message);
+                Program.ERROR_CODE = -1;
+                return Program.ERROR_CODE;
+            }
+            return Program.Run(args);
+        }
+
+        /// <summary>
+        /// The work after the licence check: runs the command named by the first argument and
+        /// returns the exit code.
+        /// </summary>
+        internal static int Run(string[] args)
+        {
+            // Lists eight commands. ReadPositions_RML4, ComparePositions_RML3 and
+            // WritePositions_RML4 are accepted below but do not appear here.
+            string usage = string.Concat(new string[] { "\r\n\r\nUsage: RSRmlUtility.exe commandName\r\n\r\n", "commandName ", "(one of the following)", "\r\n", "--Modify RML commands", "\r\n", "modifyRML3", "                 ", ": post process RML3 file", "\r\n", "modifyRML4Sec", "              ", ": post process Securities of RML4 file", "\r\n", "modifyRML4Hld", "              ", ": post process Holdings of RML4 file", "\r\n", "CombinePositions_RML3", "      ", ": concatenate multiple RML3 files", "\r\n", "CombinePositions_RML4", "      ", ": concatenate multiple RML4 files", "\r\n", "deleteHoldingGroup", "         ", ": delete holding group from RML4 file", "\r\n", "\r\n", "--MSCI RM Result commands", "\r\n", "ProcessRiskResultsStats", "    ", ": convert RM XML Report Result to CSV", "\r\n", "ProcessRiskResultsPnL", "      ", ": convert RM XML Report Result of Simulated PnL to CSV", "\r\n", "\r\n" });
+            try
+            {
                 // "/H" is matched exactly and case-sensitively anywhere in args, even after a
                 // valid command. When present, it prints usage and nothing else runs.
                 if (!args.Contains<string>("/H", null) && args.Length != 0)
@@ -178,10 +196,10 @@ namespace RSRmlUtility
                         catch (Exception exception)
                         {
                             // Errors in this branch, including the argument-count exception thrown
-                            // just above, stop here. They are printed but never reach the outer
-                            // handler, so ERROR_CODE keeps its current value instead of becoming
-                            // -1.
+                            // just above, stop here. They are printed and the exit code becomes
+                            // -1, as in the outer handler.
                             Console.WriteLine(exception.Message);
+                            Program.ERROR_CODE = -1;
                         }
                     }
                     else if (args[0] == "CombinePositions_RML3")
@@ -208,6 +226,7 @@ namespace RSRmlUtility
                         catch (Exception exception)
                         {
                             Console.WriteLine(exception.Message);
+                            Program.ERROR_CODE = -1;
                         }
                     }
                     else if (args[0] == "CombinePositions_RML4")
@@ -232,6 +251,7 @@ namespace RSRmlUtility
                         catch (Exception exception)
                         {
                             Console.WriteLine(exception.Message);
+                            Program.ERROR_CODE = -1;
                         }
                     }
                     else if (args[0] == "ProcessRiskResultsPnL")
@@ -329,8 +349,8 @@ namespace RSRmlUtility
             catch (Exception exception)
             {
                 Console.WriteLine(exception.Message);
-                // Every exception that reaches this handler, including a refused licence, makes
-                // Main return -1.
+                // Every exception that reaches this handler makes Run return -1 (a refused
+                // licence gets the same from Main).
                 Program.ERROR_CODE = -1;
                 return Program.ERROR_CODE;
             }

@@ -12,8 +12,8 @@ namespace RSLogUtility
     class Program
     {
         static int ERROR_CODE = 0;
-        static string RML4_ISSUE_RELATIVE_MAP_PATH = "\\TalsaVelRisk\\Settings\\SynoLinSettingsRML4.xml";
-        static string RML3_ISSUE_RELATIVE_MAP_PATH = "\\TalsaVelRisk\\Settings\\SynoLinSettings.xml";
+        static string RML4_ISSUE_RELATIVE_MAP_PATH = "\\SelvoTia\\Settings\\SynoLinSettingsRML4.xml";
+        static string RML3_ISSUE_RELATIVE_MAP_PATH = "\\SelvoTia\\Settings\\SynoLinSettings.xml";
         /// <summary>
         /// The four arguments are the command, input, output and the issues map flag.
         /// </summary>
@@ -31,7 +31,24 @@ namespace RSLogUtility
                 {
                     CheckTalsaVelLicense();
                 }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                ERROR_CODE = -1;
+                return ERROR_CODE;
+            }
+            return Run(args);
+        }
 
+        /// <summary>
+        /// The work after the licence check: runs the command named by the first argument and
+        /// returns the exit code.
+        /// </summary>
+        internal static int Run(string[] args)
+        {
+            try
+            {
                 string help = "\r\nUsage: RSLogUtility.exe commandName\r\n\r\ncommandName (one of the following)\r\n" +
                     "--RM Log processing commands\r\n" +
                     "LoadPositionLog_CSV        : Enrich CSV formatted RML3 Position Log file from CIB, WS or RM4\r\n" +
@@ -40,7 +57,7 @@ namespace RSLogUtility
                     "LoadMSPositionLog_XML      : Transform XML formatted RML4 Position Log file from WS and Managed Services\r\n" +
                     "[-d4/-d3]                  : Load SOLRETORIssuesMap.csv from RML4/3 settings file\r\n\r\n";
                 // "/H" prints help and carries on. With no arguments at all, the exit code is set
-                // to -1, the only place it becomes non-zero.
+                // to -1.
                 if (args.Contains("/H") || args.Length == 0)
                 {
                     if (args.Length == 0)
@@ -57,7 +74,7 @@ namespace RSLogUtility
                 Stream issueMap = null;
 
                 // A fourth argument must be -d4 or -d3. Any other value throws
-                // NotImplementedException, which ends in Main's catch.
+                // NotImplementedException, which ends in Run's catch.
                 if (args.Count() >= CORRECT_ARGS_COUNT)
                 {
                     issueMap = LoadIssuesMap(args[3]);
@@ -115,6 +132,12 @@ namespace RSLogUtility
                                 {
                                     Console.WriteLine();
                                     Console.WriteLine("-- Processing File: " + innerFile.Name);
+                                    // The issue map's reader closes the stream after each file, so
+                                    // it is opened again for the next one.
+                                    if (issueMap != null && !issueMap.CanRead)
+                                    {
+                                        issueMap = LoadIssuesMap(args[3]);
+                                    }
                                     rh4.ProcessPositionLog(innerFile.FullName.ToString(), outputFile, issueMap, true);
                                 }
                                 catch
@@ -149,7 +172,7 @@ namespace RSLogUtility
 
                     rh4.ProcessPositionLogMS(inputFileMS, outputFileMS, issueMap, false);
                 }
-                // Main owns the stream returned by LoadIssuesMap and closes it once the command is
+                // Run owns the stream returned by LoadIssuesMap and closes it once the command is
                 // done.
                 if (issueMap != null)
                 {
@@ -158,9 +181,9 @@ namespace RSLogUtility
             }
             catch (Exception ex)
             {
-                // Every failure ends here. Only the message is printed, and the exit code is left
-                // as already set.
+                // Every failure ends here. The message is printed and the exit code becomes -1.
                 Console.WriteLine(ex.Message);
+                ERROR_CODE = -1;
             }
             return ERROR_CODE;
         }
