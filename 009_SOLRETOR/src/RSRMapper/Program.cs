@@ -7,6 +7,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Threading;
 using System.Globalization;
+using System.Collections.Generic;
 
 namespace RSRMapper
 {
@@ -22,8 +23,10 @@ namespace RSRMapper
         private static string RSRGENERATOR_FILENAME_DEFAULT_VALUE = "RSTranslator.exe";
         private static string RSRGENERATOR_WAITFORUSERINPUT_FLAG = "-waitforuserinput";
 
-        private static RunModeType runModeType = RunModeType.Defaut;
-        private static string rsrGeneratorCommandLine = string.Empty;
+        internal static RunModeType runModeType = RunModeType.Defaut;
+        internal static string rsrGeneratorCommandLine = string.Empty;
+        // The arguments without the run mode pair: the editor opens the first as a project.
+        internal static string[] passedOnArgs = new string[0];
 
         /// <summary>
         /// The main entry point for the application.
@@ -56,19 +59,20 @@ namespace RSRMapper
             }
             else
             {
-                RunAsGUIApplication(args);
+                RunAsGUIApplication(passedOnArgs);
             }
         }
 
-        private static void ProcessCommandLine(string[] args)
+        internal static void ProcessCommandLine(string[] args)
         {
             // With no arguments the mode stays Defaut and the command line stays empty.
             if (args.Length < 1) return;
 
             //file path strings must be preserved, contains spaces...
             StringBuilder sbCommandLine = new StringBuilder();
-            // Every argument except the run mode pair is passed on to the translator in its
-            // original order.
+            List<string> passedOn = new List<string>();
+            // Every argument except the run mode pair is passed on to the translator, or to the
+            // editor, in its original order.
             for (int i = 0; i < args.Length; i++)
             {
                 string argLoop = args[i];
@@ -101,11 +105,13 @@ namespace RSRMapper
                 // Arguments are joined with single spaces and are not quoted, so a path containing
                 // spaces splits into several arguments.
                 sbCommandLine.Append(string.Format("{0} ", argLoop));
+                passedOn.Add(argLoop);
             }
 
             // Example: "-runmode console a b" yields "-waitforuserinput a b " (with a trailing
             // space).
             rsrGeneratorCommandLine = string.Format("{0} {1}", RSRGENERATOR_WAITFORUSERINPUT_FLAG, sbCommandLine.ToString());
+            passedOnArgs = passedOn.ToArray();
         }
 
         private static void RunAsGUIApplication(string[] args)
@@ -113,7 +119,7 @@ namespace RSRMapper
             Application.Run(new SynoLinMainForm(args));
         }
 
-        private static void RunAsConsoleApplication()
+        internal static void RunAsConsoleApplication()
         {
             // The translator executable can be overridden in app settings; a missing or empty key
             // falls back to the default name.
@@ -122,6 +128,9 @@ namespace RSRMapper
             {
                 processFileName = RSRGENERATOR_FILENAME_DEFAULT_VALUE;
             }
+            // A name without a folder is the translator beside RSRMapper.exe, where Windows looks
+            // first; Mono looks only in the current folder and the PATH, for files marked executable.
+            processFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, processFileName);
 
             Process rsrGenConsoleProcess = new Process();
             rsrGenConsoleProcess.StartInfo.FileName = processFileName; //calls RSTranslator.exe

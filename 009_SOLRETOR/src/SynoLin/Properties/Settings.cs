@@ -1,4 +1,4 @@
-namespace SynoLin.Properties
+namespace SOLRETOR.Presentation.SynoLin.Properties
 {
     using System.ComponentModel;
     using System.Configuration;
@@ -7,7 +7,7 @@ namespace SynoLin.Properties
     /// Partial settings class whose change and save handlers are empty, so setting changes and
     /// saves pass through unchanged.
     /// </summary>
-    internal sealed class Settings
+    internal sealed partial class Settings
     {
         public Settings()
         {

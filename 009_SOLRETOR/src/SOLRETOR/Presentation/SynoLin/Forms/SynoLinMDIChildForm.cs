@@ -15,7 +15,6 @@ using SOLRETOR.Data.Enums;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents;
 using SOLRETOR.Presentation.SynoLin.Helpers;
-using SOLRETOR.Presentation.SynoLin.RuleEvaluators;
 using SOLRETOR.Presentation.SynoLin.Properties;
 using RSTranslator.Forms.FloatingDockContents;
 using SOLRETOR.Business.StateLayers;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SOLRETOR.Business.MappingValidation;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Presentation.Controllers;
 using System.Text;
 using System.Linq;
 using SOLRETOR.Presentation.SynoLin.Properties;
