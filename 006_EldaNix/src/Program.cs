@@ -45,7 +45,7 @@ namespace EldaNix
             {
                 isEmptyConfigSetting = true;
             }
-            return isEmptyConfigSetting;
+            return !isEmptyConfigSetting;
         }
 
         private static void InitSettings()
@@ -98,7 +98,26 @@ namespace EldaNix
                 {
                     CheckTalsaVelLicense();
                 }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                ERROR_CODE = -1;
+                return ERROR_CODE;
+            }
 
+            return Run(args);
+        }
+
+        /// <summary>
+        /// The work after the licence check: runs the command named by args[0] and returns the
+        /// exit code (GetPriorBusinessDate and GetExcelReportDate end the process with the date as
+        /// the exit code).
+        /// </summary>
+        internal static int Run(string[] args)
+        {
+            try
+            {
                 InitSettings();
 
                 string validUsage = @"
@@ -289,7 +308,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                     rh4.ProcessRiskResultsStatistics(inputFile, outputFile, true);
                 }
 
-                if (args[0] == "LookupData")
+                else if (args[0] == "LookupData")
                 {
                     //EldaNix.exe LookupData <inputFileSourceType(oledb | csv)> <inputSource> 
                     //          <lookupSourceType(oledb | csv)> <lookupSource> <outputFile> <lookupCol (default none)> <column Name> <prefix> <delim (default ,)>
@@ -437,7 +456,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
 
                     if (args.Length > 5)
                     {
-                        delim = args[4];
+                        delim = args[5];
                     }
                     ch.groupDataByCol(inputFile, outputFile, groupBy, "Count", ",");
 
@@ -610,10 +629,10 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                 {
                     try
                     {
-                        //EldaNix.exe GenerateCustomSeries InputFile OutputDir MapFile";
-                        string usage1 = "Usage: SOLRETOR_Utility.exe " + args[0] + "InputFile OutputDir MapFile";
+                        //EldaNix.exe GenerateCustomSeries Date [InputFile] OutputDir [MapFile]";
+                        string usage1 = "Usage: SOLRETOR_Utility.exe " + args[0] + " Date [InputFile] OutputDir [MapFile]";
 
-                        if ((args.Length < 4) && (args.Length > 5))
+                        if ((args.Length < 3) || (args.Length > 5))
                         {
                             Console.WriteLine("Wrong number of arguments");
                             Console.WriteLine(usage1);
@@ -647,10 +666,9 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                             outputDir = args[3];
                             configFile = args[4];
                         }
-                        else
+                        if (configFile.Length == 0)
                         {
-                            // This default path is used only when none of the argument counts
-                            // above match.
+                            // This default path is used when the arguments name no map file.
                             configFile = AppDataPathHelper.AttachCommonAppDataFolderToSettings(Path.Combine(CONFIGURATION_DIR, MARKETDATATA_CONFIG_FILE));
                         }
 

@@ -294,7 +294,7 @@ namespace SOLRETOR.Tests
         /// A one-sheet workbook: Name/Amount in A1:B3 and the report date's Excel serial number in
         /// D1.
         /// </summary>
-        private void WriteWorkbook(string path)
+        internal static void WriteWorkbook(string path)
         {
             using (SpreadsheetDocument document = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
             {

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests run the work after the licence check through Program.Run.
+[assembly: InternalsVisibleTo("SOLRETOR.Tests")]
