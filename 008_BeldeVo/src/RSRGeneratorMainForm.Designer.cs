@@ -273,7 +273,8 @@ namespace BeldeVo
             this.comboBxOutputFormat.Enabled = false;
             this.comboBxOutputFormat.FormattingEnabled = true;
             this.comboBxOutputFormat.Items.AddRange(new object[] {
-            "RML4"});
+            "RML4",
+            "RM3D"});
             this.comboBxOutputFormat.Location = new System.Drawing.Point(150, 19);
             this.comboBxOutputFormat.Name = "comboBxOutputFormat";
             this.comboBxOutputFormat.Size = new System.Drawing.Size(79, 21);
