@@ -52,6 +52,9 @@ namespace SOLRETOR.Business.StateLayers
         public StateLayer(RSTranslatorControllerState state, FeatureValidator featureValidator)
         {
             this.ControllerState = state;
+            // No position is active until one is set: position IDs start at 0, so 0 cannot mean none
+            // (the first rule added or loaded would count as already active, and its tree never shown).
+            this.ActivePositionID = -1;
 
             this.InputDataStorage = new RSTranslatorInputDataStorage();
             this.RMLSchemaData = new RMLSchemaData();

@@ -1,5 +1,5 @@
 // Placeholders for [editor-rest] (see Pending.cs): options, project versions, synchronization,
-// data-source change, renaming, the XML sample and licence activation.
+// renaming, the XML sample and licence activation.
 using System.Collections.Generic;
 using SOLRETOR.Business;
 using SOLRETOR.Data;
@@ -33,13 +33,6 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
     public class SynchronizationForm : PendingDialog
     {
         public SynchronizationForm(RSTranslatorController controller, bool needCancel, SynoLinMainForm mainForm) { }
-    }
-
-    /// <summary>Placeholder for the missing ChangeDataSourceDialog.</summary>
-    public class ChangeDataSourceDialog : PendingDialog
-    {
-        public ChangeDataSourceDialog(ConnectionParams connectionParams, string referencePath, FeatureValidator featureValidator, bool allowTypeChange) { }
-        public ConnectionParams ConnectionParams { get; }
     }
 
     /// <summary>Placeholder for the missing ChangeProjectNameDialog.</summary>

@@ -13,6 +13,7 @@ namespace RSTranslator.Forms.FloatingDockContents
     {
         public OutputFileDockContent(SynoLinMDIChildForm childForm) { }
         public string XmlEditorText { get; set; }
+        public void OnTreeMappingSelectionChanged() { }
     }
 
     /// <summary>Placeholder for the missing ResultsFileDockContent.</summary>
@@ -22,6 +23,7 @@ namespace RSTranslator.Forms.FloatingDockContents
         public string XmlEditorText { set { } }
         public string TextBoxText { set { } }
         public void HideTextEditor() { }
+        public void OnTreeMappingSelectionChanged() { }
     }
 
     /// <summary>Placeholder for the missing TranslationReportDockContent.</summary>

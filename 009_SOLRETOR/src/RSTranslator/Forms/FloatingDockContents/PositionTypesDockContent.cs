@@ -1018,6 +1018,9 @@ namespace RSTranslator.Forms.FloatingDockContents
                 headerCheckBox.Size = new Size(18, 18);
                 headerCheckBox.Location = rect.Location;
 
+                // Added once: adding it again on every header paint made Mono repaint the grid
+                // without end (and subscribed the handler once more each time).
+                if (headerCheckBox.Parent == positionTypeDataGrid) return;
                 headerCheckBox.CheckedChanged += new EventHandler(ckBox_CheckedChanged);
                 positionTypeDataGrid.Controls.Add(headerCheckBox);
             }

@@ -1,7 +1,6 @@
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 using SOLRETOR.Presentation.SynoLin.Forms;
-using SOLRETOR.Presentation.SynoLin.Handlers;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using SOLRETOR.Presentation.SynoLin.Dialogs;
 using SOLRETOR.Business;
@@ -15,7 +14,6 @@ using System.Windows.Forms;
 using SOLRETOR.Common.Helpers;
 using SOLRETOR.Business.Helpers;
 using SOLRETOR.Presentation.SynoLin.Controls.SearchControl;
-using SOLRETOR.Presentation.SynoLin.DragAndDrop;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
 namespace RSTranslator.Forms.FloatingDockContents
@@ -282,14 +280,14 @@ namespace RSTranslator.Forms.FloatingDockContents
             // 
             this.popupMenuSourceFieldsAddToGlobalFilter.Name = "popupMenuSourceFieldsAddToGlobalFilter";
             this.popupMenuSourceFieldsAddToGlobalFilter.Size = new System.Drawing.Size(180, 22);
-            this.popupMenuSourceFieldsAddToGlobalFilter.Text = "Add to Filter Criteria";
+            this.popupMenuSourceFieldsAddToGlobalFilter.Text = "Add to Global Filter";
             this.popupMenuSourceFieldsAddToGlobalFilter.Click += new System.EventHandler(this.popupMenuSourceFieldsAddToGlobalFilter_Click);
             // 
             // popupMenuSourceFieldsAddToPositionFilter
             // 
             this.popupMenuSourceFieldsAddToPositionFilter.Name = "popupMenuSourceFieldsAddToPositionFilter";
             this.popupMenuSourceFieldsAddToPositionFilter.Size = new System.Drawing.Size(180, 22);
-            this.popupMenuSourceFieldsAddToPositionFilter.Text = "Add to Global Filter";
+            this.popupMenuSourceFieldsAddToPositionFilter.Text = "Add to Filter Criteria";
             this.popupMenuSourceFieldsAddToPositionFilter.Click += new System.EventHandler(this.popupMenuSourceFieldsAddToPositionFilter_Click);
             // 
             // SourceFieldsDockContent

@@ -13,13 +13,9 @@ using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Data.Enums;
 using SOLRETOR.FeatureManager;
 using SOLRETOR.Business.Helpers;
-using SOLRETOR.Business.Controllers;
-using SOLRETOR.Business.Handlers;
 using SOLRETOR.Presentation.SynoLin.Forms;
-using SOLRETOR.Presentation.SynoLin.Handlers;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using SOLRETOR.Presentation.SynoLin.Controls.SearchControl;
-using SOLRETOR.Presentation.SynoLin.DragAndDrop;
 using SOLRETOR.Presentation.SynoLin.Dialogs;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 
@@ -160,14 +156,14 @@ namespace RSTranslator.Forms.FloatingDockContents
             HashSet<InputDatasetColumnsRow> treeCountColumns = UsedItemsCounterHelper.RecalculateInputDataSetColumnUsageForMappingTreeItems(inputColumns,
                 activeStateLayer.GetMappingTreeItemsForAllPositions(),
                 activeStateLayer.GetCalculatedFields(),
-                activeStateLayer.GetLookUpRuleRows());
+                activeStateLayer.GetLookUpRuleRows(), null);
 
-            HashSet<InputDatasetColumnsRow> filterCountColumns = UsedItemsCounterHelper.RecalculateInputDataSetColumnUsageToFilterItems(inputColumns, activeStateLayer.GetFilterExpressionItems());
+            HashSet<InputDatasetColumnsRow> filterCountColumns = UsedItemsCounterHelper.RecalculateInputDataSetColumnUsageToFilterItems(inputColumns, activeStateLayer.GetFilterExpressionItems(), null);
 
             HashSet<InputDatasetColumnsRow> customBucketCountColumns = UsedItemsCounterHelper.RecalculateInputDataSetColumnUsageToCustomBucketsItems(inputColumns,
                 activeStateLayer.GetCustomBuckets(),
                 activeStateLayer.GetCalculatedFields(),
-                activeStateLayer.GetLookUpRuleRows());
+                activeStateLayer.GetLookUpRuleRows(), null);
 
             // Each usage set is indexed by column ID so each grid row looks up its counts directly
             // instead of scanning the sets.

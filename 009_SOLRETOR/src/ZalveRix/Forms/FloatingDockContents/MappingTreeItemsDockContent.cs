@@ -22,7 +22,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         
         private SOLRETOR.Presentation.SynoLin.Forms.SynoLinMDIChildForm childForm;
 
-        private SOLRETOR.Business.ZalveRixLayerManager layerManager;
+        private SOLRETOR.Business.RSTranslatorLayerManager layerManager;
 
         private List<MappingTreeItemsRow> treeItemRowsToSearchFor;
         private int treeItemRowsToSearchForCurrentIndex;
@@ -32,7 +32,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         #region Constructor
 
         
-        public MappingTreeItemsDockContent(SOLRETOR.Presentation.SynoLin.Forms.SynoLinMDIChildForm childForm, SOLRETOR.Business.ZalveRixLayerManager layerManager)
+        public MappingTreeItemsDockContent(SOLRETOR.Presentation.SynoLin.Forms.SynoLinMDIChildForm childForm, SOLRETOR.Business.RSTranslatorLayerManager layerManager)
         {
 
             this.InitializeComponent();
@@ -58,7 +58,7 @@ namespace ZalveRix.Forms.FloatingDockContents
         #region Public Methods
 
         /// <summary>
-        /// Initializes and populated this window with the mapping tree items (from ZalveRixControllerState) attached to the report id.
+        /// Initializes and populated this window with the mapping tree items (from RSTranslatorControllerState) attached to the report id.
         /// </summary>
         public void BindMappingTree(bool needExpandTree, bool selectTopItem = false)
         {
@@ -1253,10 +1253,10 @@ namespace ZalveRix.Forms.FloatingDockContents
             return this.layerManager.ActiveLayer;
         }
 
-        private SOLRETOR.Business.Configuration.ZalveRixConfigurationSettings GetConfiguration()
+        private SOLRETOR.Business.Configuration.RSTranslatorConfigurationSettings GetConfiguration()
         {
             // Settings are looked up per layer type of the active layer.
-            return SOLRETOR.Business.Configuration.ZalveRixConfiguration.Instance[this.GetActiveStateLayer().LayerType];
+            return SOLRETOR.Business.Configuration.RSTranslatorConfiguration.Instance[this.GetActiveStateLayer().LayerType];
         }
 
         /// <summary>

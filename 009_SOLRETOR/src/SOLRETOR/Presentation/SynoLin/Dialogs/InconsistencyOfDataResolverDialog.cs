@@ -1,5 +1,4 @@
 using SOLRETOR.Business;
-using SOLRETOR.Common.Extensions;
 using SOLRETOR.Common.Helpers;
 using SOLRETOR.Presentation.SynoLin.Controls.ProgressiveLoader;
 using SOLRETOR.Presentation.SynoLin.Helpers;

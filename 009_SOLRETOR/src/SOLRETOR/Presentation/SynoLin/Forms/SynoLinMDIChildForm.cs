@@ -17,6 +17,7 @@ using SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using SOLRETOR.Presentation.SynoLin.Properties;
 using RSTranslator.Forms.FloatingDockContents;
+using ZalveRix.Forms.FloatingDockContents;
 using SOLRETOR.Business.StateLayers;
 using SOLRETOR.Business.MappingValidation;
 
@@ -136,7 +137,11 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       this.lookUpDockContent = new LookUpDockContent(this, this.LayerManager) { Visible = false, CloseButtonVisible = false };
       this.translationReportDockContent = new TranslationReportDockContent(this) { Visible = false, CloseButtonVisible = false };
 
-      this.SetDefaultValuesForWindowPane();
+      // A project saved with its dock layout opens with it; a new one gets the default panes.
+      if (string.IsNullOrEmpty(this.GetControllerState().LayoutConfiguration))
+        this.SetDefaultValuesForWindowPane();
+      else
+        this.LoadDockLayoutFromString(this.GetControllerState().LayoutConfiguration);
       tableLayoutPanelForDocks.Controls.Add(this.dockPanel);
       this.dockPanel.Visible = true;
       this.dockPanel.Show();
@@ -240,6 +245,32 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       return null;
     }
 
+    /// <summary>
+    /// Lays the docks out as the project saved them. GetContentFromPersistString does not name the
+    /// calculated-fields, look-up, report and both DataTable docks, so these join, as tabs, the
+    /// panes the default layout gives them.
+    /// </summary>
+    private void LoadDockLayoutFromString(string layout)
+    {
+      using (MemoryStream layoutStream = new MemoryStream(Encoding.UTF8.GetBytes(layout)))
+      {
+        this.dockPanel.LoadFromXml(layoutStream, new DeserializeDockContent(this.GetContentFromPersistString));
+      }
+
+      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.CalculatedFields).IsAllowed)
+      {
+        this.calcFieldsDockContent.Show(this.sourceFieldsDockContent.Pane, this.sourceFieldsDockContent);
+      }
+      if (LayerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureManager.FeatureType.LookUpFields).IsAllowed)
+      {
+        this.lookUpDockContent.Show(this.sourceFieldsDockContent.Pane, this.sourceFieldsDockContent);
+      }
+      this.translationReportDockContent.Show(this.sourceDataSchemeDockContent.Pane, this.sourceDataSchemeDockContent);
+      this.overlappedDockContent.Show(this.sourceDataSchemeDockContent.Pane, this.sourceDataSchemeDockContent);
+      this.unprocessedDockContent.Show(this.sourceDataSchemeDockContent.Pane, this.sourceDataSchemeDockContent);
+      ActivateObligatoryDocks();
+    }
+
     public string SaveDockLayoutIntoString()
     {
       string mappingContent = null;
@@ -259,7 +290,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
     public void Initialize(string projectName)
     {
-      this.Text = this.GetControllerState().ProjectName;
+      this.Text = projectName;
       this.RecalculateColumnsUsageCount();
 
     }

@@ -351,7 +351,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             }
 
             // Handle situation when project name is not equal to file name (possibly, because of master project file waws used).
-            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(this.loadProjectDialog.FileName);
+            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
             if (fileNameWithoutExtension != controller.ControllerState.ProjectName)
             {
                 // The new name is the base name of filename, e.g. C:\Maps\Alpha.solretor4 gives Alpha.
@@ -413,9 +413,9 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         protected bool SaveProjectAs()
         {
             RSTranslatorController controller = GetActiveMDIFormController();
-            controller.ControllerState.LayoutConfiguration = this.GetActiveMDIForm() != null ? this.GetActiveMDIForm().SaveDockLayoutIntoString() : null;
             if (controller == null)
                 return false;
+            controller.ControllerState.LayoutConfiguration = this.GetActiveMDIForm() != null ? this.GetActiveMDIForm().SaveDockLayoutIntoString() : null;
 
             // Characters not allowed in Windows file names are dropped to form the proposed file
             // name. "Q1/Q2: Risk" becomes "Q1Q2 Risk".
@@ -845,10 +845,10 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             if (this.blockProjectNameChangedNotification)
                 return;
 
-            // Activating null and then the sender re-raises child activation, so the activation
-            // handlers run again after a title change. OnFocusChanged then closes the results
-            // window and MainForm_MdiChildActivate refreshes the menu state.
-            ActivateMdiChild(null);
+            // Child activation is raised again (Mono's ActivateMdiChild(null) throws) and the sender
+            // activated, so the activation handlers run again after a title change. OnFocusChanged
+            // then closes the results window and MainForm_MdiChildActivate refreshes the menu state.
+            OnMdiChildActivate(EventArgs.Empty);
             ActivateMdiChild(sender as Form);
         }
 
@@ -870,6 +870,10 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             form.FormClosed -= new FormClosedEventHandler(this.OnRSMapperMDIChildFormClosed);
 
             synchronizeToolStripMenuItem.Enabled = false;
+            // Mono raises no MdiChildActivate when the last child closes, so the project items are
+            // switched off here, as that event does when no child is left.
+            if (this.MdiChildren.All(child => child == form))
+                this.SetProjectRelatedMenuItemsState(null);
         }
 
         /// <summary>

@@ -351,7 +351,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
 
       //Set default file name and extension (only extension)
       dlg.FileName = fileName;
-      dlg.DefaultExt = "rsrproj";
+      dlg.DefaultExt = "solretor4";
 
       // Set filter for file extension and default file extension
       dlg.Filter = @"RSR Mapping RML4 Projects|*.solretor4|All Files|*.*";

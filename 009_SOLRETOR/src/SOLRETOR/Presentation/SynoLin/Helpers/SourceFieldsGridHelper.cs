@@ -10,7 +10,6 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
   using SOLRETOR.Business.StateLayers;
   using SOLRETOR.Data.Enums;
   using static SOLRETOR.Data.RSTranslatorControllerStateDO;
-  using SOLRETOR.Presentation.SynoLin.frmRsTranslatorMain;
   using SOLRETOR.Presentation.SynoLin.Properties;
 
   /// <summary>

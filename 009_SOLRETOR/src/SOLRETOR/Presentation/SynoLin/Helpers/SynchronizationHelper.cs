@@ -98,7 +98,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
 
                     if (value != null && dimension != null)
                     {
-                        result.Add(new UpdateMappingDescriptor(dimension.PositionId, dimension.CleaningType, dimension.MappedRow + " - " + value.MappedRow, dimension.SourceField));
+                        result.Add(new UpdateMappingDescriptor(dimension.PositionId, dimension.CleaningType, dimension.MappedRow + " - " + value.MappedRow, dimension.SourceField, dimension.GlobalCustomBucketID));
                     }
                 }
                 else if (items.Count() == 1)
@@ -121,7 +121,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
                             // Sales", matching the dimension-first order above.
                             mappingItem = (string.IsNullOrEmpty(nodeTree.KeyNode) ? "<Empty Field>" : nodeTree.KeyNode) + " - " + item.MappedRow;
                         }
-                        result.Add(new UpdateMappingDescriptor(item.PositionId, item.CleaningType, mappingItem, item.SourceField));
+                        result.Add(new UpdateMappingDescriptor(item.PositionId, item.CleaningType, mappingItem, item.SourceField, item.GlobalCustomBucketID));
                     }
                 }
                 else
