@@ -16,6 +16,7 @@ namespace QlmLicenseLib
         eLicenseExpired = 64,
         eLicenseRevoked = 128,
         eRevokationServerError = 256,
+        EKeyVersionInvalid = 512,
         eInvalidEnvironmentType = 1024
     }
 
@@ -30,7 +31,16 @@ namespace QlmLicenseLib
 
     public enum EStoreKeysTo
     {
-        eRegistry
+        eRegistry,
+        // The activation form (QlmControls) spells it so.
+        ERegistry = eRegistry
+    }
+
+    [Flags]
+    public enum EStoreKeysOptions
+    {
+        EStoreKeysPerUser = 1,
+        EStoreKeysPerMachine = 2
     }
 
     public class QlmLicense

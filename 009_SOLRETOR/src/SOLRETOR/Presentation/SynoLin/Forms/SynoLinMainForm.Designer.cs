@@ -470,6 +470,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             // 
             this.helpToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.aboutToolStripMenuItem,
+            this.licenseActivationToolStripMenuItem,
             this.toolStripMenuItem1,
             this.documentationToolStripMenuItem,
             this.releaseNotesToolStripMenuItem,
@@ -484,6 +485,13 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
             this.aboutToolStripMenuItem.Size = new System.Drawing.Size(175, 22);
             this.aboutToolStripMenuItem.Text = "About";
             this.aboutToolStripMenuItem.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click);
+            // 
+            // licenseActivationToolStripMenuItem
+            // 
+            this.licenseActivationToolStripMenuItem.Name = "licenseActivationToolStripMenuItem";
+            this.licenseActivationToolStripMenuItem.Size = new System.Drawing.Size(175, 22);
+            this.licenseActivationToolStripMenuItem.Text = "License Activation...";
+            this.licenseActivationToolStripMenuItem.Click += new System.EventHandler(this.licenseActivationToolStripMenuItem_Click);
             // 
             // toolStripMenuItem1
             // 

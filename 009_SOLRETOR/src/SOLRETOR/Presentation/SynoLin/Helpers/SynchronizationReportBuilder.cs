@@ -23,7 +23,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
             // Entries with a position ID belong to the mapping tree; entries with a null key are
             // global custom buckets.
             var mappingTreeChanges = changedItems.Where(item => item.Key.HasValue);
-            if (mappingTreeChanges.Count() == 0)
+            if (mappingTreeChanges.All(item => IsChangedSynchronizationItem(item.Value)))
             {
                 reportTextBuilder.AppendLine("No changes in Mapping Tree found.");
             }
