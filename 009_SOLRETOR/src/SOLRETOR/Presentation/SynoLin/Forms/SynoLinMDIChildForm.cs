@@ -814,10 +814,10 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         this.GetOverlappedDataDockContent().GridViewVisible = true;
 
         // A per-layer file is tried first, built from the configured name without folder or
-        // extension plus the active layer's display name. "out/over.txt" on layer "L1" becomes
-        // "over_L1.csv" in the mapping file's folder. The configured path is used as written only
-        // when that file is absent.
-        string fileName = RelativePathHelper.RelativeToAbsolute(Path.GetFileNameWithoutExtension(this.Controller.ControllerState.CommonStateConfiguration.OverlappedRecordsFilePath) + "_" + LayerManager.ActiveLayer.GetLayerDisplayName() + ".csv", Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
+        // extension plus the active layer's type in lower case, as the translator names it.
+        // "out/over.txt" on the Holdings layer becomes "over_holdings.csv" in the mapping file's
+        // folder. The configured path is used as written only when that file is absent.
+        string fileName = RelativePathHelper.RelativeToAbsolute(Path.GetFileNameWithoutExtension(this.Controller.ControllerState.CommonStateConfiguration.OverlappedRecordsFilePath) + "_" + LayerManager.ActiveLayer.LayerType.ToString().ToLower() + ".csv", Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
         if (!File.Exists(fileName))
         {
           fileName = RelativePathHelper.RelativeToAbsolute(this.Controller.ControllerState.CommonStateConfiguration.OverlappedRecordsFilePath, Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
@@ -831,7 +831,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
         this.GetUnprocessedDataDockContent().GridViewVisible = true;
 
         // This uses the same per-layer lookup and fallback as for overlapped records.
-        string fileName = RelativePathHelper.RelativeToAbsolute(Path.GetFileNameWithoutExtension(this.Controller.ControllerState.CommonStateConfiguration.MissingRecordsFilePath) + "_" + LayerManager.ActiveLayer.GetLayerDisplayName() + ".csv", Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
+        string fileName = RelativePathHelper.RelativeToAbsolute(Path.GetFileNameWithoutExtension(this.Controller.ControllerState.CommonStateConfiguration.MissingRecordsFilePath) + "_" + LayerManager.ActiveLayer.LayerType.ToString().ToLower() + ".csv", Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
         if (!File.Exists(fileName))
         {
           fileName = RelativePathHelper.RelativeToAbsolute(this.Controller.ControllerState.CommonStateConfiguration.MissingRecordsFilePath, Path.GetDirectoryName(this.Controller.ControllerState.MappingFileName));
