@@ -1,5 +1,5 @@
 // Placeholders (this folder): the classes the editor's built code names whose real code a later
-// issue writes or brings into the build: [editor-tools] EditorTools.cs, [editor-run] EditorRun.cs,
+// issue writes or brings into the build: [editor-run] EditorRun.cs,
 // [editor-rest] EditorRest.cs. Each placeholder has only the members the built code calls and does
 // nothing; a screen shows empty and answers Cancel. The issue that brings in or writes a class
 // deletes its placeholder here.

@@ -1,16 +1,13 @@
 using SOLRETOR.Business;
 using SOLRETOR.Business.Helpers;
 using SOLRETOR.Business.StateLayers;
-using SOLRETOR.Common.Extensions;
 using SOLRETOR.Common.Helpers;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
 using static SOLRETOR.Data.RSTranslatorControllerStateDO;
 using SOLRETOR.Presentation.SynoLin.Controls.SearchControl;
-using SOLRETOR.Presentation.SynoLin.DataAccess;
 using SOLRETOR.Presentation.SynoLin.Dialogs;
 using SOLRETOR.Presentation.SynoLin.Forms;
-using SOLRETOR.Presentation.SynoLin.FrameworkFix;
 using SOLRETOR.Presentation.SynoLin.Helpers;
 using System;
 using System.Collections.Generic;

@@ -405,7 +405,8 @@ namespace ZalveRix.Forms.FloatingDockContents
         }
 
         /// <summary>
-        /// Return in the tree steps to the next search match.
+        /// Return in the tree steps to the next search match; Del follows the deletion rules of
+        /// HandleDeleteKeyPressed.
         /// </summary>
         private void mappingTreeView_KeyDown(object sender, KeyEventArgs e)
         {
@@ -413,6 +414,10 @@ namespace ZalveRix.Forms.FloatingDockContents
             {
                 this.SearchForTagContinue();
 
+            }
+            else if (e.KeyCode == Keys.Delete)
+            {
+                this.HandleDeleteKeyPressed();
             }
         }
 

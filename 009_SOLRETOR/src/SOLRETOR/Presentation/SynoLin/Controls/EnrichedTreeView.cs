@@ -93,6 +93,16 @@ namespace SOLRETOR.Presentation.SynoLin.Controls
             // because GetTreeViewScrollPos reads both.
             if (m.Msg == MOUSEWHEEL || m.Msg == EnrichedTreeView.WM_VSCROLL)
             {
+                // Mono: user32.dll is Windows-only; there the paired tree shows at its top the
+                // node that has the same place in it as this tree's top node.
+                if (System.Environment.OSVersion.Platform == System.PlatformID.Unix)
+                {
+                    int _topIndex = this.GetAllNodes().IndexOf(this.TopNode);
+                    List<TreeNode> _pairedNodes = this.PairedTreeView.GetAllNodes();
+                    if (_topIndex >= 0 && _topIndex < _pairedNodes.Count)
+                        this.PairedTreeView.TopNode = _pairedNodes[_topIndex];
+                    return;
+                }
                 Point _scrollPoint = GetTreeViewScrollPos(this);
                 this.PairedTreeView.UpdatePosition(_scrollPoint);
             }

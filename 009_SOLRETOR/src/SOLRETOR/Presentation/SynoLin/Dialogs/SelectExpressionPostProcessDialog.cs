@@ -4,15 +4,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using SOLRETOR.Data;
 using SOLRETOR.Data.Enums;
-using SOLRETOR.Presentation.AttributeMappingGUI.Controls;
-using SOLRETOR.Presentation.AttributeMappingGUI.MappingDefinition;
 using SOLRETOR.Business;
 using SOLRETOR.Business.Helpers;
-using SOLRETOR.Common.Logging;
-using SOLRETOR.Common.Lists;
 
-using SOLRETOR.Business.Errors;
-using static AdvancedDataGridView.TreeGridView;
 
 namespace SOLRETOR.Presentation.SynoLin.Dialogs
 {
@@ -62,6 +56,9 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
             this.mappedColumnID = mappedColumnID;
             this.layerManager = layerManager;
             this.xsltPath = xsltPath;
+
+            // The designer's sizes and positions, which ConstructUI reads.
+            InitializeComponent();
 
             // Must run before BindData, since ConstructUI creates the True/False radio buttons
             // that BindData checks.
@@ -200,8 +197,9 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
             this.textExpression.Height = (int)(groupBox1.Height * 0.85);
 
             Button removeButton = new Button();
-            // Remove takes OK's original position, and OK moves next to Cancel.
-            removeButton.Location = okButton.Location;
+            // Remove goes left of OK's original position (the designer's OK sits too close to
+            // Cancel for both to fit there), and OK moves next to Cancel.
+            removeButton.Location = new Point(okButton.Location.X - okButton.Width - 15, okButton.Location.Y);
             removeButton.Text = "Remove";
             removeButton.Click += RemoveButton_Click;
             this.Controls.Add(removeButton);

@@ -128,7 +128,8 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       // statusStrip1
       // 
       this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripStatusLabel});
+            this.toolStripStatusLabel,
+            this.validationStatusStripLabel});
       this.statusStrip1.Location = new System.Drawing.Point(0, 670);
       this.statusStrip1.Name = "statusStrip1";
       this.statusStrip1.Size = new System.Drawing.Size(988, 22);
@@ -142,6 +143,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       this.validationStatusStripLabel.Padding = new System.Windows.Forms.Padding(30, 0, 0, 0);
       this.validationStatusStripLabel.Size = new System.Drawing.Size(100, 17);
       this.validationStatusStripLabel.Text = "Validation OK";
+      this.validationStatusStripLabel.DoubleClick += new System.EventHandler(this.validationStatusStripLabel_DoubleClick);
       // 
       // tableLayoutPanel
       // 

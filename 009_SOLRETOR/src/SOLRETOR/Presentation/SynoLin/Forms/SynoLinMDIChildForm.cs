@@ -541,6 +541,10 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       this.customBucketsDockContent.CustomBucketsTreeView.ImageIndex = (Int32)SynoLinConstants.TreeNodeImage.RootImageIndex;
       this.customBucketsDockContent.CustomBucketsTreeView.SelectedImageIndex = (Int32)SynoLinConstants.TreeNodeImage.RootImageIndex;
 
+      // The filter expression nodes show the AND/OR icon of their rule type.
+      this.positionFilterDockContent.FilterExpressionsTreeView.ImageList = this.expressionRulesImageList;
+      this.globalFilterDockContent.FilterExpressionsTreeView.ImageList = this.expressionRulesImageList;
+
       //Bind Variables to output File Controls
       this.BindOutputFilesControls();
       this.BindSourceDataSchema(outputFileDockContent.XmlEditorText);
