@@ -401,7 +401,7 @@ namespace MidaDor
 
 
             XDocument xDoc = XDocument.Load(sourceFile);
-            foreach (XElement hg in xDoc.XPathSelectElements(xpath))
+            foreach (XElement hg in xDoc.XPathSelectElements(xpath).ToList())
             {
                 // Every group whose name matches exactly (case-sensitive) is removed, and the file
                 // is overwritten in place.

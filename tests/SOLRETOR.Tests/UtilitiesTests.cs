@@ -204,9 +204,9 @@ namespace SOLRETOR.Tests
         [Fact]
         public void RmlDeleteHoldingGroupRemovesOnlyThatGroup()
         {
-            Rml(0, "deleteHoldingGroup", F("positions4b.rml"), "Fund A");
+            Rml(0, "deleteHoldingGroup", F("holdinggroups4.rml"), "Fund A");
 
-            Assert.Equal(new[] { "Fund B" }, XDocument.Load(F("positions4b.rml")).XPathSelectElements("//holdingGroupName").Select(e => e.Value));
+            Assert.Equal(new[] { "Fund B", "Fund C" }, XDocument.Load(F("holdinggroups4.rml")).XPathSelectElements("//holdingGroupName").Select(e => e.Value));
         }
 
         [Fact]
