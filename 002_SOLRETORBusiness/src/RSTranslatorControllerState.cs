@@ -724,9 +724,9 @@ namespace SOLRETOR.Business
                     if (filterExpression.RowState != System.Data.DataRowState.Detached &&
                         filterExpression.RowState != System.Data.DataRowState.Deleted)
                     {
-                        // Each call pushes its own undo state and resolves IDs through the active
-                        // position, so the extra steps are stored along with the position delete.
-                        this.DeleteFilterExpression(stateLayer, filterExpression.ID, false);
+                        // Removed without an undo step of its own, so the position delete stays one
+                        // step; IDs are resolved through the active position.
+                        this.DeleteFilterExpressionRecursive(stateLayer, filterExpression.ID, false);
                     }
                 }
 

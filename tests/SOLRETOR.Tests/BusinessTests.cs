@@ -74,6 +74,18 @@ namespace SOLRETOR.Tests
 
             mapping.State.Redo(mapping.LayerManager);
             Assert.True(mapping.Holdings.IsMappingTreeItemMapped(mapping.TreeItem(mapping.Holdings, "quantity")));
+
+            // One Remove of a rule with its filter expression is one undo step.
+            int rule = mapping.Holdings.ActivePositionID;
+            mapping.AddEquityFilter();
+            mapping.Holdings.DeletePosition(rule);
+            mapping.State.Undo(mapping.LayerManager);
+            Assert.Equal("Equities", mapping.Holdings.GetPositions().Single().Description);
+            Assert.Single(mapping.Holdings.GetFilterItemsByExpressionID(mapping.Holdings.GetFilterExpressions(rule).Single().ID));
+
+            mapping.State.Redo(mapping.LayerManager);
+            Assert.Empty(mapping.Holdings.GetPositions());
+            Assert.Empty(mapping.Holdings.GetFilterExpressions(rule));
         }
 
         [Fact]
