@@ -1550,12 +1550,17 @@ namespace SOLRETOR.Business
             // needs the first node (the subtree root) still present.
             this.RecalculateRelativePositionsForNodeToBeDeleted(stateLayer, nodeListToDelete.First());
 
+            // The post-process rules are detached from every node before any row is deleted, so
+            // no rule stays pointing at a removed tree item and the tree that listeners rebuild on
+            // each rule change still holds the whole subtree.
+            foreach (RSTranslatorControllerStateDO.MappingTreeItemsRow node in nodeListToDelete)
+            {
+                stateLayer.DeletePostProcessRuleFromMappingTreeItem(node, false);
+            }
+
             // Delete the rows
             foreach (RSTranslatorControllerStateDO.MappingTreeItemsRow node in nodeListToDelete)
             {
-                // The post-process rule is detached from each node before the row is deleted, so
-                // no rule stays pointing at a removed tree item.
-                stateLayer.DeletePostProcessRuleFromMappingTreeItem(node, false);
                 node.Delete();
             }
 

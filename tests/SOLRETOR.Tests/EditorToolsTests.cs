@@ -84,6 +84,22 @@ namespace SOLRETOR.Tests
             mapping.Holdings.UpdatePostProcessRuleForMappingRow(quantity, null, true);
             Assert.True(quantity.IsPostProcessRuleIDNull());
             Assert.Empty(mapping.Holdings.GetAllPostProcessRuleRows());
+
+            // Del on a duplicated holding whose quantity carries a rule, while the project window
+            // reads the tree again on every rule change, removes the whole duplicate.
+            mapping.State.OnPostProcessRulesChanged += (sender, e) =>
+                mapping.Holdings.GetMappingTreeItems().ForEach(item => item.TreeItemName.ToString());
+            int itemCount = mapping.Holdings.GetMappingTreeItems().Count;
+            var holding = mapping.TreeItem(mapping.Holdings, "holding");
+            mapping.Holdings.DuplicateMappingTreeItem(holding, false);
+            var copy = mapping.Holdings.GetMappingTreeItems().Single(item => item.TreeItemName == "holding" && item.ID != holding.ID);
+            var copiedQuantity = mapping.Holdings.GetChildrenOfMappigTreeItemRow(copy).Single(item => item.TreeItemName == "quantity");
+            mapping.Holdings.UpdatePostProcessRuleForMappingRow(copiedQuantity, new ReduceIfEmptyPostProcessRule(path, path, "0"), true);
+
+            mapping.Holdings.DeleteMappingTreeItem(copy.ID, true, true);
+            Assert.Equal(itemCount, mapping.Holdings.GetMappingTreeItems().Count);
+            Assert.Equal(itemCount, mapping.State.StateDO.MappingTreeItems.Count(item => item.WorkingPositionID == mapping.Holdings.ActivePositionID));
+            Assert.Empty(mapping.Holdings.GetAllPostProcessRuleRows());
         }
 
         [Fact]
