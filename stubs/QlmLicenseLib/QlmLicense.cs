@@ -33,7 +33,9 @@ namespace QlmLicenseLib
     {
         eRegistry,
         // The activation form (QlmControls) spells it so.
-        ERegistry = eRegistry
+        ERegistry = eRegistry,
+        // The licence manager (003) spells it so.
+        QSTORE_REGISTRY = eRegistry
     }
 
     [Flags]

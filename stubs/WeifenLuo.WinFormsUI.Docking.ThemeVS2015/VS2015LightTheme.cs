@@ -1,8 +1,9 @@
 // Stands in for VS2015LightTheme of DockPanelSuite.ThemeVS2015, which no registry serves.
 // DockPanel shows no content without a theme of its own (its built-in default is refused with
 // "DockPanel.Theme must be set"), so this plain theme gives it what it needs to show, dock and tab
-// its contents: pane captions, a tab strip per pane, splitters and the drag indicators. It draws
-// flat system colours; auto-hide strips and the drag outline are left out.
+// its contents: pane captions, a tab strip per pane and splitters. It draws flat system colours;
+// its pane and panel drag indicators are 0x0 and hit-test nothing, so a dragged pane is docked
+// nowhere, and auto-hide strips and the drag outline are left out.
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;

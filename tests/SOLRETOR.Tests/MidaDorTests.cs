@@ -1,11 +1,8 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Xml.Linq;
-using System.Xml.XPath;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -16,7 +13,8 @@ namespace SOLRETOR.Tests
 {
     /// <summary>
     /// The MidaDor helpers as the utilities (RSTextUtility, EldaNix, RSRmlUtility, RSLogUtility)
-    /// call them, on copies of the files of Data/MidaDor.
+    /// call them, on copies of the files of Data/MidaDor: the rules and commands that no test of
+    /// the programs takes (UtilitiesTests and EldaNixTests run the rest through the programs).
     /// </summary>
     public class MidaDorTests : IDisposable
     {
@@ -85,21 +83,6 @@ namespace SOLRETOR.Tests
         }
 
         [Fact]
-        public void LookupJoinsTheLookupColumnsByKey()
-        {
-            ch.lookupDataByCol(F("people.csv"), "csv", F("countries.csv"), "csv", "Country", F("joined.csv"), "CountryName,Region", "lk_", "");
-
-            Assert.Equal(new[]
-            {
-                "Id,Name,Country,Amount,lk_CountryName,lk_Region",
-                "1,Alpha,US,100,United States,AMER",
-                "2,\"Beta, Ltd\",GB,20,United Kingdom,EMEA",
-                "3,Gamma,US,5,United States,AMER",
-                "4,Delta,FR,7,,",
-            }, Lines("joined.csv"));
-        }
-
-        [Fact]
         public void BatchConfigurationRunsEachCommandOnThePreviousTable()
         {
             File.WriteAllText(F("batch.xml"),
@@ -129,80 +112,6 @@ namespace SOLRETOR.Tests
         }
 
         [Fact]
-        public void FileCommandsWriteTheirResults()
-        {
-            // As RSTextUtility and EldaNix call them, each on a file.
-            ch.filterDataByCol(F("people.csv"), "Country", "US,FR", F("filtered.csv"), ",");
-            Assert.Equal(new[] { "Id,Name,Country,Amount", "1,Alpha,US,100", "3,Gamma,US,5", "4,Delta,FR,7" }, Lines("filtered.csv"));
-
-            ch.unionFiles(F("filtered.csv"), F("people2.csv"), "");
-            ch.selectCols(F("filtered.csv"), F("selected.csv"), "Name,Country", ",");
-            Assert.Equal(new[] { "Name,Country", "Alpha,US", "Gamma,US", "Delta,FR", "Epsilon,US" }, Lines("selected.csv"));
-
-            ch.groupDataByCol(F("selected.csv"), F("grouped.csv"), "Country", "Count", ",");
-            Assert.Equal(new[] { "Country,Count", "US,3", "FR,1" }, Lines("grouped.csv"));
-
-            ch.concatenateCols(F("selected.csv"), "Country,Name", "Key", "-", ",");
-            ch.addCol(F("selected.csv"), "Date", "20240105");
-            Assert.Equal("Gamma,US,US-Gamma,20240105", Lines("selected.csv")[2]);
-        }
-
-        [Fact]
-        public void BusinessDaysSkipWeekendsAndHolidays()
-        {
-            Hashtable holidays = ch.CSVtoHashtable(F("XHolidays.csv"));
-            Assert.Equal("New Year", holidays["20240101"]);
-
-            // As EldaNix's GetPriorBusinessDate runs T-1: from Tuesday 2 January 2024, Monday is
-            // New Year and the weekend is skipped, giving Friday 29 December 2023.
-            XDateTime xdate = new XDateTime();
-            xdate.Holidays = holidays;
-            xdate.Date = new DateTime(2024, 1, 2);
-            xdate.DateType = XDateTimeType.Business;
-            xdate.AddBusinessDays(-1);
-            Assert.Equal(new DateTime(2023, 12, 29), xdate.Date);
-
-            xdate.AddBusinessDays(1);
-            Assert.Equal(new DateTime(2024, 1, 2), xdate.Date);
-
-            XDateTime lbd = new XDateTime(new DateTime(2023, 12, 25).ToString(), XDateTimeType.Business);
-            lbd.Holidays = holidays;
-            lbd.LatestBusinessDay();
-            Assert.Equal(new DateTime(2023, 12, 22), lbd.Date);
-        }
-
-        [Fact]
-        public void Rml3AndRml4OverridesApplyFromTheCsv()
-        {
-            RMLOverride[] ro = new RmlOverrideHelper().getRMLOverridesFromCSV(overrideFileType.Default, F("overrides.csv"));
-            Assert.Equal(2, ro.Length);
-
-            new Rml3Helper(CSVProcessingType.ExternalLibraryProcessing).applyRMLOverrides(F("positions3.rml"), "SecId", ro);
-            XDocument rml3 = XDocument.Load(F("positions3.rml"));
-            XElement bondA = rml3.Root.Elements("bond").First();
-            Assert.Equal("5.25", (string)bondA.Element("coupon"));
-            Assert.Equal("rating", (string)bondA.XPathSelectElement("rmlFieldList/rmlField[@op='add']/rmlFieldName"));
-            Assert.Equal("AA", (string)bondA.XPathSelectElement("rmlFieldList/rmlField/rmlFieldValue"));
-            Assert.Null(rml3.Root.Elements("bond").Last().Element("coupon"));
-
-            new Rml4Helper().applyRMLOverrides("RML4Sec", F("positions4a.rml"), "SecId", ro);
-            XDocument rml4 = XDocument.Load(F("positions4a.rml"));
-            Assert.Equal("5.25", (string)rml4.XPathSelectElement("/positionInformation/securityList/bond/calibratedModel/bondModel/coupon"));
-            Assert.Equal("AA", (string)rml4.XPathSelectElement("//calibratedModel/bondModel/rmlFieldList/rmlField/rmlFieldValue"));
-        }
-
-        [Fact]
-        public void Rml4PositionFilesCombineByHoldingGroup()
-        {
-            new Rml4Helper().combineRMLPositions(folder, "positions4*.rml", F("combined.xml"));
-
-            XDocument combined = XDocument.Load(F("combined.xml"));
-            Assert.Equal(2, combined.XPathSelectElements("/positionInformation/securityList/*").Count());
-            Assert.Equal(new[] { "Fund A", "Fund B" }, combined.XPathSelectElements("//holdingGroup/holdingGroupName").Select(e => e.Value));
-            Assert.Equal(new[] { "AAA", "CCC" }, combined.XPathSelectElements("//holdingGroup[holdingGroupName='Fund A']/holdingList/holding/positionId").Select(e => e.Value).OrderBy(v => v));
-        }
-
-        [Fact]
         public void Rml4HoldingsGoToCsvAndBack()
         {
             Rml4Helper rh4 = new Rml4Helper();
@@ -212,82 +121,6 @@ namespace SOLRETOR.Tests
             rh4.CSVtoRML4(F("holdings.csv"), F("holdings.rml"));
             rh4.RML4toCSVHoldings(F("holdings.rml"), F("holdings2.csv"));
             Assert.Equal(Lines("holdings.csv"), Lines("holdings2.csv"));
-        }
-
-        [Fact]
-        public void Rml4PositionLogBecomesAnEnrichedCsv()
-        {
-            // As RSLogUtility's LoadPositionLog_XML with an issue map runs it.
-            using (Stream issueMap = File.OpenRead(F("SOLRETORIssuesMap.csv")))
-                new Rml4Helper().ProcessPositionLog(F("positionlog.xml"), F("positionlog.csv"), issueMap, false);
-
-            string[] lines = Lines("positionlog.csv");
-            string[] header = lines[0].Split(',');
-            Assert.Equal(3, lines.Length);
-            Assert.Contains("Desk", header);
-            Assert.DoesNotContain("HldCustomBucket1", header);
-            Func<int, string, string> field = (line, column) => lines[line].Split(',')[Array.IndexOf(header, column)];
-
-            Assert.Equal("\"OK\"", field(1, "HldStatus"));
-            Assert.Equal("\"Bond A 4% 2030\"", field(1, "CB_MIRINOPositionDescription"));
-            Assert.Equal("\"Rates\"", field(1, "Desk"));
-            Assert.Equal("\"USD\"", field(1, "securityCurrency"));
-            Assert.Equal("SUCCESS", field(1, "SOLRETOR_Status"));
-            Assert.Equal("\"ERROR\"", field(2, "HldStatus"));
-            Assert.Equal("FAILURE", field(2, "SOLRETOR_Status"));
-            Assert.Equal("101", field(2, "SOLRETOR_IssueID"));
-            Assert.Equal("Security not found", field(2, "SOLRETOR_Issue"));
-        }
-
-        [Fact]
-        public void MultiSecurityPositionLogIsDetectedAndProxyToCashFails()
-        {
-            string csv;
-            using (Stream log = new MemoryStream(File.ReadAllBytes(F("positionlogms.xml"))))
-            using (Stream issueMap = File.OpenRead(F("SOLRETORIssuesMap.csv")))
-                csv = new Rml4Helper().ProcessPositionLog(log, issueMap);
-
-            string[] lines = csv.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            string[] header = lines[0].Split(',');
-            string[] row = lines[1].Split(',');
-            Assert.Equal("\"WARN\"", row[Array.IndexOf(header, "HldStatus")]);
-            Assert.Equal("\"Fund B\"", row[Array.IndexOf(header, "HoldingGroupName")]);
-            Assert.Equal("FAILURE", row[Array.IndexOf(header, "SOLRETOR_Status")]);
-            Assert.Equal("0.2", row[Array.IndexOf(header, "SOLRETOR_ConfLevel_RMTranslate")]);
-        }
-
-        [Fact]
-        public void Rml3PositionLogCsvIsCleanedAndEnriched()
-        {
-            // As RSLogUtility's LoadPositionLog_CSV runs it.
-            using (Stream issueMap = File.OpenRead(F("SOLRETORIssuesMap.csv")))
-                new Rml3Helper(CSVProcessingType.ExternalLibraryProcessing).processPositionLogCSV(F("positionlog3.csv"), F("log3.csv"), issueMap);
-
-            Assert.Equal(new[]
-            {
-                "Status Level,Issue Message,Proxy Message,Position,SOLRETOR_Status,SOLRETOR_IssueID,SOLRETOR_Issue,SOLRETOR_ConfLevel_RMTranslate,SOLRETOR_IssueDetail1,SOLRETOR_IssueDetail2,SOLRETOR_IssueDetail3,SOLRETOR_IssueDetail4,SOLRETOR_IssueDetail5",
-                "ERROR,Security not found,,Bond B,FAILURE,101,Security not found,0,Security not found,,,,",
-                "WARN,,Proxied to cash,Equity C,FAILURE,-1,Unkown Issue Type,0.2,,,,,",
-            }, Lines("log3.csv"));
-        }
-
-        [Fact]
-        public void RiskResultsPnLAndStatisticsGoToCsv()
-        {
-            Rml4Helper rh4 = new Rml4Helper();
-            rh4.ProcessRiskResultsPnL(F("riskresults.xml"), F("pnl.csv"), true);
-            Assert.Equal(new[]
-            {
-                "\"valuationSpecName\",\"positionId\",\"simulatedReturnsName\",\"simulatedReturnsValue\"",
-                "\"Base\",\"AAA\",\"S1\",\"0.1\"",
-                "\"Base\",\"AAA\",\"S2\",\"-0.2\"",
-            }, Lines("pnl.csv"));
-
-            rh4.ProcessRiskResultsStatistics(F("riskresults.xml"), F("stats.csv"), true);
-            string[] stats = Lines("stats.csv");
-            Assert.Equal("\"valuationSpecName\",\"baseBenchmarkPairName\",\"statisticName\",\"drilldownName\",\"positionName\",\"positionId\",\"resultValue\",\"customBucket\",\"customDimensionName\",\"customBucketValue\"", stats[0]);
-            Assert.Equal("\"Base\",\"Fund A\",\"Rating:Moody\",\"Total\",\"Desk\",\"Rates\",\"Aa1\",\"\",\"\",\"\"", stats[1]);
-            Assert.Equal("\"Base\",\"Fund A\",\"VaR\",\"Total\",\"Bond A\",\"AAA\",\"12.5\",\"\",\"\",\"\"", stats[2]);
         }
 
         /// <summary>
@@ -318,68 +151,6 @@ namespace SOLRETOR.Tests
 
             // As EldaNix's GetExcelReportDate runs it.
             Assert.Equal(20240105, new ExcelHelper(F("report.xlsx"), F("RSExcel.Config.xml")).GetReportDate());
-        }
-
-        [Fact]
-        public void ExcelSheetsAreReadThroughOleDbIntoCsv()
-        {
-            WriteWorkbook(F("report.xlsx"));
-
-            // As EldaNix's TransformExcelSource runs it: each sheet over its configured range.
-            DataSet ds = new ExcelHelper(F("report.xlsx"), F("RSExcel.Config.xml")).ReadExcelFile();
-            foreach (DataTable t in ds.Tables)
-                RSCSVHelper.DataTableToCSV(t, Path.Combine(folder, t.TableName + ".csv"), true);
-
-            Assert.Equal(new[] { "\"Name\",\"Amount\"", "\"Alpha\",\"10\"", "\"Beta\",\"20.5\"" }, Lines("Sheet1$.csv"));
-            Assert.Equal(typeof(double), ds.Tables["Sheet1$"].Columns["Amount"].DataType);
-        }
-
-        [Fact]
-        public void TableauParameterIsUpdated()
-        {
-            new TableauXMLHelper().UpdateTableauParameter(F("workbook.twb"), "datasources/datasource/column[@name='[Report Date]']", "value", "#2024-01-05#");
-
-            Assert.Equal("#2024-01-05#", (string)XDocument.Load(F("workbook.twb")).XPathSelectElement("//column").Attribute("value"));
-        }
-
-        [Fact]
-        public void XsdOverridesApplyFromTheCsv()
-        {
-            XsdHelper xh = new XsdHelper();
-            xh.applyXsdOverrides(F("cdml.xsd"), F("cdml.out.xsd"), xh.getXsdOverridesFromCSV_Default(F("xsdoverrides.csv")));
-
-            XNamespace xsd = "http://www.w3.org/2001/XMLSchema";
-            XElement sequence = XDocument.Load(F("cdml.out.xsd")).Root.Element(xsd + "complexType").Element(xsd + "sequence");
-            Assert.Equal("5", (string)sequence.Elements().First().Attribute("maxOccurs"));
-            Assert.Equal("desk", (string)sequence.Elements().Last().Attribute("name"));
-            Assert.Equal("CHF", (string)XDocument.Load(F("cdml.out.xsd")).Descendants(xsd + "enumeration").Single().Attribute("value"));
-        }
-
-        [Fact]
-        public void GdfSeriesAreGeneratedFromTheMap()
-        {
-            // GDFConfiguration reads GDF.Config.xml from the current directory when the common
-            // application-data folder has none.
-            string config = Path.Combine(Directory.GetCurrentDirectory(), "GDF.Config.xml");
-            File.Copy(F("GDF.Config.xml"), config, true);
-            try
-            {
-                // As EldaNix's GenerateCustomSeries runs it.
-                GdfHelper gh = new GdfHelper();
-                gh.GetMapConfig(F("MarketData.config.xml"));
-                gh.GenerateCustomSeries("20240105", F("market.csv"), folder);
-            }
-            finally
-            {
-                File.Delete(config);
-            }
-
-            Assert.Equal(new[]
-            {
-                "Meta\tIRCurve\tUSD_Curve\tCurrency\tUSD",
-                "Obs\tIRCurve\tUSD_Curve\tRate\t1Y\t20240105\t4.5",
-                "Obs\tIRCurve\tUSD_Curve\tRate\t2Y\t20240105\t4.2",
-            }, Lines("20240105.acme.ircurve.gdf"));
         }
     }
 }

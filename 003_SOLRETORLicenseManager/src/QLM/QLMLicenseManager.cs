@@ -109,7 +109,7 @@ namespace SOLRETOR.LicenseManager.QLM
         private QLMLicenseManager()
         {
             license = new QlmLicense();
-            license.StoreKeysLocation = EStoreKeysTo.eRegistry;
+            license.StoreKeysLocation = EStoreKeysTo.QSTORE_REGISTRY;
 
             // set backward compatibility for older licenses
             license.BackwardCompatible = true;

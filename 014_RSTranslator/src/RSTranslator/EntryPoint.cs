@@ -923,7 +923,7 @@ using SOLRETOR.FeatureManager;
         public static string PrepareCSVSchemaFile(ConnectionParams connParams, QueryData queryData)
         {
             string schemaIniFolder = "";
-            if (connParams.ConnectionType != DBConnectionType.CSV && connParams.ConnectionType != DBConnectionType.CSV)
+            if (connParams.ConnectionType != DBConnectionType.CSV)
             {
                 throw new System.IO.InvalidDataException("Given sourceType not found");
             }
