@@ -170,7 +170,6 @@ namespace MidaDor {
 				OleDbCommand cmd = new OleDbCommand();
                 cmd.Connection = conn;
 				query = "SELECT * FROM [" + r.Worksheet + r.Range + "]";
-				query = "SELECT * FROM [SP0_REQDATE]";
 				cmd.CommandText = query;
                 DataTable dt = new DataTable();
                 OleDbDataAdapter da = new OleDbDataAdapter(cmd);
