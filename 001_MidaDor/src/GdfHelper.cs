@@ -205,6 +205,7 @@ namespace MidaDor {
                 // load.
                 if(map.Elements("seriesType").Any())
                     customSeriesTypes = new mcsSeriesType[map.Elements("seriesType").Count()];
+                i = 0;
                 foreach (XElement xmlSource in map.Elements("seriesType")) {
                     mcsSeriesType mcsType = new mcsSeriesType();
                     mcsType.SeriesName = xmlSource.Element("seriesName").Value;
@@ -224,8 +225,7 @@ namespace MidaDor {
                     foreach (XElement xmlObsFields in xmlObs.Elements("fieldMapList").Descendants()) {
                         mcsType.ObsAttributesMap.Add(xmlObsFields.Name.ToString(), xmlObsFields.Value);
                     }
-                    // The counter is an instance field and is never reset, so a second
-                    // GetMapConfig on the same helper writes past the new array.
+                    // The counter is an instance field and is reset before each load.
                     customSeriesTypes[i] = mcsType;
                     i++;
                 }
@@ -311,6 +311,7 @@ namespace MidaDor {
             {
                 aMeta = new ArrayList();
                 Obs = new ArrayList();
+                aSeriesName = new ArrayList();
                 // An empty inFile makes each series type read its own configured source. Otherwise
                 // every type filters the same file.
                 if (inFile.Length ==0)
