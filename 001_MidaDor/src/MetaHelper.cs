@@ -140,9 +140,9 @@ namespace MidaDor
                 {
 
                     key = oKey.ToString();
-                    foreach (XElement elem in doc.Descendants())
+                    foreach (XElement elem in doc.Descendants().ToList())
                     {
-                        if (elem.Value == key)
+                        if (!elem.HasElements && elem.Value == key)
                         {
                             elem.SetValue(hTags[oKey].ToString());
                         }
@@ -333,7 +333,7 @@ namespace MidaDor
             if (element.Parent == null)
                 return 1;
 
-            foreach (var e in element.Parent.Elements(element.Name.LocalName))
+            foreach (var e in element.Parent.Elements(element.Name))
             {
                 if (e == element)
                     break;
@@ -363,7 +363,7 @@ namespace MidaDor
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error overwriting tag " + paramPath + ": " + ex.Message);
+                throw new Exception("Error overwriting tag " + paramPath + ": " + ex.Message);
             }
 
             xmlWriter = XmlWriter.Create(path, xmlWriterSettings);
