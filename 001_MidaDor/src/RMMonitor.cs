@@ -168,7 +168,7 @@ namespace MidaDor
 
         public void CSVtoHT_IssueMap(string csvSource)
         {
-            using (FileStream stream = new FileStream(csvSource, FileMode.Open))
+            using (FileStream stream = new FileStream(csvSource, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 CSVtoHT_IssueMap(stream);
         }
 
@@ -402,7 +402,7 @@ namespace MidaDor
             }
 
             // This stream is closed by the loader's reader once the map is read.
-            enrichPositionLogDataTable(dataTable, rmMode, new FileStream(csvSource, FileMode.Open));
+            enrichPositionLogDataTable(dataTable, rmMode, new FileStream(csvSource, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
         }
     }
 }
