@@ -117,7 +117,7 @@ namespace MidaDor
 
         /// <summary>
         /// Reads and writes fixed local paths and ignores RmlSource and CsvDestination as set by
-        /// the caller. It writes one pipe-separated line for each descendant of every modelList.
+        /// the caller. It writes one pipe-separated line for each child of every modelList.
         /// </summary>
         public void ProcessPositionLog()
         {
@@ -134,7 +134,7 @@ namespace MidaDor
             // Element returns null and the call throws.
             foreach (XElement ss in rmlDoc.Descendants("securitySummary").Elements().Select(s => s))
             {
-                foreach (XElement m in ss.Element("securityModelInfo").Element("input").Element("modelList").Descendants() )
+                foreach (XElement m in ss.Element("securityModelInfo").Element("input").Element("modelList").Elements() )
                 {
                     tr.WriteLine(ss.Element("status").Value + "|" +
                         ss.Element("pricedSecurityName").Value + "|" +
@@ -466,14 +466,12 @@ namespace MidaDor
 
             XDocument doc = XDocument.Load(sourceFile);
 
-            // Every position must have a customBucketList, or the inner loop throws outside the
-            // try and the whole run stops before the save.
             foreach (XElement position in doc.XPathSelectElements(cashPositionXpath))
             {
                 OverrideTypeKeyName = string.Empty;
 
                 //Get the matching custom name and value from the bucket.
-                foreach (XElement ex in position.Element("customBucketList").Elements("customBucket"))
+                foreach (XElement ex in position.Elements("customBucketList").Elements("customBucket"))
                 {
                     if (ex.Element("customDimensionName").Value.Equals(overridBy))
                     {
@@ -686,14 +684,14 @@ namespace MidaDor
             tr.WriteLine("DiffDescription" + sDelim + "File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "File2.PositionId" + sDelim + sQualifier + "File2.PositionName" + sQualifier + sDelim + "File2.PositionType" + sDelim + "Comment");
             trnc.WriteLine("File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "Tag" + sDelim + "TagValue1" + sDelim + "TagValue2");
 
-            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Except(doc2.Descendants("positions").Elements()).Descendants("positions");
-            foreach (XElement p1n2 in rml1Not2Positions.Elements())
+            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Where(p1 => !doc2.Descendants("positions").Elements().Any(p2 => p2.Name == p1.Name && (string)p2.Element("positionId") == (string)p1.Element("positionId")));
+            foreach (XElement p1n2 in rml1Not2Positions)
             {
                 tr.WriteLine("diffin1" + sDelim + p1n2.Element("positionId").Value + sDelim + sQualifier + p1n2.Element("positionName").Value + sQualifier + sDelim + p1n2.Name.ToString() + sDelim + sDelim);
             }
 
-            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Except(doc1.Descendants("positions").Elements()).Descendants("positions");
-            foreach (XElement p2n1 in rml2Not1Positions.Elements())
+            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Where(p2 => !doc1.Descendants("positions").Elements().Any(p1 => p1.Name == p2.Name && (string)p1.Element("positionId") == (string)p2.Element("positionId")));
+            foreach (XElement p2n1 in rml2Not1Positions)
             {
                 tr.WriteLine("diffin2" + sDelim + sDelim + sDelim + p2n1.Element("positionId").Value + sDelim + sQualifier + p2n1.Element("positionName").Value + sQualifier + sDelim + p2n1.Name.ToString());
             }
@@ -761,6 +759,8 @@ namespace MidaDor
                             tagMatch = false;
                         }
                     }
+                    if (!tagMatch)
+                        break;
                 }
 
                 if (tagMatch)
@@ -808,6 +808,8 @@ namespace MidaDor
                             {
                                 tagMatch = false;
                             }
+                            if (!tagMatch)
+                                break;
                         }
                     }
 
@@ -885,14 +887,14 @@ namespace MidaDor
             tr.WriteLine("DiffDescription" + sDelim + "File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "File2.PositionId" + sDelim + sQualifier + "File2.PositionName" + sQualifier + sDelim + "File2.PositionType" + sDelim + "Comment");
             trex.WriteLine("File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "Tag" + sDelim + "TagComment");
 
-            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Except(doc2.Descendants("positions").Elements()).Descendants("positions");
-            foreach (XElement p1n2 in rml1Not2Positions.Elements())
+            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Where(p1 => !doc2.Descendants("positions").Elements().Any(p2 => p2.Name == p1.Name && (string)p2.Element("positionId") == (string)p1.Element("positionId")));
+            foreach (XElement p1n2 in rml1Not2Positions)
             {
                 tr.WriteLine("diffin1" + sDelim + p1n2.Element("positionId").Value + sDelim + sQualifier + p1n2.Element("positionName").Value + sQualifier + sDelim + p1n2.Name.ToString() + sDelim + sDelim);
             }
 
-            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Except(doc1.Descendants("positions").Elements()).Descendants("positions");
-            foreach (XElement p2n1 in rml2Not1Positions.Elements())
+            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Where(p2 => !doc1.Descendants("positions").Elements().Any(p1 => p1.Name == p2.Name && (string)p1.Element("positionId") == (string)p2.Element("positionId")));
+            foreach (XElement p2n1 in rml2Not1Positions)
             {
                 tr.WriteLine("diffin2" + sDelim + sDelim + sDelim + p2n1.Element("positionId").Value + sDelim + sQualifier + p2n1.Element("positionName").Value + sQualifier + sDelim + p2n1.Name.ToString());
             }
@@ -964,9 +966,9 @@ namespace MidaDor
                 {
                     if (inputTag.HasElements)
                     {
+                        tagMatch = true;
                         foreach (XElement nodeTag2 in inputTag.Elements())
                         {
-                            tagMatch = true;
                             strMatchNotes2 = string.Empty;
                             nodeMatched2 = false;
                             // Each child of inputTag is looked up among all the children of node,
@@ -989,10 +991,10 @@ namespace MidaDor
                                 strMatchNotes2 = nodeTag2.Name.ToString() + " unmatched|" + nodeTag2.Value;
                                 ew.WriteLine(parent.Element("positionId").Value + delim + qualifier + parent.Element("positionName").Value + qualifier + delim + parent.Name.ToString() + delim + inputTag.Name.ToString() + delim + strMatchNotes2);
                             }
+                            tagMatch = tagMatch & nodeMatched2;
                         }
 
 
-                        tagMatch = tagMatch & nodeMatched2;
                         strMatchNotes = strMatchNotes + "|" + strMatchNotes2;
                         if (tagMatch)
                         {
@@ -1014,9 +1016,9 @@ namespace MidaDor
                         {
                             if (inputTag.HasAttributes)
                             {
+                                tagMatch = true;
                                 foreach (XAttribute attTag in inputTag.Attributes())
                                 {
-                                    tagMatch = true;
                                     strMatchNotes2 = string.Empty;
                                     nodeMatched2 = false;
                                     foreach (XAttribute attnTag in node.Attributes())
@@ -1050,10 +1052,10 @@ namespace MidaDor
                                             nodeMatched2 = false;
                                             strMatchNotes2 = attTag.Name.ToString() + " unmatched";
                                         }
-                                        if (!nodeMatched2)
-                                        {
-                                            ew.WriteLine(parent.Element("positionId").Value + delim + qualifier + parent.Element("positionName").Value + qualifier + delim + parent.Name.ToString() + delim + inputTag.Name.ToString() + delim + strMatchNotes2);
-                                        }
+                                    }
+                                    if (!nodeMatched2)
+                                    {
+                                        ew.WriteLine(parent.Element("positionId").Value + delim + qualifier + parent.Element("positionName").Value + qualifier + delim + parent.Name.ToString() + delim + inputTag.Name.ToString() + delim + strMatchNotes2);
                                     }
                                     tagMatch = tagMatch & nodeMatched2;
                                     strMatchNotes = strMatchNotes + "|" + strMatchNotes2;
@@ -1171,7 +1173,7 @@ namespace MidaDor
                                         }
                                         else
                                         {
-                                            tw.WriteLine("" + "\t" + p.Element("").Value + "\t" + p.Element("positionName").Value + "\t" + p.Element("positionId").Value);
+                                            tw.WriteLine("" + "\t" + "" + "\t" + p.Element("positionName").Value + "\t" + p.Element("positionId").Value);
                                         }
                                     }
                                     catch (NullReferenceException ex)
@@ -1230,7 +1232,6 @@ namespace MidaDor
                     catch (NullReferenceException ex)
                     {
                         Console.WriteLine(ex.Message);
-                        tw.Close();
                     }
 
                     row++;
