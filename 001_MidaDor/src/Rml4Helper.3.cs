@@ -832,7 +832,7 @@ namespace MidaDor {
                                                                                InputPrice = RSCSVHelper.NullToString(sec.Field<string>("InputPrice")),
                                                                                YieldCurveFamily = qualifier + RSCSVHelper.NullToString(sec.Field<string>("YieldCurveFamily")) + qualifier,
                                                                                LongShort = qualifier + RSCSVHelper.NullToString(sec.Field<string>("LongShort")) + qualifier,
-                                                                               InputPriceDate = RSCSVHelper.NullToString(sec.Field<string>("MaturityDate")),
+                                                                               InputPriceDate = RSCSVHelper.NullToString(sec.Field<string>("PriceDate")),
                                                                                SecurityType = qualifier + RSCSVHelper.NullToString(sec.Field<string>("SecurityType")) + qualifier,
                                                                                Region = qualifier + RSCSVHelper.NullToString(sec.Field<string>("Region")) + qualifier,
                                                                                GicsSector = qualifier + RSCSVHelper.NullToString(sec.Field<string>(ET_GICS_SECTOR)) + qualifier,
