@@ -81,10 +81,12 @@ namespace MidaDor
                 // add securities for run
                 i = 0;
                 // For each model, at most three securities whose calibratedModel contains an
-                // element named after the model are added. The counter is reset per model.
+                // element named after the model, and that are not taken yet, are added. The counter
+                // is reset per model.
                 foreach (XElement pos in testSecurityList){
                     if (pos.Element(CALIBRATED_MODEL_ELEM_NAME).Descendants(rs.model).Count() > 0){
                         if (i >= 3) break;
+                        if (rnsl.Contains(pos.Element("pricingDataList").Element("pricingData").Element(PRICED_SECURITY_NAME_ELEM_NAME).Value)) continue;
                         sl.Add(pos);
                         rnsl.Add(pos.Element("pricingDataList").Element("pricingData").Element(PRICED_SECURITY_NAME_ELEM_NAME).Value);
                         i++;
@@ -150,11 +152,11 @@ namespace MidaDor
                     catch (NullReferenceException ex)
                     {
                         Console.WriteLine(ex.Message);
-                        pFile.Close();
                     }
                     i++;
 
                 }
+                pFile.Close();
             }
 
         }
@@ -276,7 +278,7 @@ namespace MidaDor
                 // securityDim is reset per element. The first customBucket whose dimension name
                 // equals overridBy supplies the key, and it stays empty if none matches.
                 securityDim = "";
-                foreach (XElement dims in sl.Element(CUSTOM_BUCKET_LIST_ELEM_NAME).Elements(CUSTOM_BUCKET_ELEM_NAME))
+                foreach (XElement dims in sl.Elements(CUSTOM_BUCKET_LIST_ELEM_NAME).Elements(CUSTOM_BUCKET_ELEM_NAME))
                 {
                     if (dims.Element("customDimensionName").Value.Equals(overridBy))
                     {
