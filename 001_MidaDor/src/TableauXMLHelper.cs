@@ -24,6 +24,9 @@ namespace MidaDor {
 			}catch( Exception e ){
 				Console.WriteLine("Error overwriting tag " + paramPath + ": " + e.Message  );
 			}
+			if( xdoc == null ){
+				return;
+			}
 			w = XmlWriter.Create( workbookName, s );
 			xdoc.Save( w );
 			w.Close();
@@ -51,7 +54,7 @@ namespace MidaDor {
 				}
 			}
 
-			return new XElement( Xpath );
+			return node.XPathSelectElement( Xpath );
 		}
 	}
 }
