@@ -556,7 +556,7 @@ namespace SOLRETOR.Business
             if (string.IsNullOrEmpty(newColumnName))
             {
                 string columnBindingName = string.Format(REPLACEMENT_PLACEHOLDER, columnName);
-                field.Expression = field.Expression.Replace(columnName, columnBindingName);
+                field.Expression = new RegexExpressionParser().UpdateExpression(field.Expression, columnName, columnBindingName);
             }
             else
             {
