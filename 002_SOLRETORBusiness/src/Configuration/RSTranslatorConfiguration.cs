@@ -43,7 +43,7 @@ namespace SOLRETOR.Business.Configuration
 
         /// <summary>
         /// Stays null when the settings file has no LayerTypeConfigurations element. In that case
-        /// the indexer and SaveConfigurations throw a NullReferenceException.
+        /// the indexer throws a NullReferenceException.
         /// </summary>
         private Dictionary<int, RSTranslatorConfigurationSettings> layerConfigurationsDic;
         private Dictionary<string, string> commonConfigurationsDic;
@@ -272,7 +272,8 @@ namespace SOLRETOR.Business.Configuration
         {
             // Cleared before serializing, so a saved layer never has its RowsLimit reset to
             // DEFAULT_ROWS_LIMIT on a later load.
-            layerConfigurationsDic.Values.ToList().ForEach(o => o.IsFirstStart = false);
+            if (layerConfigurationsDic != null)
+                layerConfigurationsDic.Values.ToList().ForEach(o => o.IsFirstStart = false);
 
             // Reloads from disk and replaces only the layer, MRU and common sections. Any other
             // elements in the file are kept.
@@ -284,9 +285,9 @@ namespace SOLRETOR.Business.Configuration
             if (parentNodeOfSettings.Count != 0)
                 parentNodeOfSettings[0].ParentNode.RemoveChild(parentNodeOfSettings[0]);
 
-            var serializeSettingsString = SerializeConfigurationSettingsToXml(layerConfigurationsDic.Values.ToArray());
-            // Null means serialization failed. The layer section was already removed above, so the
-            // saved file then has no layer configurations.
+            var serializeSettingsString = layerConfigurationsDic == null ? null : SerializeConfigurationSettingsToXml(layerConfigurationsDic.Values.ToArray());
+            // Null means serialization failed or no layer configurations were loaded. The layer
+            // section was already removed above, so the saved file then has no layer configurations.
             if (!string.IsNullOrEmpty(serializeSettingsString))
             {
                 var domFrag = xmlDoc.CreateDocumentFragment();
@@ -404,10 +405,11 @@ namespace SOLRETOR.Business.Configuration
             if (nodeList.Count != 0)
             {
                 // Every child element becomes a key, including unknown ones. Non-element nodes
-                // such as comments are also stored under their node name, for example "#comment".
+                // such as comments are skipped.
                 foreach (XmlNode childNode in nodeList[0].ChildNodes)
                 {
-                    commonConfigurationsDic[childNode.Name] = childNode.InnerText;
+                    if (childNode.NodeType == XmlNodeType.Element)
+                        commonConfigurationsDic[childNode.Name] = childNode.InnerText;
                 }
             }
         }
