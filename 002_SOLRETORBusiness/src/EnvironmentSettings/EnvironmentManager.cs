@@ -71,6 +71,7 @@ namespace SOLRETOR.Business.EnvironmentSettings
       {
         try
         {
+          environmentDO.Clear();
           environmentDO.ReadXml(environmentFileName);
           result = true;
         }
