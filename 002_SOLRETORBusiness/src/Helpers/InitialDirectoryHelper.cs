@@ -25,10 +25,10 @@ namespace SOLRETOR.Business.Helpers
         /// </summary>
         public static void ApplyInitialDirectoryFromFileName(FileDialog fileDialog, string fileName, RSTranslatorControllerState controllerState)
         {
-            var fileDirectory = Path.GetDirectoryName(fileName);            
+            var fileDirectory = string.IsNullOrEmpty(fileName) ? null : Path.GetDirectoryName(fileName);            
 
-            // Path.GetDirectoryName runs before this check, so a null name gives a null directory
-            // and Directory.Exists returns false; the fallback is the controller state.
+            // A null or empty name gives a null directory and Directory.Exists returns false;
+            // the fallback is the controller state.
             if(!string.IsNullOrEmpty(fileName)
                 && Directory.Exists(fileDirectory))
             {             
@@ -41,7 +41,7 @@ namespace SOLRETOR.Business.Helpers
 
         public static void ApplyInitialDirectoryFromFileName(FileDialog fileDialog, string fileName, string mappingFileName)
         {
-            var fileDirectory = Path.GetDirectoryName(fileName);
+            var fileDirectory = string.IsNullOrEmpty(fileName) ? null : Path.GetDirectoryName(fileName);
             
             if(!string.IsNullOrEmpty(fileName) 
                 && Directory.Exists(fileDirectory))
