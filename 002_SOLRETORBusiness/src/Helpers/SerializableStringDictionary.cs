@@ -21,6 +21,11 @@ namespace SOLRETOR.Business.Helpers
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
             while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.LocalName != (GetType().Name)))
             {
                 string name = reader["Name"];
