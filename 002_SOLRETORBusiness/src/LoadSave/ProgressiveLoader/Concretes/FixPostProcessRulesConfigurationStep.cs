@@ -60,7 +60,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
                     // A parent without '/' has no prefix to take, so the condition is left as it
                     // is.
                     int pos = parentNode.LastIndexOf('/');
-                    if(pos != -1)
+                    if(pos != -1 && !coditionNode.StartsWith(parentNode.Substring(0, pos + 1)))
                     {
                         string str = parentNode.Substring(0, pos + 1) + coditionNode;
                         rule.ConditionNode = str;
