@@ -107,7 +107,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 var mappingFileDateTimeComment = xmlDocument.CreateComment(string.Format("Project file modification date: {0}", mappingFileDateTime.ToString()));
                 xmlDocument.AppendChild(mappingFileDateTimeComment);
 
-                var commentsComment = xmlDocument.CreateComment(string.Format("Comments: {0}", controllerState.UserCommentForMapFile.ToString()));
+                var commentsComment = xmlDocument.CreateComment(GetSafeCommentText(string.Format("Comments: {0}", controllerState.UserCommentForMapFile.ToString())));
                 xmlDocument.AppendChild(commentsComment);
 
                 var rootNode = xmlDocument.CreateElement(ROOT_NODE_TAG);
@@ -183,13 +183,23 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         {
             var resultNode = GenerateXmlElementForWorkingPosition(layer, position);
             var commentPositionType = xmlDocument.CreateComment(string.Format("Position Name: {0}", PostionTypeProxy.Instance.GetPostionTypeByID(position.TypeID)));
-            var commentPositionDescription = xmlDocument.CreateComment(string.Format("Position Description: {0}", position.Description));
+            var commentPositionDescription = xmlDocument.CreateComment(GetSafeCommentText(string.Format("Position Description: {0}", position.IsDescriptionNull() ? string.Empty : position.Description)));
             parentNode.AppendChild(commentPositionType);
             parentNode.AppendChild(commentPositionDescription);
 
             parentNode.AppendChild(resultNode);
 
             resultNode.AppendChild(layer.GeneratePostProcessNode(xmlDocument, position.ID));
+        }
+
+        private static string GetSafeCommentText(string text)
+        {
+            while (text.Contains("--"))
+            {
+                text = text.Replace("--", "- -");
+            }
+
+            return text.EndsWith("-") ? text + " " : text;
         }
         
         /// <summary>
@@ -386,7 +396,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             var positions = stateLayer.GetPositions();
             var currentPositionType = SOLRETOR.Data.PostionTypeProxy.Instance.GetPostionTypeByID(positionRow.TypeID);
             var separatedPositionTypeName = stateLayer.RMLSchemaData.RMLSchemaConfiguration.GetOutputPositionName(currentPositionType);
-            var currentPositionDescription = positionRow.Description;
+            var currentPositionDescription = positionRow.IsDescriptionNull() ? null : positionRow.Description;
 
             var sameTypePositions = new List<WorkingPositionsRow>();
             foreach (var position in positions)
@@ -409,7 +419,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             var positonsWithTheSameDesription = new List<WorkingPositionsRow>();
             foreach (var position in sameTypePositions)
             {
-                if (position.Description == currentPositionDescription)
+                if ((position.IsDescriptionNull() ? null : position.Description) == currentPositionDescription)
                 {
                     positonsWithTheSameDesription.Add(position);
                 }
@@ -1661,7 +1671,8 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             {
                 var treeItemRow = treeItem as MappingTreeItemsRow;
 
-                string positionDescription = stateLayer.GetPositionByID(treeItemRow.WorkingPositionID).Description;
+                var treeItemPosition = stateLayer.GetPositionByID(treeItemRow.WorkingPositionID);
+                string positionDescription = treeItemPosition.IsDescriptionNull() ? string.Empty : treeItemPosition.Description;
                 string xPath = stateLayer.GetXSLTPathToMappingTreeItemRow(treeItemRow.WorkingPositionID, treeItemRow);
                 string calculatedFieldName = string.Empty;
                 string calculatedFieldFormula = string.Empty;
@@ -1715,7 +1726,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                 var filterExpressionID = filterExpressionItem.FilterExpressionID;
 
                 var filterExpressionRow = stateLayer.GetFilterExpressionByID(filterExpressionID, false);
-                var filterExpressionName = filterExpressionRow.RuleName;
+                var filterExpressionName = filterExpressionRow.IsRuleNameNull() ? null : filterExpressionRow.RuleName;
 
                 filterExpressionNames.Add(filterExpressionName);
                 filterExpressions.Add(filterExpressionRow);
@@ -1724,11 +1735,12 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             filterExpressions = filterExpressions.Distinct().ToList();
             foreach (var key in filterExpressions)
             {
-                var filterExpressionOccurances = filterExpressionNames.Where(p => p == key.RuleName).Count();
+                var filterExpressionOccurances = filterExpressionNames.Where(p => p == (key.IsRuleNameNull() ? null : key.RuleName)).Count();
 
-                var filterExpressionName = string.Format("{0} ({1})", key.RuleName, filterExpressionOccurances.ToString());
+                var filterExpressionName = string.Format("{0} ({1})", key.IsRuleNameNull() ? null : key.RuleName, filterExpressionOccurances.ToString());
 
-                var filterPositionDescription = key.IsWorkingPositionIDNull() ? GLOBAL_DESCRIPTION : stateLayer.GetPositionByID(key.WorkingPositionID).Description;
+                var filterPosition = key.IsWorkingPositionIDNull() ? null : stateLayer.GetPositionByID(key.WorkingPositionID);
+                var filterPositionDescription = filterPosition == null ? GLOBAL_DESCRIPTION : (filterPosition.IsDescriptionNull() ? string.Empty : filterPosition.Description);
 
                 result.Add(new ColumnUsageDataModel(inputColumn.ColumnName, string.Empty, string.Empty, null, filterPositionDescription, string.Empty, filterExpressionName, inputColumn.TreeCounter + inputColumn.CustomBucketsCounter, inputColumn.FilterCounter));
             }
