@@ -152,10 +152,9 @@ namespace SOLRETOR.Business.Query
                     string separatedFileDestination =
                         GetSeparatedDestinationForPositionType(positionDataNode.SelectSingleNode("extraInfo"));
                     string positionType = resultNode.InnerText; // for example AccountInformation or NetPosition
-                    // resultInternalNode and resultExtraNode are dereferenced here, so a missing
-                    // node throws and the report is skipped; the null check below is only reached
-                    // when the node exists.
-                    QueryInfo query = new QueryInfo(positionType, resultInternalNode.InnerText, queryData, postProcessRules, resultExtraNode.InnerText, separatedFileDestination);
+                    // resultInternalNode and resultExtraNode are optional; a missing internal name
+                    // passes null and a missing rule name the empty default.
+                    QueryInfo query = new QueryInfo(positionType, resultInternalNode != null ? resultInternalNode.InnerText : null, queryData, postProcessRules, resultExtraNode != null ? resultExtraNode.InnerText : "", separatedFileDestination);
                     if (resultExtraNode != null)
                     {
                         query.RuleName = resultExtraNode.InnerText;
