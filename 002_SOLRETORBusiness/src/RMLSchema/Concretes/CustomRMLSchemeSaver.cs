@@ -78,9 +78,9 @@ namespace SOLRETOR.Business.RMLSchema.Concretes
 
         private void SaveTreeNodes(List<RMLPositionTreeNode> treeNodes, XmlDocument document, XmlElement positionNode)
         {
-            // Nodes whose ParentID is 0 become direct children of positionType. A null ParentID is
-            // not equal to 0, so a parentless node is not written itself.
-            foreach (RMLPositionTreeNode parentItem in treeNodes.Where(item => item.ParentID == 0).ToList())
+            // The parentless node stands for positionType itself, so its children become direct
+            // children of positionType, whatever its ID.
+            foreach (RMLPositionTreeNode parentItem in treeNodes.Where(item => treeNodes.Any(root => root.ParentID == null && root.ID == item.ParentID)).ToList())
             {
                 SavePositionEntityRecursive(parentItem, document, positionNode, treeNodes);
             }
