@@ -1448,7 +1448,7 @@ namespace SOLRETOR.Business
                 }
                 else
                 {
-                    newRow.RMLSchemaParentID = parentRow.RMLSchemaParentID;
+                    newRow.RMLSchemaParentID = nodeToDuplicate.RMLSchemaParentID;
                 }
                 
                 // Only the top copied node hangs under the given parent and takes the shifted
@@ -1728,10 +1728,7 @@ namespace SOLRETOR.Business
             // Get list of children to check for activity flags
             var childrenOfParent = stateLayer.GetTreeItemsOnTheSameLevel(mappingTreeItem);
 
-            // The path is worked out once, for the node being activated, and is then tested
-            // against the group's path list for each sibling.
-            var xsltPath = stateLayer.GetXSLTPathToMappingTreeItemRow(activePositionID, mappingTreeItem);
-
+            // Each sibling's own path is tested against the group's path list.
             foreach (var siblingRow in childrenOfParent)
             {
                 if (siblingRow != mappingTreeItem)
@@ -1739,7 +1736,7 @@ namespace SOLRETOR.Business
                     // activating a node deactivates the other active nodes of its group
                     if (isActive && siblingRow.IsActive)
                     {
-                        if (positionGroup == null || positionGroup.XSLTPathsToUnaryItems.Contains(xsltPath))
+                        if (positionGroup == null || positionGroup.XSLTPathsToUnaryItems.Contains(stateLayer.GetXSLTPathToMappingTreeItemRow(activePositionID, siblingRow)))
                         {
                             siblingRow.IsActive = false;
                             // A sibling switched off here also has its own dependency rule
@@ -2006,7 +2003,8 @@ namespace SOLRETOR.Business
                     RSTranslatorControllerStateDO.MappingTreeItemsRow randomItem = groupedItemForChange.Items.First();
                     // This duplicate call records no undo state of its own, because the
                     // surrounding apply-to-all already did.
-                    var newAddedItem = this.DuplicateTreeNode(stateLayer, randomItem.WorkingPositionID, randomItem.ID, true, false);
+                    RSTranslatorControllerStateDO.MappingTreeItemsRow newAddedItem;
+                    this.DuplicateTreeNode(stateLayer, randomItem.WorkingPositionID, stateLayer.GetMappingTreeItemByPositionIDAndItemID(randomItem.WorkingPositionID, randomItem.ParentID), randomItem, true, false, out newAddedItem);
                     treeMappingValuesRepated.Add(newAddedItem);
                 }
             }
