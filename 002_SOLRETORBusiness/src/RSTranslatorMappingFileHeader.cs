@@ -81,9 +81,8 @@ namespace SOLRETOR.Business
 					   where row.RowState != DataRowState.Deleted && row.LayerType == ( int )layerType
 					   select row;
 
-			// With no row for the layer, FirstOrDefault gives null and this throws
-			// NullReferenceException.
-			return rows.FirstOrDefault().ConfigurationVersion;
+			// With no row for the layer, FirstOrDefault gives the default int value.
+			return rows.Select( row => row.ConfigurationVersion ).FirstOrDefault();
 		}
 
 		public void SetConfigurationVersionByLayerType( LayerType layerType, int version )
