@@ -61,11 +61,13 @@ namespace SOLRETOR.Business
 		}
 
 		/// <summary>
-		/// A new push does not clear the redo stack.
+		/// A new push clears the redo stack.
 		/// </summary>
 		public void PushState( RSTranslatorUndoRedoState state )
 		{
 			CheckAndRememberNotChangedState( null, state );
+
+			redoStack.Clear();
 
 			undoStack.AddFirst( state );
 			if( undoStack.Count >= UNDO_REDO_STACK_DEPTH )
