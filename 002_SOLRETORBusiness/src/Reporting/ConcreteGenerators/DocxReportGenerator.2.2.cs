@@ -181,21 +181,21 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                 return;
             }
 
-            IEnumerable<string> calculatedValues = columnModelsForColumn.Select(r => r.CalculatedFieldDescription).Distinct();
+            var calculatedValues = columnModelsForColumn.Select(r => new { Description = r.CalculatedFieldDescription, Value = r.CalculatedFieldValue }).Distinct();
 
             TableRow currentTableRow = firstTableRow;
-            foreach (string field in calculatedValues)
+            foreach (var field in calculatedValues)
             {
-                // Values are distinct strings, so only the first iteration equals First(). That
-                // value is written into the row that already holds the field name.
-                if (field != calculatedValues.First())
+                // Description/value pairs are distinct, so only the first iteration equals First(). That
+                // pair is written into the row that already holds the field name.
+                if (!field.Equals(calculatedValues.First()))
                 {
                     currentTableRow = CreateEmptyTableRow();
                     AddEmptyTableCellToRow(currentTableRow);
                     table.Append(currentTableRow);
                 }
 
-                List<ColumnUsageDataModel> rowsForCalcFields = columnModelsForColumn.Where(row => row.CalculatedFieldDescription == field).ToList();
+                List<ColumnUsageDataModel> rowsForCalcFields = columnModelsForColumn.Where(row => row.CalculatedFieldDescription == field.Description && Equals(row.CalculatedFieldValue, field.Value)).ToList();
                 WriteCalculatedFieldsTableRow(table, currentTableRow, rowsForCalcFields);
             }
         }
