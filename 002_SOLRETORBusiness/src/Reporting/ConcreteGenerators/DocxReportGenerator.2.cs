@@ -270,7 +270,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
             table.Append(columnTableRow);
 
             TableCell cell1 = CreateCellWithContent(TABLE_COMMON_FONT_SIZE, columnNames.First());
-            cell1.TableCellProperties.Append(new VerticalMerge { Val = MergedCellValues.Continue });
+            cell1.TableCellProperties.Append(new VerticalMerge { Val = MergedCellValues.Restart });
 
             columnTableRow.Append(cell1);
             return columnTableRow;
@@ -292,7 +292,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
             String pairedDescr = String.Format("({0}) {1}", calculatedFieldsDescr.Description, calculatedFieldsDescr.Value);
 
             TableCell cell2 = CreateCellWithContent(TABLE_COMMON_FONT_SIZE, pairedDescr);
-            cell2.TableCellProperties.Append(new VerticalMerge { Val = MergedCellValues.Continue });
+            cell2.TableCellProperties.Append(new VerticalMerge { Val = MergedCellValues.Restart });
 
             columnTableRow.Append(cell2);
 
