@@ -452,6 +452,8 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
         /// </summary>
         private List<string> columnNamesUsage { get; set; } = new List<string>();
 
+        private HashSet<string> resolvingColumnNames = new HashSet<string>();
+
         /// <summary>
         /// Returns the shared accumulating list, not a list scoped to this call.
         /// </summary>
@@ -498,6 +500,9 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
             if (x == null)
                 return column;
 
+            if (!resolvingColumnNames.Add(column))
+                return column;
+
             var columnNames = new List<string>() { x.ColumnName, x.CalculatedFieldColumnToAdd };
 
             foreach (var columnName in columnNames)
@@ -508,6 +513,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                 ResolveColumnName(columnName);
             }
 
+            resolvingColumnNames.Remove(column);
             return x.ColumnName;
         }
     }
