@@ -155,7 +155,7 @@ namespace SOLRETOR.Business.Reporting
             string styleId = props?.ParagraphStyleId?.Val?.Value ?? string.Empty;
 
             // Horizontal rule — check before heading/list detection
-            if (IsHorizontalRule(props))
+            if (IsHorizontalRule(props) && string.IsNullOrWhiteSpace(para.InnerText))
             {
                 sb.AppendLine();
                 sb.AppendLine("---");
@@ -194,12 +194,13 @@ namespace SOLRETOR.Business.Reporting
                 sb.AppendLine("```");
                 // The text is not trimmed, so leading indentation survives. Each code-styled
                 // paragraph gets its own fence.
-                sb.AppendLine(inner);
+                sb.AppendLine(string.Concat(para.Descendants<Text>().Select(t => t.Text)));
                 sb.AppendLine("```");
                 sb.AppendLine();
             }
             else
             {
+                sb.AppendLine();
                 sb.AppendLine(inner.Trim());
                 sb.AppendLine();
             }
@@ -267,11 +268,11 @@ namespace SOLRETOR.Business.Reporting
             // Wrapping order is emphasis, then strike, then underline, then colour. Bold, red,
             // underlined "x" becomes <span style="color:#FF0000"><u>**x**</u></span>.
             if (bold && italic)
-                escaped = "***" + escaped + "***";
+                escaped = WrapEmphasis(escaped, "***");
             else if (bold)
-                escaped = "**" + escaped + "**";
+                escaped = WrapEmphasis(escaped, "**");
             else if (italic)
-                escaped = "*" + escaped + "*";
+                escaped = WrapEmphasis(escaped, "*");
 
             if (strike)
                 escaped = "~~" + escaped + "~~";
@@ -392,7 +393,7 @@ namespace SOLRETOR.Business.Reporting
                     case Table nested:
                         var nestedSb = new StringBuilder();
                         ConvertTable(nested, nestedSb, tableDepth);
-                        sb.Append(nestedSb);
+                        sb.Append(nestedSb.ToString().Replace("|", "\\|"));
                         break;
                 }
             }
@@ -673,11 +674,20 @@ namespace SOLRETOR.Business.Reporting
         private static readonly Regex _mdEscape = new Regex(
             // IMPORTANT: Do NOT escape plain '.' here — it's not special in Markdown
             // but escaping it produces spurious backslashes in numbers and filenames.
-            @"([\\`*_{}\[\]()#+\-!|])",
+            @"([\\`*_{}\[\]()#+\-!|<])",
             RegexOptions.Compiled);
 
         private static string EscapeMarkdown(string text)
             => _mdEscape.Replace(text, @"\$1");
+
+        // Keeps leading and trailing whitespace outside the emphasis markers.
+        private static string WrapEmphasis(string text, string marker)
+        {
+            string core = text.Trim();
+            if (core.Length == 0) return text;
+            int lead = text.Length - text.TrimStart().Length;
+            return text.Substring(0, lead) + marker + core + marker + text.Substring(lead + core.Length);
+        }
 
         // ── Blank-line normalisation ──────────────────────────────────────────────
         private static string NormalizeBlankLines(string md)
