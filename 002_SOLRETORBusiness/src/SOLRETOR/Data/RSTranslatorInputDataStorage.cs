@@ -193,6 +193,7 @@ namespace SOLRETOR.Data
             IDataReader reader = dataReader.ExecuteReader(tableName, "", "", rowsLimit);
 
             dataSet.Tables.Clear();
+            cachedDistinctValues.Tables.Clear();
 
             ActiveTableName = TABLE_NAME_POSITIONS;
 
@@ -377,24 +378,28 @@ namespace SOLRETOR.Data
                 return result;
             }
 
-            // Once a column is cached, later calls return the cached list regardless of
-            // valuesLimit and without sorting it.
+            // Once a column is cached, later calls reuse the cached full list of distinct values.
             DataTable cachedValuesTable = cachedDistinctValues.Tables[tableName];
+            List<string> tempList = new List<string>();
             if (cachedValuesTable != null && cachedValuesTable.Columns[columnName] != null)
             {
-                return GetCachedDistinctValues(cachedValuesTable, columnName);
+                tempList = GetCachedDistinctValues(cachedValuesTable, columnName);
             }
-
-            DataRow[] dataRows = dataTable.Select(string.Format("{0} is not NULL", StringHelper.EmbraceColumnName(columnName)));
-
-            List<string> tempList = new List<string>();
-            foreach (DataRow dataRow in dataRows)
+            else
             {
-                tempList.Add(dataRow[columnName].ToString());
-            }
+                DataRow[] dataRows = dataTable.Select(string.Format("{0} is not NULL", StringHelper.EmbraceColumnName(columnName)));
 
-            // Distinct runs on string forms, so values that print the same count as one.
-            tempList = tempList.Distinct().ToList();
+                foreach (DataRow dataRow in dataRows)
+                {
+                    tempList.Add(dataRow[columnName].ToString());
+                }
+
+                // Distinct runs on string forms, so values that print the same count as one.
+                tempList = tempList.Distinct().ToList();
+
+                // The cache stores all distinct values in first-seen order, before any limit.
+                AddDistinctValuesToCache(tableName, columnName, tempList);
+            }
 
             var maxIndex = Math.Min(tempList.Count(), valuesLimit);
 
@@ -409,10 +414,6 @@ namespace SOLRETOR.Data
                     break;
                 }
             }
-
-            // The cache stores the values in first-seen order, before sorting, so a cached result
-            // comes back unsorted.
-            AddDistinctValuesToCache(tableName, columnName, result);
 
             result.Sort();
 
