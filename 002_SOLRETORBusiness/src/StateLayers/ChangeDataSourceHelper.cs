@@ -511,13 +511,12 @@ namespace SOLRETOR.Business.StateLayers
         void RemoveColumnNameFromCalculatedField(RSTranslatorControllerStateDO.CalculatedFieldsRow field, string columnName, Dictionary<string, string> replaceDic)
         {
             var newColumnName = replaceDic.Keys.Contains(columnName) ? replaceDic[columnName] : string.Empty;
-            // Without a replacement the name is swapped for the deleted placeholder by plain text
-            // replace, so every occurrence of the string is affected, including inside longer
-            // names.
+            // Without a replacement the name is swapped for the deleted placeholder wherever it
+            // stands as a whole name, not inside longer names.
             if (string.IsNullOrEmpty(newColumnName))
             {
                 var replacement = string.Format(this.REPLACEMENT_PLACEHOLDER, columnName);
-                field.Expression = field.Expression.Replace(columnName, replacement);
+                field.Expression = new RegexExpressionParser().UpdateExpression(field.Expression, columnName, replacement);
             }
             else
             {
