@@ -921,13 +921,14 @@ namespace SOLRETOR.Business.StateLayers
         public FilterExpressionItemsRow[] GetFilterItemsByWorkingPositionAndExpressionID(
             int workingPositionID, int filterExpressionID)
         {
-            // This pairs items with every expression, including expressions of other layers and
-            // deleted ones, and keeps those whose position matches. An item appears once for each
-            // matching expression.
+            // This pairs each item with its own expression in this layer and keeps those whose
+            // position matches.
             return this.GetFilterItemsByExpressionID(filterExpressionID)
                 .SelectMany(filterItem => this.ControllerState.StateDO.FilterExpressions,
                 (filterItem, filterExpression) => new { filterItem, filterExpression })
-                .Where(a => !a.filterExpression.IsWorkingPositionIDNull() && a.filterExpression.WorkingPositionID == workingPositionID)
+                .Where(a => a.filterExpression.RowState != DataRowState.Deleted && a.filterExpression.LayerType == (int)LayerType &&
+                    a.filterExpression.ID == a.filterItem.FilterExpressionID &&
+                    !a.filterExpression.IsWorkingPositionIDNull() && a.filterExpression.WorkingPositionID == workingPositionID)
                 .Select(a => a.filterItem).ToArray();
         }
 
@@ -2313,12 +2314,11 @@ namespace SOLRETOR.Business.StateLayers
         {
             bool modificationFlag = false;
 
-            // Change detection compares only the fields that apply to the old row's rule type. The
-            // cast to the new rule's subtype assumes it matches that type.
+            // Change detection compares only the fields that apply to the new rule's type.
             modificationFlag |= ((int)newPostProcessRule.RuleType != postProcessRow.RuleType);
             modificationFlag |= (newPostProcessRule.WorkingNode != postProcessRow.ParentNode);
 
-            if (((int)SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmpty) == postProcessRow.RuleType)
+            if (SOLRETOR.Data.Enums.PostProcessRuleType.ReduceIfEmpty == newPostProcessRule.RuleType)
             {
                 var reduceIfEmptyRule = newPostProcessRule as ReduceIfEmptyPostProcessRule;
                 modificationFlag |= (reduceIfEmptyRule.ConditionNode != postProcessRow.ConditionNode);
