@@ -38,9 +38,11 @@ namespace PrinoVia
             bool isActive = false;
             FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create("ftp://" + ftpHost);
             ftpRequest.Credentials = new NetworkCredential(ftpUserName, ftpPassword);
+            ftpRequest.Method = WebRequestMethods.Ftp.PrintWorkingDirectory;
             try
             {
                 FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
+                ftpResponse.Close();
                 isActive = true;
             }
             catch (Exception e)
