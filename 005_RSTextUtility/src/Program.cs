@@ -241,6 +241,7 @@ BatchConfiguration         : processing pipeline of commands from specified conf
             columnList = args[7];
             outputColumnName = args[8];
             delim = args[9];
+            RSCSVHelper.delim = delim;
             var configPath = args[10];
             ch.lookupDataByCol(uploadFile, inputFormat, joinEntityFile, lookupSourceType, rsKeyColumn, outputFile, columnList, outputColumnName, configPath);
           }
@@ -323,15 +324,16 @@ BatchConfiguration         : processing pipeline of commands from specified conf
           outputFile = args[2];
           columnList = args[3];
 
+          delim = ",";
           if (args.Length > 4)
           {
             var aggregationMethod = args[4];
           }
           if (args.Length > 5)
           {
-            delim = args[4];
+            delim = args[5];
           }
-          ch.groupDataByCol(uploadFile, outputFile, columnList, "Count", ",");
+          ch.groupDataByCol(uploadFile, outputFile, columnList, "Count", delim);
         }
         else if (args[0] == "Union")
         {
