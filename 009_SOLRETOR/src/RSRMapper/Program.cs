@@ -102,9 +102,9 @@ namespace RSRMapper
                 }
                 // A "-runmode" that is the last argument, or is followed by a value other than gui
                 // or console, is passed on as an ordinary argument together with that value.
-                // Arguments are joined with single spaces and are not quoted, so a path containing
-                // spaces splits into several arguments.
-                sbCommandLine.Append(string.Format("{0} ", argLoop));
+                // Arguments are joined with single spaces; an argument containing spaces or quotes
+                // is quoted so that it reaches the translator as a single argument.
+                sbCommandLine.Append(string.Format("{0} ", QuoteArgument(argLoop)));
                 passedOn.Add(argLoop);
             }
 
@@ -112,6 +112,34 @@ namespace RSRMapper
             // space).
             rsrGeneratorCommandLine = string.Format("{0} {1}", RSRGENERATOR_WAITFORUSERINPUT_FLAG, sbCommandLine.ToString());
             passedOnArgs = passedOn.ToArray();
+        }
+
+        private static string QuoteArgument(string arg)
+        {
+            if (arg.IndexOfAny(new char[] { ' ', '\t', '"' }) < 0) return arg;
+            StringBuilder sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (c == '"')
+                {
+                    sb.Append('\\', backslashes * 2 + 1);
+                }
+                else
+                {
+                    sb.Append('\\', backslashes);
+                }
+                sb.Append(c);
+                backslashes = 0;
+            }
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
         }
 
         private static void RunAsGUIApplication(string[] args)
