@@ -688,8 +688,8 @@ namespace RSTranslator.Forms.FloatingDockContents
         /// <summary>
         /// Adds one tree level per call. At each level the expressions and items are fetched again,
         /// so the colour and text reflect the current state. Every first sibling overwrites
-        /// selectedTreeNode, and an ID match overwrites it as well. A later first child found
-        /// deeper in the recursion replaces both.
+        /// selectedTreeNode, and an ID match overwrites it as well. A later first child replaces
+        /// an earlier first child but never an ID match.
         /// </summary>
         private void BindFilterExpressionsRecurcise(
             TreeNode parentNode,
@@ -731,7 +731,8 @@ namespace RSTranslator.Forms.FloatingDockContents
                     expression, expressionsList, expressionItemsList);
                 parentNode.Nodes.Add(childNode);
 
-                if (isFirstChild)
+                if (isFirstChild && (expressionIDtoSelect == null || selectedTreeNode == null ||
+                    ((FilterExpressionsRow)selectedTreeNode.Tag).ID != expressionIDtoSelect.Value))
                 { selectedTreeNode = childNode; }
 
                 if (expressionIDtoSelect != null && expression.ID == expressionIDtoSelect.Value)
