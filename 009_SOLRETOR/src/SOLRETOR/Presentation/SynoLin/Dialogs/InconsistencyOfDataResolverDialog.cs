@@ -232,10 +232,14 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
 
         /// <summary>
         /// Rebuilds the shared dropdown list from the availability map. Reassigning DataSource
-        /// makes the column pick up the change.
+        /// makes the column pick up the change; each row then gets its own list.
         /// </summary>
         private void UpdateDataSource()
         {
+            // A new list resets the edited cell's editor to the cell's value, so the choice is
+            // committed first.
+            dataGridViewReplacing.CommitEdit(DataGridViewDataErrorContexts.Commit);
+
             allowedReplacingDataSource.Clear();
             foreach (var item in allowedReplacingDicktionary)
             {
@@ -245,6 +249,14 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
                 }
             }
             oldColumn.DataSource = allowedReplacingDataSource;
+
+            // Each row's list also keeps that row's own choice, so its current value stays valid.
+            foreach (DataGridViewRow row in dataGridViewReplacing.Rows)
+            {
+                var rowCell = (DataGridViewComboBoxCell)row.Cells[1];
+                var rowChoice = rowCell.Tag?.ToString();
+                rowCell.DataSource = allowedReplacingDicktionary.Where(x => x.Value || x.Key == rowChoice).Select(x => x.Key).ToList();
+            }
         }
 
         private bool CheckLayerMatch(string firstValue, string secondValue)
