@@ -561,7 +561,12 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
         /// </summary>
         private void sourceFieldsDataGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            var fieldName = sourceFieldsDataGrid.SelectedCells[this.SourceFieldNameColumn.Index].Value.ToString();
+            if (e.RowIndex < 0)
+            {
+                return;
+            }
+
+            var fieldName = sourceFieldsDataGrid.Rows[e.RowIndex].Cells[this.SourceFieldNameColumn.Index].Value.ToString();
 
             switch (GetSelectedTreeItemType())
             {
@@ -742,6 +747,7 @@ namespace SOLRETOR.Presentation.SynoLin.Dialogs
             sourceTreeMappingItemConstant.Checked = true;
             sourceTreeMappingItemConstant.Enabled = false;
             textConstant.Enabled = true;
+            this.selectedTreeItemMappingType = PositionDataTreeItemMappingType.Constant;
 
             sourceTreeMappingItemExpression.Checked = false;
             sourceTreeMappingItemExpression.Enabled = false;
