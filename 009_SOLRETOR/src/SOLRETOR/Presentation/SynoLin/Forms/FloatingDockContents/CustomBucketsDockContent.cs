@@ -426,7 +426,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms.FloatingDockContents
         private void customBucketsTreeView_DoubleClick(object sender, EventArgs e)
         {
             CustomBucketTreeNodeItem customBucketNodeItem = GetSelectedCustomBucketItem();
-            if (customBucketNodeItem == null)
+            if (customBucketNodeItem == null || customBucketNodeItem.NodeType == CustomBucketNodeType.GlobalCustomBucket)
             {
                 return;
             }
