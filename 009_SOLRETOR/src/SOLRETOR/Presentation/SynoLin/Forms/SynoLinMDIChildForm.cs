@@ -277,7 +277,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       using (MemoryStream mappingStream = new MemoryStream())
       {
         this.dockPanel.SaveAsXml(mappingStream, Encoding.Unicode, true);
-        mappingContent = Encoding.Unicode.GetString(mappingStream.GetBuffer());
+        mappingContent = Encoding.Unicode.GetString(mappingStream.GetBuffer(), 0, (int)mappingStream.Length);
       }
 
       // Everything before the root element is cut off, such as the XML declaration and any
@@ -593,7 +593,9 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
       {
         if (layer == (LayerType)page.Tag)
         {
-          page.Select();
+          this.tabsLayersControl.SelectedTab = page;
+          // Without a window handle no Selected is raised, so the shared docks are moved here.
+          page.Controls.Add(this.tableLayoutPanelForDocks);
           this.LayerManager.ActiveLayerType = layer;
         }
       }
