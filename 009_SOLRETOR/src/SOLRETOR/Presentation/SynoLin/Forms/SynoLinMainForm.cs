@@ -1242,7 +1242,7 @@ namespace SOLRETOR.Presentation.SynoLin.Forms
 
         private void showValidationResultStripButton_Click(object sender, EventArgs e)
         {
-            ShowValidationResult(false, false);
+            ShowValidationResult(null, true);
         }
 
         private void synchronizeToolStripMenuItem_Click(object sender, EventArgs e)
