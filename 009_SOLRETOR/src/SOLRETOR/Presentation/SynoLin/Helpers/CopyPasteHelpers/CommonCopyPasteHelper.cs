@@ -63,7 +63,7 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers.CopyPasteHelpers
         {
             // Expects exactly one position left; with none, the filter lambda would fail on a null
             // row.
-            WorkingPositionsRow workingPositionFromResult = resultDO.WorkingPositions.FirstOrDefault();
+            WorkingPositionsRow workingPositionFromResult = resultDO.WorkingPositions.FirstOrDefault(workingPositionRow => workingPositionRow.RowState != DataRowState.Deleted);
             // Drops expressions of other positions and those with no position; ToList lets rows be
             // removed while iterating.
             foreach (FilterExpressionsRow filterExpresion in resultDO.FilterExpressions.Where(filterExpresion => filterExpresion.RowState != DataRowState.Deleted && ((!filterExpresion.IsWorkingPositionIDNull() && filterExpresion.WorkingPositionID != workingPositionFromResult.ID) || filterExpresion.IsWorkingPositionIDNull())).ToList())
