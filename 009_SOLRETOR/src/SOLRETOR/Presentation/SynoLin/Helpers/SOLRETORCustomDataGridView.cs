@@ -92,8 +92,8 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
     /// <param name="e">The <see cref="System.Windows.Forms.DataGridViewCellEventArgs"/> instance containing the event data.</param>
     private void SOLRETORCustomDataGridView_CellMouseEnter(object sender, DataGridViewCellEventArgs e)
     {
-      // A negative row index means the header row, which gets no type tooltip.
-      if (e.RowIndex < 0)
+      // A negative row or column index means a header cell, which gets no type tooltip.
+      if (e.RowIndex < 0 || e.ColumnIndex < 0)
       {
         return;
       }
