@@ -17,6 +17,10 @@ namespace SOLRETOR.Common.Helpers
             {
                 return false;
             }
+            catch (System.UnauthorizedAccessException)
+            {
+                return false;
+            }
         }
     }
 }
