@@ -297,7 +297,7 @@ namespace SOLRETOR.Common.Helpers
             foreach (var inputColumn in inputDatasetColumns)
             {
                 var mappingTreeItemsUsingInputColumn = from row in validFilterExpressionItems
-                                                       where inputColumn.RowState != DataRowState.Deleted && row.InputDatasetColumnID == inputColumn.ID
+                                                       where inputColumn.RowState != DataRowState.Deleted && !row.IsInputDatasetColumnIDNull() && row.InputDatasetColumnID == inputColumn.ID
                                                        select row;
 
                 // With the reset done by the caller, this is 0 on the normal path. Only columns
