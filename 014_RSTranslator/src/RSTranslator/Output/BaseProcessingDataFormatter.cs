@@ -40,17 +40,16 @@ namespace RSTranslator.Output
                 // maxIndex is the last index that is followed by a comma. With 4 fields and the ID
                 // column skipped it is 2, so the 3 remaining columns take 2 commas.
                 int maxIndex = skipRowIDColumn ? fieldCountToProcess - 2 : fieldCountToProcess - 1;
-                // When the ID column is not last, it still adds a comma and its name is left out.
+                // The ID column is left out and adds no comma; the columns after it move down by one.
                 // This keeps the header aligned with WriteLine.
                 if (skipRowIDColumn && fieldIndex == idFieldIndex)
                 {
-                    if (fieldIndex < maxIndex)
-                        _writer.Write(",");
                     continue;
                 }
+                int outputIndex = (skipRowIDColumn && fieldIndex > idFieldIndex) ? fieldIndex - 1 : fieldIndex;
                 _writer.Write(dataReader.GetName(fieldIndex));
                 //on the rightmost field don't add a comma
-                if (fieldIndex < maxIndex)
+                if (outputIndex < maxIndex)
                     _writer.Write(",");
             }
 
