@@ -376,7 +376,7 @@ namespace RSTranslator.Output.Concretes
 			{
 				// The first subfield path sets how many groups are written; later paths are
 				// indexed by the same group number, so a later path with fewer matched nodes than
-				// the first would throw on indexing. A missing first path still yields one group.
+				// the first leaves its slot empty in the extra groups. A missing first path still yields one group.
 				hHasCOunt = xNodePathes[ 0 ].Value == null ? 1 : xNodePathes[ 0 ].Value.Count;
 			}
 
@@ -388,7 +388,7 @@ namespace RSTranslator.Output.Concretes
 					{
 						// A path that matched no nodes leaves an empty slot, but its separator is
 						// still written so the subfield columns stay aligned.
-						if ( xNodePathes[ xNodeIdx ].Value[ currentNode ] != null )
+						if ( currentNode < xNodePathes[ xNodeIdx ].Value.Count && xNodePathes[ xNodeIdx ].Value[ currentNode ] != null )
 						{
 							XmlNode xNode = GetXMLNodeBySubfieldPath( xNodePathes[ xNodeIdx ].Key, xNodePathes[ xNodeIdx ].Value[ currentNode ] );
 							stringBuilder.Append( GetDataForXMLNode( xNode ) );
