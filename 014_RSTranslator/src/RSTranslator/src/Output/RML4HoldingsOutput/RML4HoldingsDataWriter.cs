@@ -46,7 +46,7 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput
 			foreach (DataRow distinctRow in distinctData.Rows)
 			{
 				// A concurrent bag because rows are added from parallel threads. Its order is not
-				// stable, so which row becomes currentRow can vary between runs.
+				// stable, so the rows are put back in their allData order below.
 				ConcurrentBag<DataRow> holdingsRows = new ConcurrentBag<DataRow>();
 				bool isDistinctRowNull = distinctRow[0] is DBNull;
 				Parallel.ForEach(allData.AsEnumerable(), (sampleRow) =>
@@ -66,17 +66,21 @@ namespace RSTranslator.src.Output.RML4HoldingsOutput
 				if (holdingsRows.Count() == 0)
 					continue;
 
-				var currentRow = holdingsRows.First();
+				var orderedRows = holdingsRows.OrderBy(r => allData.Rows.IndexOf(r)).ToList();
+				var currentRow = orderedRows.First();
 
 				// A group is written if any one of its rows passes the rule. If every row is
 				// skipped, all of them are tagged as unprocessed.
 				bool needSkipRow = true;
 				var outputRule = GetOutputRule(rootNode);
-				foreach (DataRow sampleRow in holdingsRows)
+				foreach (DataRow sampleRow in orderedRows)
 				{
 					needSkipRow = outputRule.NeedSkipDataRow(formatter, queryInfo, queryInfo.Name, rootNode, sampleRow, allData, dataIndices, distinctFieldName, layersConnector, indexForIDColumn);
 					if (!needSkipRow)
+					{
+						currentRow = sampleRow;
 						break;
+					}
 				}
 				if (needSkipRow)
 				{
