@@ -95,7 +95,15 @@ namespace RSTranslator.src.Utils
 
         private static void CIBLauncher_Exited(object sender, EventArgs e)
         {
-            CIBLauncher.cibLauncherProcessExitedEventHandled = true;
+            try
+            {
+                if (((Process)sender).ExitCode != 0)
+                    LaunchEldaNix();
+            }
+            finally
+            {
+                CIBLauncher.cibLauncherProcessExitedEventHandled = true;
+            }
         }
 
         private static void LaunchEldaNix()
