@@ -35,7 +35,8 @@ namespace RSTranslator.Output
             _writer.Write(ServiceColumnsHelper.Instance.OverlappedColumnRowNumberColumn);
             _writer.Write(",");
 
-            // Without a row id column there is nothing to skip, so every field is written.
+            // Without a row id column there is nothing to skip, so every field is in the header,
+            // and no overlap can be found, so no rows follow it.
             if (rowIDColumnIndex == -1)
             {
                 skipRowIDColumn = false;
@@ -51,10 +52,10 @@ namespace RSTranslator.Output
             while (dataReader.Read())
             {
                 // get the row id of the record
-                string rowID = dataReader.GetValue(rowIDColumnIndex).ToString();
+                string rowID = rowIDColumnIndex == -1 ? null : dataReader.GetValue(rowIDColumnIndex).ToString();
 
                 // if reference count of the row id !> 1, we don't have overlap for particular database record
-                if (container[rowID].Counter > 1)
+                if (rowID != null && container[rowID].Counter > 1)
                 {
                     foreach (string record in container[rowID].RuleNames)
                     {
@@ -66,19 +67,15 @@ namespace RSTranslator.Output
                         // write the row
                         for (int i = 0; i < fieldCountToProcess; i++)
                         {
-                            // When the row id column is skipped the last written field sits one
-                            // position earlier; for 5 fields, commas stop after index 3 instead of
-                            // 4.
-                            int lastItemPosition = skipRowIDColumn ? fieldCountToProcess - 2 : fieldCountToProcess - 1;
+                            // When the skipped row id column is the last field the last written field
+                            // sits one position earlier; for 5 fields, commas stop after index 3
+                            // instead of 4.
+                            int lastItemPosition = skipRowIDColumn && rowIDColumnIndex == fieldCountToProcess - 1 ? fieldCountToProcess - 2 : fieldCountToProcess - 1;
 
                             if (skipRowIDColumn && i == rowIDColumnIndex)
                             {
-                                // The skipped column still gets a separator unless it is the last,
-                                // so the remaining fields stay comma-separated.
-                                if (i < lastItemPosition)
-                                {
-                                    _writer.Write(",");
-                                }
+                                // The skipped column gets no separator; the remaining fields
+                                // stay comma-separated by their own separators.
                                 continue;
                             }
 
