@@ -204,7 +204,7 @@ namespace RSLogUtility
                             return null;
                         }
                         // FileMode.Open requires the map file from the settings to exist.
-                        return new FileStream(mapPathRML4, FileMode.Open);
+                        return new FileStream(mapPathRML4, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     }
                 case "-d3":
                     {
@@ -213,7 +213,7 @@ namespace RSLogUtility
                         {
                             return null;
                         }
-                        return new FileStream(mapPathRML3, FileMode.Open);
+                        return new FileStream(mapPathRML3, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     }
                 default:
                     throw new NotImplementedException();
