@@ -352,8 +352,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                         columnName = args[7];
                         prefix = args[8];
                         delim = args[9];
-                        // The delimiter is also static. It is set only for the 10-argument form;
-                        // the 11-argument form reads args[9] but does not assign it here.
+                        // The delimiter is also static; the 11-argument form sets it the same way.
                         MidaDor.RSCSVHelper.delim = delim;
                         ch.lookupDataByCol(inputFile, inputDataSourceType, lookupDataSource, lookupDataSourceType, lookupColName, outputFile, columnName, prefix, "");
                     }
@@ -362,6 +361,7 @@ ProcessRiskResultsPnL      : convert RM XML Report Result of Simulated PnL to CS
                         columnName = args[7];
                         prefix = args[8];
                         delim = args[9];
+                        MidaDor.RSCSVHelper.delim = delim;
                         string applyTimeStampChange = args[10];
                         ch.lookupDataByCol(inputFile, inputDataSourceType, lookupDataSource, lookupDataSourceType, lookupColName, outputFile, columnName, prefix, applyTimeStampChange);
                     }
