@@ -72,15 +72,14 @@ namespace RSTranslator.Output
                 int maxIndex = skipRowIDColumn ? fieldCountToProcess - 2 : fieldCountToProcess - 1;
                 if (skipRowIDColumn && fieldIndex == idFieldIndex)
                 {
-                    if (fieldIndex < maxIndex)
-                        stringBuilder.Add(",");
                     continue;
                 }
+                int outputIndex = (skipRowIDColumn && fieldIndex > idFieldIndex) ? fieldIndex - 1 : fieldIndex;
                 var value = rowValues[fieldIndex].ToString();
                 // Embedded quotes are doubled before formatting, so a"b becomes "a""b" in the
                 // output.
                 value = string.Format(GetFieldPresentationFormat(dataReader.GetFieldType(fieldIndex)), value.Replace(@"""", @""""""));
-                if (fieldIndex < maxIndex)
+                if (outputIndex < maxIndex)
                     stringBuilder.Add(string.Format("{0},", value));
                 else
                     stringBuilder.Add(value);
