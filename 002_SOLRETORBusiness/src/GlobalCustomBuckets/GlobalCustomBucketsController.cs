@@ -413,7 +413,7 @@ namespace SOLRETOR.Business.GlobalCustomBuckets
             {
                 // Quoted so the description is handled as one literal value, like other quoted
                 // values.
-                return Helpers.StringHelper.EnquoteString(positionRow.Description);
+                return Helpers.StringHelper.EnquoteString(positionRow.IsDescriptionNull() ? string.Empty : positionRow.Description);
             }
 
             return customBucketRawValue;
