@@ -86,6 +86,11 @@ namespace SOLRETOR.Tests
             mapping.State.Redo(mapping.LayerManager);
             Assert.Empty(mapping.Holdings.GetPositions());
             Assert.Empty(mapping.Holdings.GetFilterExpressions(rule));
+
+            // A new change after an undo leaves nothing to redo, so it cannot be overwritten.
+            mapping.State.Undo(mapping.LayerManager);
+            mapping.Holdings.AddCalculatedField("Half", "[Quantity] / 2");
+            Assert.False(mapping.Controller.IsRedoAvailable());
         }
 
         [Fact]
@@ -105,6 +110,27 @@ namespace SOLRETOR.Tests
 
             File.Delete(Path.Combine(mapping.Folder, "securities.csv"));
             Assert.Equal(ProgressiveLoaderStepType.CopyEnvironmentSettings, Assert.Single(FailedLoadingSteps(project)));
+        }
+
+        [Fact]
+        public void APostProcessConditionBesideItsNodeKeepsItsPathOverTwoLoads()
+        {
+            mapping.AddEquityRule();
+            mapping.SetOutputPaths();
+            mapping.Holdings.UpdatePostProcessRuleForMappingRow(mapping.TreeItem(mapping.Holdings, "quantity"),
+                new ReduceIfEmptyPostProcessRule("holdingList/holding/quantity", "positionName", "0"), false);
+            string project = Path.Combine(mapping.Folder, "project.solretor4");
+            Assert.True(mapping.State.SaveMappingAs(project, mapping.LayerManager));
+
+            for (int load = 0; load < 2; load++)
+            {
+                var controller = new RSTranslatorController();
+                var layerManager = controller.InitializeLayerManager();
+                Assert.True(controller.ControllerState.LoadMapping(project, layerManager));
+                var rule = layerManager.GetStateLayerByType(LayerType.Holdings).GetAllPostProcessRuleRows().Single();
+                Assert.Equal("holdingList/holding/positionName", rule.ConditionNode);
+                Assert.True(controller.ControllerState.SaveMappingAs(project, layerManager));
+            }
         }
 
         [Fact]
@@ -163,6 +189,18 @@ namespace SOLRETOR.Tests
             Assert.Contains("AssetType", query.FilterExpression.ToString());
             Assert.Contains("SecurityName", query.FieldList.ToString());
             Assert.Contains("EQ-1", query.FieldList.ToString());
+        }
+
+        [Fact]
+        public void MappingFileIsWrittenForARuleWithoutDescriptionAndACommentWithHyphens()
+        {
+            mapping.Holdings.AddPosition(PostionTypeProxy.Instance.GetPostionTypeByID(1), null, true, ProcessingType.Reporting, 0);
+            mapping.Holdings.MapSourceColumnToTreeItem(mapping.Column(mapping.Holdings, "SecurityName"), mapping.TreeItem(mapping.Holdings, "positionName").ID, PositionDataTreeItemMappingType.InputDatasetColumn);
+            mapping.State.UserCommentForMapFile = "draft -- check-";
+            string output = Path.Combine(mapping.Folder, "map.xml");
+
+            Assert.True(mapping.State.GenerateMappingFile(mapping.LayerManager, output, Path.Combine(mapping.Folder, "report.txt"), MappingGeneratorType.RSTranslator));
+            Assert.Contains("<!--Comments: draft - - check- -->", File.ReadAllText(output));
         }
 
         [Fact]

@@ -118,5 +118,19 @@ namespace SOLRETOR.Tests
             Assert.True(mapping.TreeItem(mapping.Holdings, "positionName").IsInputDatasetColumnIDNull());
             Assert.Equal(changed, mapping.Holdings.LayerConfiguration.ConnectionString);
         }
+
+        [Fact]
+        public void AChangedSourceMarksOnlyTheRemovedColumnInACalculatedField()
+        {
+            mapping.Holdings.AddCalculatedField("Label", "[SecurityName] + [Old SecurityName]");
+            string changed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "EditorRest", "holdings-changed.csv");
+            var connectionParams = new ConnectionParams(changed, DBConnectionType.CSV);
+            var storage = new RSTranslatorInputDataStorage();
+            new InputDataStorageFillingHelper().LoadDataFromInputSource(connectionParams, string.Empty, 50, storage, mapping.Holdings.LayerConfiguration);
+            var affected = mapping.Holdings.GetAllMappingReferredToColumn(new List<string> { "SecurityName" });
+            mapping.Holdings.ReloadInputDataSetColumns(affected, connectionParams, storage, new Dictionary<string, string>());
+
+            Assert.Equal("[!!!DELETED (was 'SecurityName')!!!] + [Old SecurityName]", mapping.Holdings.GetCalculatedFields().Single().Expression);
+        }
     }
 }

@@ -22,6 +22,14 @@ namespace SOLRETOR.Tests
         }
 
         [Fact]
+        public void ConsoleRunModeQuotesAnArgumentWithSpaces()
+        {
+            Program.ProcessCommandLine(new[] { "-runmode", "console", "my map.xml", "results.rml" });
+
+            Assert.Equal("-waitforuserinput \"my map.xml\" results.rml ", Program.rsrGeneratorCommandLine);
+        }
+
+        [Fact]
         public void AnEmptyArgumentIsRefused()
         {
             Assert.Throws<InvalidDataException>(() => Program.ProcessCommandLine(new[] { "-runmode", "gui", "" }));

@@ -80,6 +80,8 @@ namespace SOLRETOR.Tests
             mapping.Holdings.UpdatePostProcessRuleForMappingRow(quantity, new ReduceIfEmptyPostProcessRule(path, path, "0"), true);
             var rule = Assert.IsType<ReduceIfEmptyPostProcessRule>(mapping.Holdings.GetPostProcessRuleByMappingItem(quantity));
             Assert.Equal("0", rule.ConditionValue);
+            mapping.Holdings.UpdatePostProcessRuleForMappingRow(quantity, new ExpressionPostProcessRule(path, "1", PostProcessExpressionRuleResult.SumValue), true);
+            Assert.IsType<ExpressionPostProcessRule>(mapping.Holdings.GetPostProcessRuleByMappingItem(quantity));
 
             mapping.Holdings.UpdatePostProcessRuleForMappingRow(quantity, null, true);
             Assert.True(quantity.IsPostProcessRuleIDNull());
@@ -94,6 +96,8 @@ namespace SOLRETOR.Tests
             mapping.Holdings.DuplicateMappingTreeItem(holding, false);
             var copy = mapping.Holdings.GetMappingTreeItems().Single(item => item.TreeItemName == "holding" && item.ID != holding.ID);
             var copiedQuantity = mapping.Holdings.GetChildrenOfMappigTreeItemRow(copy).Single(item => item.TreeItemName == "quantity");
+            Assert.Equal(holding.RMLSchemaParentID, copy.RMLSchemaParentID);
+            Assert.Equal(quantity.RMLSchemaParentID, copiedQuantity.RMLSchemaParentID);
             mapping.Holdings.UpdatePostProcessRuleForMappingRow(copiedQuantity, new ReduceIfEmptyPostProcessRule(path, path, "0"), true);
 
             mapping.Holdings.DeleteMappingTreeItem(copy.ID, true, true);

@@ -86,6 +86,16 @@ namespace SOLRETOR.Tests
         }
 
         [Fact]
+        public void TextLookupDataWithAllArgumentsReadsTheGivenDelimiter()
+        {
+            File.WriteAllText(F("people-semicolon.csv"), "Id;Country\n1;US\n");
+            File.WriteAllText(F("countries-semicolon.csv"), "Country;CountryName\nUS;United States\n");
+            Text(0, "LookupData", "csv", F("people-semicolon.csv"), "csv", F("countries-semicolon.csv"), F("joined.csv"), "Country", "CountryName", "lk_", ";", "");
+
+            Assert.Equal(new[] { "Id;Country;lk_CountryName", "1;US;United States" }, Lines("joined.csv"));
+        }
+
+        [Fact]
         public void TextFilterDataKeepsTheMatchingRows()
         {
             Text(0, "FilterData", F("people.csv"), "Country", "US", F("filtered.csv"));
@@ -176,6 +186,23 @@ namespace SOLRETOR.Tests
             Assert.Equal("5.25", Value("positions3.rml", "/positions/bond[positionName='Bond A']/coupon"));
             Assert.Equal("5.25", Value("positions4a.rml", "//securityList/bond/calibratedModel/bondModel/coupon"));
             Assert.Equal("250", Value("positions4a.rml", "//holdingList/holding/quantity"));
+        }
+
+        [Fact]
+        public void RmlModifyPassesOverAPositionWithoutCustomBuckets()
+        {
+            XDocument rml3 = XDocument.Load(F("positions3.rml"));
+            rml3.Root.AddFirst(new XElement("cash"));
+            rml3.Save(F("positions3.rml"));
+            XDocument rml4 = XDocument.Load(F("positions4a.rml"));
+            rml4.Root.Element("securityList").AddFirst(new XElement("cash"));
+            rml4.Save(F("positions4a.rml"));
+
+            Rml(0, "modifyRML3", "Default", "SecId", F("positions3.rml"), F("overrides.csv"));
+            Rml(0, "modifyRML4Sec", "Default", "SecId", F("positions4a.rml"), F("overrides.csv"));
+
+            Assert.Equal("5.25", Value("positions3.rml", "/positions/bond[positionName='Bond A']/coupon"));
+            Assert.Equal("5.25", Value("positions4a.rml", "//securityList/bond/calibratedModel/bondModel/coupon"));
         }
 
         [Fact]
