@@ -1,6 +1,0 @@
-namespace SOLRETOR.Business.Reporting.ConcreteGenerators
-{
-    public partial class DocxReportGenerator : BaseReportGenerator
-    {
-    }
-}
