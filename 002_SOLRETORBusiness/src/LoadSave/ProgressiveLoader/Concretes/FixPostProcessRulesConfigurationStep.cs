@@ -20,7 +20,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
 
         public override bool Load(StateLayer stateLayer)
         {
-            #region code fix for OTC-92 bug - can not delete post process rule reference in mapping tree item
+            #region fix: can not delete post process rule reference in mapping tree item
 
             // Clears any tree item's rule id that does not match an existing post-process rule, so
             // saving will not keep a dangling reference.
@@ -45,7 +45,7 @@ namespace SOLRETOR.Business.LoadSave.ProgressiveLoader.Concretes
 
             #endregion
 
-            #region code fix for OTC-92 bug - can not save the node condition relative to parent node in post process rules file
+            #region fix: can not save the node condition relative to parent node in post process rules file
             // Makes each condition node path start with its parent node. Example: parent "/a/b/c"
             // with condition "d" becomes "/a/b/d".
             foreach(PostProcessRulesRow rule in postProcessRules)

@@ -207,7 +207,7 @@ namespace RSTranslator.Output.Concretes
 		}
 
 		/// <summary>
-		/// Gets predefined data (FMTR-1307). This mean special action is conducted depending on the metadata from rules configuration.
+		/// Gets predefined data. This mean special action is conducted depending on the metadata from rules configuration.
 		/// Some positions do not relate to XSLT paths in the source XML, instead these positions are populated with the special values based on the information from reference data query.
 		/// </summary>
 		/// <param name="queryInfo"><see cref="QueryInfo"/> object representing query being executed.</param>
@@ -215,7 +215,6 @@ namespace RSTranslator.Output.Concretes
 		/// <returns>Predefined position value.</returns>
 		private string GetPredefinedPositionData( QueryInfo queryInfo, RM3DOutputConfigurationItem outputConfigurationItem )
 		{
-			// FMTR-1307
 			// In the nodes with this XSLT path value should be inserted the Name of the bracket
 			if ( outputConfigurationItem.XSLTPath == PREDEFINED_XSLT_PATH_FOR_POSITION_NAME )
 			{
@@ -240,7 +239,7 @@ namespace RSTranslator.Output.Concretes
 			{
 				// This seems to simply be something like No NAICS positions in AM reference data
 				// has original subnode but not rsr
-				// Jira FMTR-1247: Leave empty the positions where the XPaths are not inside the ReferenceData.
+				// Leave empty the positions where the XPaths are not inside the ReferenceData.
 				return GetUnmappedNodePositionData( outputConfigurationItem );
 			}
 
@@ -271,7 +270,7 @@ namespace RSTranslator.Output.Concretes
 		/// <returns></returns>
 		private string GetUnmappedNodePositionData( RM3DOutputConfigurationItem outputConfigurationItem )
 		{
-			// PLEA-664: Consider that the configuration has an XSLT path that is not mapped in ReferenceData.
+			// Consider that the configuration has an XSLT path that is not mapped in ReferenceData.
 			if ( outputConfigurationItem.ContainsUnaryTagRules() )
 			{
 				return QuoteString( GetDefaultValueForUnaryTag( outputConfigurationItem, String.Empty ) );
@@ -287,7 +286,7 @@ namespace RSTranslator.Output.Concretes
 		}
 
 		/// <summary>
-		/// Gets subfields (pipe-delimited) position data (PLEA-89).
+		/// Gets subfields (pipe-delimited) position data.
 		/// Compound data positions now allow 'compound' data elements as well as normal data elements. 
 		/// To double quote each pipe-delimited subfield
 		/// To accommodate multiple data types in the same position
@@ -365,7 +364,6 @@ namespace RSTranslator.Output.Concretes
 			// the first group.
 			if ( firstSubfieldValue != null )
 			{
-				// Obs: Some what chaotic solution to solve PLEA-1041
 				stringBuilder.Append( firstSubfieldValue );
 				stringBuilder.Append( RM3D_OUTPUT_FILE_SUBFIELDSEPARATOR );
 			}
@@ -479,7 +477,7 @@ namespace RSTranslator.Output.Concretes
 		}
 
 		/// <summary>
-		/// Gets data for position, configured to host unary tags (PLEA-43).
+		/// Gets data for position, configured to host unary tags.
 		/// Some unary element like FlagCode, ROI, etc.
 		/// </summary>
 		/// <param name="outputConfigurationItem"><see cref="RM3DOutputConfigurationItem"/> representing RM3D rule for the position.</param>
