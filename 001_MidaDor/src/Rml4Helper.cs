@@ -178,7 +178,7 @@ namespace MidaDor
             rmModels[9] = new RMModel("bondFutureOptionModel", 3);
             rmModels[10] = new RMModel("ConvertibleBondModel", 3);
             rmModels[11] = new RMModel("creditDefaultSwapModel", 3);
-            rmModels[12] = new RMModel("mohsgageBackedSecurityModel", 3);
+            rmModels[12] = new RMModel("mortgageBackedSecurityModel", 3);
             rmModels[13] = new RMModel("interestRateFutureModel", 3);
             rmModels[14] = new RMModel("commodityFutureModel", 3);
         }
