@@ -258,8 +258,7 @@ namespace MidaDor {
 			if (Connection.State != ConnectionState.Open) {
 				Connection.Open();
 			}
-			DataTable result = Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{ null, null, null, "TABLE" }); 
-			return result;
+			return Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{ null, null, null, "TABLE" }); 
 		}
 	}
 }

@@ -317,7 +317,7 @@ namespace MidaDor {
                 if (inFile.Length ==0)
                     absSource = m.ConnectionString;
 
-                dt = ((DataTable)(csv.CSVtoDataTable(absSource))).Select( m.SeriesFilter.FieldName + " = '" +
+                dt = csv.CSVtoDataTable(absSource).Select( m.SeriesFilter.FieldName + " = '" +
                                 m.SeriesFilter.FieldValue.Replace("'", "''") + "'");
 
                 if (dt.Count() > 0)

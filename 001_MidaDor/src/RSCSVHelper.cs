@@ -393,8 +393,7 @@ namespace MidaDor
         public DataTable selectCols(DataTable source, string fieldList, string delimiter)
         {
             string[] fields = SplitList(fieldList, delimiter);
-            DataTable result = new DataView(source).ToTable(source.TableName, false, fields);
-            return result;
+            return new DataView(source).ToTable(source.TableName, false, fields);
         }
 
         /// <summary>

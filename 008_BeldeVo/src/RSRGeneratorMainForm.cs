@@ -56,8 +56,8 @@ namespace BeldeVo
         {
             InitializeComponent();
 
-            comboBoxHoldingsConnectionType.SelectedIndex = 0;
-            comboBoxSecuritiesConnectionType.SelectedIndex = 0;
+            comboBoxHoldingsConnectionType.SelectedIndex = CSV_TYPE_INDEX;
+            comboBoxSecuritiesConnectionType.SelectedIndex = CSV_TYPE_INDEX;
             comboBxOutputFormat.SelectedIndex = 0;
 
             this.pathToDirectory = string.Empty;
@@ -504,7 +504,7 @@ namespace BeldeVo
         private void comboBoxSourceConnectionType_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Browse is shown only for CSV, which is index 0.
-            buttonBrowseHoldingsCSVFile.Visible = comboBoxHoldingsConnectionType.SelectedIndex == 0;
+            buttonBrowseHoldingsCSVFile.Visible = comboBoxHoldingsConnectionType.SelectedIndex == CSV_TYPE_INDEX;
             // Both source boxes are validated again, because a type change alters which check
             // applies.
             textBoxHoldingsData_TextChanged(null, null);
@@ -513,7 +513,7 @@ namespace BeldeVo
 
         private void comboBoxSecuritiesConnectionType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            buttonBrowseSecuritiesCSVFile.Visible = comboBoxSecuritiesConnectionType.SelectedIndex == 0;
+            buttonBrowseSecuritiesCSVFile.Visible = comboBoxSecuritiesConnectionType.SelectedIndex == CSV_TYPE_INDEX;
             textBoxHoldingsData_TextChanged(null, null);
             textBoxSecuritiesData_TextChanged(null, null);
         }

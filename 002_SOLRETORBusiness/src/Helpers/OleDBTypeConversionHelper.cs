@@ -117,7 +117,7 @@ namespace SOLRETOR.Business.Helpers
                 return loadedType.Name;
             }
 
-            return typeof(string).Name.ToString();            
+            return typeof(string).Name;            
         }
 
     }

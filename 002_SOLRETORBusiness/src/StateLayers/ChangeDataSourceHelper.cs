@@ -397,8 +397,7 @@ namespace SOLRETOR.Business.StateLayers
             {
                 var complexColumnNameType = new char[firstBracketPosition - lastBracketPosition - 1];
                 expression.CopyTo(lastBracketPosition + 1, complexColumnNameType, 0, firstBracketPosition - lastBracketPosition - 1);
-                var complecColumnName = new String(complexColumnNameType);
-                return complecColumnName;
+                return new String(complexColumnNameType);
             }
         }
 

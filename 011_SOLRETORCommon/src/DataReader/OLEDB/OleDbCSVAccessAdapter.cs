@@ -149,9 +149,7 @@ namespace SOLRETOR.Common.DataReader.OLEDB
         {
             OleDbCommand command = new OleDbCommand("SELECT COUNT(*) AS ROWCOUNT FROM [" + _tableName + "]", _connection);
 
-            int count = (int)command.ExecuteScalar();
-
-            return count;
+            return (int)command.ExecuteScalar();
         }
 
         public string TableName

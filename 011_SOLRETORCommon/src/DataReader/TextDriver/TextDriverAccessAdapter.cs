@@ -127,9 +127,7 @@ namespace SOLRETOR.Common.DataReader.TextDriver
         {
             OdbcCommand command = new OdbcCommand("SELECT COUNT(*) AS ROWCOUNT FROM [" + _tableName + "]", _connection);
 
-            int count = (int)command.ExecuteScalar();
-
-            return count;
+            return (int)command.ExecuteScalar();
         }
 
         public string TableName

@@ -177,8 +177,7 @@ namespace RSTranslator.Output.Concretes
             }
             // Compares against the escaped value, so a condition value must be given in escaped
             // form to match.
-            var doReduce = reduceRules.Any(o => o.ConditionValue == attributeValue);
-            return doReduce;
+            return reduceRules.Any(o => o.ConditionValue == attributeValue);
         }
 
         private bool ApplyExpressionRuleForAttribute(XmlNode fieldNode, string attributeValue,
@@ -257,8 +256,7 @@ namespace RSTranslator.Output.Concretes
             // The rule sees the node's children keyed by path plus the node itself under its own
             // path.
             childrenNodes.Add(new KeyValuePair<string,XmlNode>(nodePath, processedNode));
-            var check = relevantRule.CheckPostProcessCondition(childrenNodes, dataRow, dataIndices);
-            return check;
+            return relevantRule.CheckPostProcessCondition(childrenNodes, dataRow, dataIndices);
         }
         #endregion
 

@@ -58,12 +58,10 @@ namespace SOLRETOR.Presentation.SynoLin.Helpers
 
       if (rootItems.Count() > 1)
       {
-        throw new Exception(string.Format("More than one Root Item found in Schema Tree"));
+        throw new Exception("More than one Root Item found in Schema Tree");
       }
 
-      var rootItem = rootItems.First();
-
-      return rootItem;
+      return rootItems.First();
     }
 
     /// <summary>
