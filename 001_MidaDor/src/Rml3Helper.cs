@@ -666,6 +666,16 @@ namespace MidaDor
         }
 
         /// <summary>
+        /// The positions of doc whose element name and positionId no position of other has. The
+        /// other file's positions are read once.
+        /// </summary>
+        private static IEnumerable<XElement> PositionsMissingFrom(XDocument doc, XDocument other)
+        {
+            List<XElement> otherPositions = other.Descendants("positions").Elements().ToList();
+            return doc.Descendants("positions").Elements().Where(p => !otherPositions.Any(o => o.Name == p.Name && (string)o.Element("positionId") == (string)p.Element("positionId")));
+        }
+
+        /// <summary>
         /// Writes a diff CSV and a second exception CSV to a fixed path. Positions are paired on
         /// positionId together with the element name, so the same id under two position types is
         /// not paired.
@@ -684,13 +694,13 @@ namespace MidaDor
             tr.WriteLine("DiffDescription" + sDelim + "File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "File2.PositionId" + sDelim + sQualifier + "File2.PositionName" + sQualifier + sDelim + "File2.PositionType" + sDelim + "Comment");
             trnc.WriteLine("File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "Tag" + sDelim + "TagValue1" + sDelim + "TagValue2");
 
-            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Where(p1 => !doc2.Descendants("positions").Elements().Any(p2 => p2.Name == p1.Name && (string)p2.Element("positionId") == (string)p1.Element("positionId")));
+            IEnumerable<XElement> rml1Not2Positions = PositionsMissingFrom(doc1, doc2);
             foreach (XElement p1n2 in rml1Not2Positions)
             {
                 tr.WriteLine("diffin1" + sDelim + p1n2.Element("positionId").Value + sDelim + sQualifier + p1n2.Element("positionName").Value + sQualifier + sDelim + p1n2.Name.ToString() + sDelim + sDelim);
             }
 
-            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Where(p2 => !doc1.Descendants("positions").Elements().Any(p1 => p1.Name == p2.Name && (string)p1.Element("positionId") == (string)p2.Element("positionId")));
+            IEnumerable<XElement> rml2Not1Positions = PositionsMissingFrom(doc2, doc1);
             foreach (XElement p2n1 in rml2Not1Positions)
             {
                 tr.WriteLine("diffin2" + sDelim + sDelim + sDelim + p2n1.Element("positionId").Value + sDelim + sQualifier + p2n1.Element("positionName").Value + sQualifier + sDelim + p2n1.Name.ToString());
@@ -887,13 +897,13 @@ namespace MidaDor
             tr.WriteLine("DiffDescription" + sDelim + "File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "File2.PositionId" + sDelim + sQualifier + "File2.PositionName" + sQualifier + sDelim + "File2.PositionType" + sDelim + "Comment");
             trex.WriteLine("File1.PositionId" + sDelim + sQualifier + "File1.PositionName" + sQualifier + sDelim + "File1.PositionType" + sDelim + "Tag" + sDelim + "TagComment");
 
-            IEnumerable<XElement> rml1Not2Positions = doc1.Descendants("positions").Elements().Where(p1 => !doc2.Descendants("positions").Elements().Any(p2 => p2.Name == p1.Name && (string)p2.Element("positionId") == (string)p1.Element("positionId")));
+            IEnumerable<XElement> rml1Not2Positions = PositionsMissingFrom(doc1, doc2);
             foreach (XElement p1n2 in rml1Not2Positions)
             {
                 tr.WriteLine("diffin1" + sDelim + p1n2.Element("positionId").Value + sDelim + sQualifier + p1n2.Element("positionName").Value + sQualifier + sDelim + p1n2.Name.ToString() + sDelim + sDelim);
             }
 
-            IEnumerable<XElement> rml2Not1Positions = doc2.Descendants("positions").Elements().Where(p2 => !doc1.Descendants("positions").Elements().Any(p1 => p1.Name == p2.Name && (string)p1.Element("positionId") == (string)p2.Element("positionId")));
+            IEnumerable<XElement> rml2Not1Positions = PositionsMissingFrom(doc2, doc1);
             foreach (XElement p2n1 in rml2Not1Positions)
             {
                 tr.WriteLine("diffin2" + sDelim + sDelim + sDelim + p2n1.Element("positionId").Value + sDelim + sQualifier + p2n1.Element("positionName").Value + sQualifier + sDelim + p2n1.Name.ToString());
