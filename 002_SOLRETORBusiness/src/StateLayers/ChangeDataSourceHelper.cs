@@ -510,18 +510,13 @@ namespace SOLRETOR.Business.StateLayers
         void RemoveColumnNameFromCalculatedField(RSTranslatorControllerStateDO.CalculatedFieldsRow field, string columnName, Dictionary<string, string> replaceDic)
         {
             var newColumnName = replaceDic.Keys.Contains(columnName) ? replaceDic[columnName] : string.Empty;
-            // Without a replacement the name is swapped for the deleted placeholder wherever it
-            // stands as a whole name, not inside longer names.
+            // Without a replacement the name is swapped for the deleted placeholder. Either way only
+            // whole names change, not names inside longer ones.
             if (string.IsNullOrEmpty(newColumnName))
             {
-                var replacement = string.Format(this.REPLACEMENT_PLACEHOLDER, columnName);
-                field.Expression = new RegexExpressionParser().UpdateExpression(field.Expression, columnName, replacement);
+                newColumnName = string.Format(this.REPLACEMENT_PLACEHOLDER, columnName);
             }
-            else
-            {
-                var parser = new RegexExpressionParser();
-                field.Expression = parser.UpdateExpression(field.Expression, columnName, newColumnName);
-            }               
+            field.Expression = new RegexExpressionParser().UpdateExpression(field.Expression, columnName, newColumnName);
         }
 
         void AddColumnMappedTreeItem(RSTranslatorControllerStateDO.MappingTreeItemsRow mappingTreeItemsRow, Dictionary<string, string> replaceDic)
