@@ -523,7 +523,8 @@ namespace PrinoVia
         }
         /// <summary>
         /// Returns true once dir + file exists and false on timeout. The two are joined with no
-        /// separator, so dir must end with "/". Any check error is rethrown, not retried.
+        /// separator, so dir must end with "/"; in FTP mode file must be among the names listed in
+        /// dir. Any check error is rethrown, not retried.
         /// </summary>
         private static bool isMSProcessCompleted(string dir, string file)
         {
@@ -536,7 +537,7 @@ namespace PrinoVia
             {
                 try
                 {
-                    if (sftp.FileExists(dir + file))
+                    if (remoteConnectionMode.ToUpper() == "FTP" ? ftp.List(dir).Contains(file) : sftp.FileExists(dir + file))
                     {
                         done = true;
                     }

@@ -133,6 +133,9 @@ namespace SOLRETOR.Tests
         {
             Settings.Default["remoteConnectionMode"] = protocol;
             PrinoViaServers.Field("ERROR_CODE").SetValue(null, 0);
+            // A new process starts without the wrapper of the other protocol.
+            PrinoViaServers.Field("sftp").SetValue(null, null);
+            PrinoViaServers.Field("ftp").SetValue(null, null);
             string port = (protocol == "SFTP" ? servers.SftpPort : servers.FtpPort).ToString();
             return EntryPoint.Run(args.Concat(new[] { "/SVR", "127.0.0.1", "/PORT", port, "/PR", protocol, "/SSH", servers.HostKey,
                 "/USR", "tester", "/PWD", "secret" }).ToArray());
@@ -232,23 +235,26 @@ namespace SOLRETOR.Tests
         /// it processed (.cntlx); the processed files and the output control file wait in outgoing.
         /// </summary>
         [Theory]
-        [InlineData("REGULAR")]
-        [InlineData("BACKTEST")]
-        public async Task BatchUploadsWaitsForTheControlFilesAndDownloads(string action)
+        [InlineData("REGULAR", "SFTP")]
+        [InlineData("BACKTEST", "SFTP")]
+        [InlineData("REGULAR", "FTP")]
+        public async Task BatchUploadsWaitsForTheControlFilesAndDownloads(string action, string protocol)
         {
             File.WriteAllText(localOut + "p.csv", "p");
             File.WriteAllText(outgoing + "result.csv", "result");
             File.WriteAllText(outgoing + "AB_" + DateTime.Today.ToString("yyyyMMdd") + "_out.cntl", "");
+            // Over SFTP the control file follows the data files; over FTP the data files go alone.
+            string uploaded = incoming + (protocol == "SFTP" ? "AB_20240102.cntl" : "p.csv");
             Task remote = Task.Run(() =>
             {
-                for (int tries = 0; !File.Exists(incoming + "AB_20240102.cntl") && tries < 300; tries++)
+                for (int tries = 0; !File.Exists(uploaded) && tries < 300; tries++)
                 {
                     Thread.Sleep(50);
                 }
                 File.WriteAllText(incoming + "AB_20240102.cntlx", "");
             });
 
-            Assert.Equal(0, Run("SFTP", "/ACT", action, "/DT", "20240102"));
+            Assert.Equal(0, Run(protocol, "/ACT", action, "/DT", "20240102"));
             await remote;
 
             Assert.Equal("p", File.ReadAllText(incoming + "p.csv"));
