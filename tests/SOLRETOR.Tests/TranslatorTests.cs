@@ -250,6 +250,17 @@ namespace SOLRETOR.Tests
             Assert.False(File.Exists(Path.Combine(mapping.Folder, "positions.xml")));
         }
 
+        [Fact]
+        public void AnUnprocessedRecordsFileThatCannotBeWrittenFailsTheRun()
+        {
+            GenerateMap();
+            Directory.CreateDirectory(Path.Combine(mapping.Folder, "unprocessed_securities.csv"));
+
+            Assert.Equal(2, Translate(CommandLine()));
+
+            Assert.False(File.Exists(Path.Combine(mapping.Folder, "positions.xml")));
+        }
+
         [Theory]
         [InlineData(1, "Both \"-holdingsconnectionstring\" and \"-securitiesconnectionstring\" parameters must be defined", "-holdingssourcetype", "csv", "-securitiessourcetype", "csv", "-holdingsconnectionstring", "holdings.csv", "map.xml")]
         [InlineData(1, "Both \"-connectionstring\" and either", "-connectionstring", "a.csv", "-holdingsconnectionstring", "h.csv", "-securitiesconnectionstring", "s.csv", "map.xml")]

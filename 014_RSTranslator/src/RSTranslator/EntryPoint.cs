@@ -728,7 +728,7 @@ using SOLRETOR.FeatureManager;
                     );
 
                 Task.WaitAll(missingRecordsTask, overlappedRecordsTask);
-                return overlappedRecordsTask.Result;
+                return missingRecordsTask.Result != ReturnValues.OK ? missingRecordsTask.Result : overlappedRecordsTask.Result;
             }
             finally
             {
