@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using SOLRETOR.Business.Reporting;
@@ -47,6 +48,9 @@ namespace SOLRETOR.Tests
             Assert.Contains("POSITION FILTER:", text);
             Assert.Contains("AssetType", text);
             Assert.Contains("SecurityName", text);
+            // The global custom buckets and source field usage cover both layers, once.
+            Assert.Single(Regex.Matches(text, "GLOBAL CUSTOM BUCKETS"));
+            Assert.Single(Regex.Matches(text, "SOURCE FIELD USAGE"));
         }
 
         [Fact]

@@ -66,12 +66,12 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                         {
                             WriteMappingPosition(writer, position);
                         }
-
-                        // Both helpers loop over every layer in the model, not just kvp, so they
-                        // run once for each layer visited here.
-                        WriteCustomBuckets(writer, model);
-                        WriteColumnUsage(writer, model);
                     }
+
+                    // Both helpers loop over every layer in the model, so they run once, after
+                    // the layer loop.
+                    WriteCustomBuckets(writer, model);
+                    WriteColumnUsage(writer, model);
                 }
             }
             catch (Exception)

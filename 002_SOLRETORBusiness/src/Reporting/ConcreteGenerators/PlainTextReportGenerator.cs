@@ -57,13 +57,11 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                         {
                             WriteMappingPosition(writer, position);
                         }
-
-
-                        // Both sections cover every layer but are called inside the layer loop, so
-                        // they repeat once per layer.
-                        WriteCustomBuckets(writer, model);
-                        WriteColumnUsage(writer, model);
                     }
+
+                    // Both sections cover every layer, so they follow the layer loop once.
+                    WriteCustomBuckets(writer, model);
+                    WriteColumnUsage(writer, model);
                 }
             }
             catch (System.Exception)
