@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml;
 using SOLRETOR.Business;
 using SOLRETOR.Business.EnvironmentSettings;
+using SOLRETOR.Business.Helpers;
 using SOLRETOR.Business.LoadSave;
 using SOLRETOR.Business.Query;
 using SOLRETOR.Data;
@@ -201,6 +202,23 @@ namespace SOLRETOR.Tests
 
             Assert.True(mapping.State.GenerateMappingFile(mapping.LayerManager, output, Path.Combine(mapping.Folder, "report.txt"), MappingGeneratorType.RSTranslator));
             Assert.Contains("<!--Comments: draft - - check- -->", File.ReadAllText(output));
+        }
+
+        [Fact]
+        public void InputDataSavedToAStreamLoadsBackWithItsRowsAndColumnTypes()
+        {
+            var storage = new RSTranslatorInputDataStorage();
+            new InputDataStorageFillingHelper().LoadDataFromInputSource(new ConnectionParams(Path.Combine(mapping.Folder, "positions.csv"), DBConnectionType.CSV),
+                string.Empty, 50, storage, mapping.Holdings.LayerConfiguration);
+            var stream = new MemoryStream();
+            storage.SaveToStream(stream);
+            stream.Position = 0;
+
+            var loaded = new RSTranslatorInputDataStorage();
+            loaded.LoadFromStream(stream);
+
+            Assert.Equal(typeof(double), loaded.GetColumnNamesWithTypes().Single(column => column.Key == "Amount").Value);
+            Assert.Equal(storage.GetColumnValues("Name", 10), loaded.GetColumnValues("Name", 10));
         }
 
         [Fact]

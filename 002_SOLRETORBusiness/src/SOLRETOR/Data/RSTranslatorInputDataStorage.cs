@@ -152,9 +152,12 @@ namespace SOLRETOR.Data
             Clear();
             
             // Both datasets are read in turn from one stream, matching the order SaveToStream
-            // writes them.
-            dataSet.ReadXml(inputStream, XmlReadMode.Fragment);
-            cachedDistinctValues.ReadXml(inputStream, XmlReadMode.Fragment);
+            // writes them, each with the schema written before its data.
+            using (XmlReader reader = XmlReader.Create(inputStream, new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                dataSet.ReadXml(reader, XmlReadMode.ReadSchema);
+                cachedDistinctValues.ReadXml(reader, XmlReadMode.ReadSchema);
+            }
             
         }
         
@@ -164,8 +167,11 @@ namespace SOLRETOR.Data
         /// <param name="outputStream">Stream to write Xml to</param>
         public void SaveToStream(Stream outputStream)
         {
-            dataSet.WriteXml(outputStream);
-            cachedDistinctValues.WriteXml(outputStream);
+            using (XmlWriter writer = XmlWriter.Create(outputStream, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                dataSet.WriteXml(writer, XmlWriteMode.WriteSchema);
+                cachedDistinctValues.WriteXml(writer, XmlWriteMode.WriteSchema);
+            }
         }
 
         #region Loading functions
