@@ -222,6 +222,19 @@ namespace SOLRETOR.Tests
         }
 
         [Fact]
+        public void AGlobalCustomBucketWhoseKeyHasAnApostropheIsAddedBesideTheRulesOwnBucket()
+        {
+            mapping.AddEquityRule();
+            mapping.Holdings.UpdateTreeItemMapping(mapping.TreeItem(mapping.Holdings, "customDimensionName"), PositionDataTreeItemMappingType.Constant, null, null, null, "Desk", false);
+            mapping.Holdings.UpdateTreeItemMapping(mapping.TreeItem(mapping.Holdings, "customBucketValue"), PositionDataTreeItemMappingType.Constant, null, null, null, "Rates", false);
+            mapping.Holdings.AddNewGlobalCustomBucket("Owner", "O'Brien", "Team");
+            string output = Path.Combine(mapping.Folder, "map.xml");
+
+            Assert.True(mapping.State.GenerateMappingFile(mapping.LayerManager, output, Path.Combine(mapping.Folder, "report.txt"), MappingGeneratorType.RSTranslator));
+            Assert.Contains("O'Brien", File.ReadAllText(output));
+        }
+
+        [Fact]
         public void SynchronizationAddsItemsTheSchemaGained()
         {
             mapping.AddEquityRule();

@@ -210,7 +210,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             // Always written, even in the preview. UserCommentForMapFile must not be null, or
             // ToString throws.
-            XmlNode xmlComment = xmlDocument.CreateComment(string.Format("Comments: {0}", this.controllerState.UserCommentForMapFile.ToString()));
+            XmlNode xmlComment = xmlDocument.CreateComment(RSTranslatorMappingGenerator.GetSafeCommentText(string.Format("Comments: {0}", this.controllerState.UserCommentForMapFile.ToString())));
             xmlDocument.AppendChild(xmlComment);
 
             //root element
@@ -271,7 +271,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
                     XmlNode positionNameComment = xmlDocument.CreateComment(string.Format("Position Name: {0}",
                                                                             PostionTypeProxy.Instance.GetPostionTypeByID(postionRow.TypeID)));
                     positionTypeListNode.AppendChild(positionNameComment);
-                    XmlNode postionRuleComment = xmlDocument.CreateComment(string.Format("Position Description: {0}", postionRow.Description));
+                    XmlNode postionRuleComment = xmlDocument.CreateComment(RSTranslatorMappingGenerator.GetSafeCommentText(string.Format("Position Description: {0}", postionRow.IsDescriptionNull() ? string.Empty : postionRow.Description)));
                     positionTypeListNode.AppendChild(postionRuleComment);
 
                     positionTypeListNode.AppendChild(fieldMapNode);
@@ -300,7 +300,8 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             var inputColumns = controllerState.GetInputDatasetColumns();
             var inputColumnsDictionary = new Dictionary<string, string>();
             // Keyed by column name, so a repeated name keeps only the type of its last occurrence.
-            inputColumns.ForEach(o => inputColumnsDictionary[o.ColumnName] = o.ColumnType);
+            // Deleted rows would throw when their fields are read.
+            inputColumns.Where(o => o.RowState != DataRowState.Deleted).ToList().ForEach(o => inputColumnsDictionary[o.ColumnName] = o.ColumnType);
             var columnsVarS = new XElement(INPUT_COLUMN_TYPES, inputColumnsDictionary.Select(kv => new XElement("column", new XAttribute("name", kv.Key), new XAttribute("type", kv.Value))));
 
             return this.xmlDocument.ReadNode(columnsVarS.CreateReader()) as XmlElement;
@@ -373,7 +374,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             IEnumerable<WorkingPositionsRow> currentPositions = controllerState.GetPositions();
             PositionType thisPositiopnType = PostionTypeProxy.Instance.GetPostionTypeByID(positionRow.TypeID);
             string positionTypeName = controllerState.RMLSchemaData.RMLSchemaConfiguration.GetOutputPositionName(thisPositiopnType);
-            string positionDescription = positionRow.Description;
+            string positionDescription = positionRow.IsDescriptionNull() ? null : positionRow.Description;
             var positionsOfSameTypes = new List<WorkingPositionsRow>();
             foreach (var x in currentPositions)
             {
@@ -394,7 +395,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             var positionsOfSameTypesAndDescriptions = new List<WorkingPositionsRow>();
             foreach (var x in positionsOfSameTypes)
             {
-                if (x.Description == positionDescription)
+                if ((x.IsDescriptionNull() ? null : x.Description) == positionDescription)
                 {
                     positionsOfSameTypesAndDescriptions.Add(x);
                 }
@@ -1320,8 +1321,9 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         /// </summary>
         private bool LookupForCustomBucketKey(XmlElement resultNode, GlobalCustomBucketsRow customBucketRow)
         {
+            // The key goes into the XPath as a concat() of literals, so an apostrophe in it stays text.
             XmlNodeList xmlNodeEleemnts = resultNode.SelectNodes(
-                string.Format(CUSTOM_BUCKET_KEY_XPATH, GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CustomBucketDimension)));
+                string.Format(CUSTOM_BUCKET_KEY_XPATH.Replace("'{0}'", "concat('{0}', '')"), GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CustomBucketDimension).Replace("'", "', \"'\", '")));
 
             if (xmlNodeEleemnts == null || xmlNodeEleemnts.Count == 0)
                 return false;
@@ -1596,7 +1598,8 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             foreach (DataRow dependableDataRow in inputColumnsReferenceDictionary[inputColumn])
             {
                 MappingTreeItemsRow currentMappingTokenRow = dependableDataRow as MappingTreeItemsRow;
-                string positionname = controllerState.GetWorkingPositionRow(currentMappingTokenRow.WorkingPositionID).Description;
+                WorkingPositionsRow treeItemPosition = controllerState.GetWorkingPositionRow(currentMappingTokenRow.WorkingPositionID);
+                string positionname = treeItemPosition.IsDescriptionNull() ? string.Empty : treeItemPosition.Description;
                 string xslt = controllerState.GetXSLTPathToMappingTreeItemRow(currentMappingTokenRow.WorkingPositionID, currentMappingTokenRow);
                 string calculatedFiledName = string.Empty;
                 string calculatedColumnExpression = string.Empty;
@@ -1649,7 +1652,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
                 FilterExpressionsRow filterExpressionForRow = controllerState.GetFilterExpressionByID(filterExpressionID, false);
 
-                string ruleName = filterExpressionForRow.RuleName;
+                string ruleName = filterExpressionForRow.IsRuleNameNull() ? null : filterExpressionForRow.RuleName;
 
                 ruleNameForMappingTreeItems.Add(ruleName);
                 filterExpressionsForMappingTreeItems.Add(filterExpressionForRow);
@@ -1658,10 +1661,12 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             foreach (var ruleKey in filterExpressionsForMappingTreeItems)
             {
-                int numberOfConutes = ruleNameForMappingTreeItems.Where(p => p == ruleKey.RuleName).Count();
-                string filterExpressionName = string.Format("{0} ({1})", ruleKey.RuleName, numberOfConutes.ToString());
+                string ruleKeyName = ruleKey.IsRuleNameNull() ? null : ruleKey.RuleName;
+                int numberOfConutes = ruleNameForMappingTreeItems.Where(p => p == ruleKeyName).Count();
+                string filterExpressionName = string.Format("{0} ({1})", ruleKeyName, numberOfConutes.ToString());
                 // Expressions without a working position are global filters.
-                string positionName = ruleKey.IsWorkingPositionIDNull() ? GLOBAL_DESCRIPTION : controllerState.GetWorkingPositionRow(ruleKey.WorkingPositionID).Description;
+                WorkingPositionsRow rulePosition = ruleKey.IsWorkingPositionIDNull() ? null : controllerState.GetWorkingPositionRow(ruleKey.WorkingPositionID);
+                string positionName = rulePosition == null ? GLOBAL_DESCRIPTION : (rulePosition.IsDescriptionNull() ? string.Empty : rulePosition.Description);
 
                 localResult.Add(new ColumnUsageDataModel(inputColumn.ColumnName,
                     string.Empty, string.Empty, null, positionName, string.Empty, filterExpressionName, inputColumn.TreeCounter + inputColumn.CustomBucketsCounter, inputColumn.FilterCounter));

@@ -192,7 +192,7 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
             resultNode.AppendChild(layer.GeneratePostProcessNode(xmlDocument, position.ID));
         }
 
-        private static string GetSafeCommentText(string text)
+        internal static string GetSafeCommentText(string text)
         {
             while (text.Contains("--"))
             {
@@ -1404,8 +1404,9 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         private bool LookupForCustomBucketKey(StateLayer stateLayer, Int32 placeID, XmlElement resultNode, GlobalCustomBucketsRow customBucketRow)
         {
             // The key XPath from the layer is a format string, and the key's text is put into its
-            // {0}. Quotes inside the key text become part of the XPath.
-            var xPath = string.Format(stateLayer.GetCustomBucketsKeyXPath(placeID), GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.CustomBucketDimension));
+            // {0} as an XPath concat() of literals, so an apostrophe in the key stays text.
+            var xPath = string.Format(stateLayer.GetCustomBucketsKeyXPath(placeID).Replace("'{0}'", "concat('{0}', '')"),
+                GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.CustomBucketDimension).Replace("'", "', \"'\", '"));
             var trueIfContainsKey = resultNode.SelectNodes(xPath);
             if (trueIfContainsKey == null || trueIfContainsKey.Count == 0)
             {
