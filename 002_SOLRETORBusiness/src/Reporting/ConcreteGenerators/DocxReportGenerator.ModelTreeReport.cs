@@ -43,9 +43,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
                     {
                         AddTable(body, new[] { layerReportingDataModel }, OperationType.TagMapTable, reportingDataModel);
                         AddTable(body, new[] { layerReportingDataModel }, OperationType.CustomBucketsTable, reportingDataModel);
-                        // This call gets no layer, so the usage table is built from the first
-                        // layer of the whole model and is written again for each filtered layer.
-                        AddTable(body, null, OperationType.ColumnUsageTable, reportingDataModel);
+                        AddTable(body, new[] { layerReportingDataModel }, OperationType.ColumnUsageTable, reportingDataModel);
                         AddTable(body, new[] { layerReportingDataModel }, OperationType.ColumnTable, reportingDataModel);
                     }
 
@@ -81,7 +79,7 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
         /// <summary>
         /// Builds one table and appends it to the body. operationType must be one of the five
         /// handled values, or headerRow stays null. Only the first entry of
-        /// layersReportingDataModels is read, and it is null for the project file and usage tables.
+        /// layersReportingDataModels is read, and it is null for the project file table.
         /// </summary>
         private void AddTable(Body body, IEnumerable<KeyValuePair<StateLayers.StateLayer, StateLayerReportingDataModel>> layersReportingDataModels,
             OperationType operationType, ReportingDataModel projectReportingDataModel, bool isLastTable = false)
@@ -283,8 +281,8 @@ namespace SOLRETOR.Business.Reporting.ConcreteGenerators
 
             if (operationType == OperationType.ColumnUsageTable)
             {
-                var columnUsageData = projectReportingDataModel.LayersReportingDataModels.FirstOrDefault().Value.ColumnUsageData;
-                var positionRuleItems = projectReportingDataModel.LayersReportingDataModels.FirstOrDefault().Value.Positions;
+                var columnUsageData = layersReportingDataModels.FirstOrDefault().Value.ColumnUsageData;
+                var positionRuleItems = layersReportingDataModels.FirstOrDefault().Value.Positions;
 
                 // ToList forces the lambda to run for every entry. The lambda sets MappingTreeItem
                 // and ChildColumnsInUse on the entries themselves, and the loop below reads them
