@@ -761,8 +761,7 @@ namespace RSTranslator.Forms.FloatingDockContents
 
         /// <summary>
         /// Does nothing without a selection. The dialog opens with the first selected row's name
-        /// and type, but the update goes to the last selected row, which differs only when two rows
-        /// are selected.
+        /// and type, and the update goes to that row.
         /// </summary>
         private void EditPositionType()
         {
@@ -784,10 +783,10 @@ namespace RSTranslator.Forms.FloatingDockContents
             {
                 // The ID cell holds an int, so this is a direct cast; BindPositionTypes stores
                 // position.ID there.
-                int index = (int)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[this.PositionTypeIDColumn.Index].Value;
+                int index = (int)positionTypeDataGrid.SelectedRows[0].Cells[this.PositionTypeIDColumn.Index].Value;
                 string name = (editPositionTypeDialog.PositionDescription);
                 ProcessingType defaultValue = ProcessingTypeHelper.CalculateProcessingType(this.layerManager.ActiveLayer.LayerType, editPositionTypeDialog.UniqCheckBoxChecked);
-                GetActiveStateLayer().UpdatePosition(index, name, (bool)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[this.PositionTypeCheckBoxColumn.Index].Value, defaultValue);
+                GetActiveStateLayer().UpdatePosition(index, name, (bool)positionTypeDataGrid.SelectedRows[0].Cells[this.PositionTypeCheckBoxColumn.Index].Value, defaultValue);
                 childForm.NotifyTreeNameChanged(index);
             }
         }
@@ -1049,8 +1048,7 @@ namespace RSTranslator.Forms.FloatingDockContents
 
         /// <summary>
         /// Handles only the enable check box, and only when not muted. The row it writes is the
-        /// last selected row, not the edited row's index. UPFT processing is forced off when that
-        /// feature is not allowed.
+        /// edited row. UPFT processing is forced off when that feature is not allowed.
         /// </summary>
         private void positionTypeDataGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
@@ -1061,13 +1059,13 @@ namespace RSTranslator.Forms.FloatingDockContents
 
             if (e.ColumnIndex == PositionTypeCheckBoxColumn.Index)
             {
-                bool uniqProcessing = (bool)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[this.UseUniqProcessingTypeColumn.Index].Value;
+                bool uniqProcessing = (bool)positionTypeDataGrid.Rows[e.RowIndex].Cells[this.UseUniqProcessingTypeColumn.Index].Value;
                 if (!GetActiveStateLayer().FeatureValidator.IsFeatureAvailable(FeatureType.UniqueHoldings).IsAllowed)
                 {
                     uniqProcessing = false;
                 }
                 ProcessingType processingType = ProcessingTypeHelper.CalculateProcessingType(this.layerManager.ActiveLayer.LayerType, uniqProcessing);
-                GetActiveStateLayer().UpdatePosition((int)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[PositionTypeIDColumn.Index].Value, (string)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[PositionTypeTypeDescriptionColumn.Index].Value, (bool)positionTypeDataGrid.SelectedRows[positionTypeDataGrid.SelectedRows.Count - 1].Cells[PositionTypeCheckBoxColumn.Index].Value, processingType);
+                GetActiveStateLayer().UpdatePosition((int)positionTypeDataGrid.Rows[e.RowIndex].Cells[PositionTypeIDColumn.Index].Value, (string)positionTypeDataGrid.Rows[e.RowIndex].Cells[PositionTypeTypeDescriptionColumn.Index].Value, (bool)positionTypeDataGrid.Rows[e.RowIndex].Cells[PositionTypeCheckBoxColumn.Index].Value, processingType);
                 positionTypeDataGrid.EndEdit();
                 this.UpdateCellApproveStatus(GetActiveStateLayer().GetActivePositionID(), true);
             }

@@ -98,9 +98,10 @@ namespace RSTranslator.Forms.FloatingDockContents
         {
             var response = layerManager.ActiveLayer.FeatureValidator.IsFeatureAvailable(FeatureType.FilterModes);
 
-            // A global filter is requested only when filter modes are allowed; otherwise the call
-            // is made with false even for the global menu item.
-            var selectedFilterExpressionId = childForm.GetSelectedFilterExpressionID(forGlobalFilter && response.IsAllowed);
+            // A global filter is used only when filter modes are allowed; otherwise the items go to
+            // the position filter even for the global menu item.
+            forGlobalFilter = forGlobalFilter && response.IsAllowed;
+            var selectedFilterExpressionId = childForm.GetSelectedFilterExpressionID(forGlobalFilter);
 
             // No expression is selected, so there is nothing to add to.
             if(!selectedFilterExpressionId.HasValue)
@@ -346,9 +347,6 @@ namespace RSTranslator.Forms.FloatingDockContents
         /// </summary>
         public void BindSourceColumnsList()
         {
-            SuspendResumeDrawingHelper.SuspendDrawing(AvailableFieldsDataGrid);
-            AvailableFieldsDataGrid.DisableAutosizeColumns();
-
             string connectionString = GetActiveStateLayer().LayerConfiguration.ConnectionString;
 
             this.txtSourcePath.Text = connectionString;
@@ -367,6 +365,9 @@ namespace RSTranslator.Forms.FloatingDockContents
             {
                 return;
             }
+
+            SuspendResumeDrawingHelper.SuspendDrawing(AvailableFieldsDataGrid);
+            AvailableFieldsDataGrid.DisableAutosizeColumns();
 
             // All rows are created in one call and then filled by position, in the order of the
             // layer's column list.
