@@ -1321,9 +1321,8 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         /// </summary>
         private bool LookupForCustomBucketKey(XmlElement resultNode, GlobalCustomBucketsRow customBucketRow)
         {
-            // The key goes into the XPath as a concat() of literals, so an apostrophe in it stays text.
             XmlNodeList xmlNodeEleemnts = resultNode.SelectNodes(
-                string.Format(CUSTOM_BUCKET_KEY_XPATH.Replace("'{0}'", "concat('{0}', '')"), GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CustomBucketDimension).Replace("'", "', \"'\", '")));
+                RSTranslatorMappingGenerator.FormatCustomBucketKeyXPath(CUSTOM_BUCKET_KEY_XPATH, GetCustomBucketRowRepresentation(customBucketRow, CustomBucketNodeType.CustomBucketDimension)));
 
             if (xmlNodeEleemnts == null || xmlNodeEleemnts.Count == 0)
                 return false;

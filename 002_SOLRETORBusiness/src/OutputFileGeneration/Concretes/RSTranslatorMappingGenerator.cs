@@ -201,6 +201,15 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
 
             return text.EndsWith("-") ? text + " " : text;
         }
+
+        /// <summary>
+        /// Puts the key into the '{0}' of a custom bucket key XPath as a concat() of literals, so an
+        /// apostrophe in the key stays text.
+        /// </summary>
+        internal static string FormatCustomBucketKeyXPath(string keyXPath, string key)
+        {
+            return string.Format(keyXPath.Replace("'{0}'", "concat('{0}', '')"), key.Replace("'", "', \"'\", '"));
+        }
         
         /// <summary>
         /// Builds the same structure for the active layer and its active position only and returns
@@ -1403,10 +1412,8 @@ namespace SOLRETOR.Business.OutputFileGeneration.Concretes
         
         private bool LookupForCustomBucketKey(StateLayer stateLayer, Int32 placeID, XmlElement resultNode, GlobalCustomBucketsRow customBucketRow)
         {
-            // The key XPath from the layer is a format string, and the key's text is put into its
-            // {0} as an XPath concat() of literals, so an apostrophe in the key stays text.
-            var xPath = string.Format(stateLayer.GetCustomBucketsKeyXPath(placeID).Replace("'{0}'", "concat('{0}', '')"),
-                GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.CustomBucketDimension).Replace("'", "', \"'\", '"));
+            // The key XPath from the layer is a format string, and the key's text goes into its {0}.
+            var xPath = FormatCustomBucketKeyXPath(stateLayer.GetCustomBucketsKeyXPath(placeID), GetCustomBucketRowRepresentation(stateLayer, customBucketRow, CustomBucketNodeType.CustomBucketDimension));
             var trueIfContainsKey = resultNode.SelectNodes(xPath);
             if (trueIfContainsKey == null || trueIfContainsKey.Count == 0)
             {
